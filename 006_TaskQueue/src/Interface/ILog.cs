@@ -1,0 +1,19 @@
+namespace TaskQueue.Interface
+{
+    public interface ILog
+    {
+        event LogHandler Log;
+    }
+
+    /// <summary>
+    /// The sender is typed as ILog, so handlers need no cast from object.
+    /// </summary>
+    public delegate void LogHandler(ILog sender, LogEventArgs args);
+
+    public enum LogLevel
+    {
+        Info,
+        Warning,
+        Error
+    }
+}
