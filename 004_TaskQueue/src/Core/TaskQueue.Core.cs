@@ -44,4 +44,14 @@ namespace TaskQueue.Core
         TaskRemoveMovePrivateTask,
         TaskMaxAttemptsReached
     };
+
+    /// <summary>
+    /// Trace priority of a message: V0 always wanted, V2 the most detailed.
+    /// </summary>
+    public enum Verbose
+    {
+        V0,
+        V1,
+        V2
+    }
 }

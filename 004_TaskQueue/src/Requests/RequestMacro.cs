@@ -32,7 +32,7 @@ namespace TaskQueue.Requests
 
 			try
 			{
-				tabletypeTaskTableTask macro = Schema.CreateMacroTask( taskDependencies, taskpriorityenum.PR_HIGH );
+				tabletypeTaskTableTask macro = Schema.CreateMacroTask( taskDependencies, taskpriorityenum.High );
 				var task = new Task();
 				task.TaskId = macro.Key;
 

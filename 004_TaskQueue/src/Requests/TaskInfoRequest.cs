@@ -9,6 +9,17 @@ using Task = TaskQueue.Response.Task;
 
 namespace TaskQueue.Requests
 {
+	/// <summary>
+	/// The standard programs (ids under 100) a TaskInfo file names in its ProgramId parameter.
+	/// </summary>
+	public enum ProgramId
+	{
+		VOLUMIZER_VG_D = 1,
+		VOLUMIZERX_VG = 2,
+		VOLUMIZERX_VG_D = 3,
+		VOLUMIZERX_VG_D_BITEWING = 4
+	}
+
 	public class TaskInfoRequest : MacroRequest
 	{
 		public TaskInfoRequest(TaskQueueCommandSchema.macrotype macro)

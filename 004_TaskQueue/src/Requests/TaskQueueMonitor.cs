@@ -55,16 +55,16 @@ namespace TaskQueue.Requests
         {
             bool supported = false;
 
-            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.LIST);
-            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.LAST);
-            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.INFO);
-            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.DEPENDENTLIST);
-            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.STATUS);
-            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.SUBTYPE);
-            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.PROGRESS);
-            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.OUTPUTPATH);
-            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.RESUME);
-            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.REMOVE);
+            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.TasksList);
+            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.LastTask);
+            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.TaskInfo);
+            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.TaskDependentTaskList);
+            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.TaskStatus);
+            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.TaskSubType);
+            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.TaskProgress);
+            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.TaskOutputPath);
+            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.TaskResume);
+            supported |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.TaskRemove);
 
             return supported;
         }
@@ -80,34 +80,34 @@ namespace TaskQueue.Requests
                 // out, so this only matters if the two lists drift apart.
                 switch (CommandTaskQueue.Command)
                 {
-                    case TaskQueueCommandSchema.taskqueuecommandenum.LIST:
+                    case TaskQueueCommandSchema.taskqueuecommandenum.TasksList:
                         processCommand = new ProcessCommand(ProcessList);
                         break;
-                    case TaskQueueCommandSchema.taskqueuecommandenum.LAST:
+                    case TaskQueueCommandSchema.taskqueuecommandenum.LastTask:
                         processCommand = new ProcessCommand(ProcessLast);
                         break;
-                    case TaskQueueCommandSchema.taskqueuecommandenum.INFO:
+                    case TaskQueueCommandSchema.taskqueuecommandenum.TaskInfo:
                         processCommand = new ProcessCommand(ProcessInfo);
                         break;
-                    case TaskQueueCommandSchema.taskqueuecommandenum.DEPENDENTLIST:
+                    case TaskQueueCommandSchema.taskqueuecommandenum.TaskDependentTaskList:
                         processCommand = new ProcessCommand(ProcessDependentTaskList);
                         break;
-                    case TaskQueueCommandSchema.taskqueuecommandenum.STATUS:
+                    case TaskQueueCommandSchema.taskqueuecommandenum.TaskStatus:
                         processCommand = new ProcessCommand(ProcessStatus);
                         break;
-                    case TaskQueueCommandSchema.taskqueuecommandenum.SUBTYPE:
+                    case TaskQueueCommandSchema.taskqueuecommandenum.TaskSubType:
                         processCommand = new ProcessCommand(ProcessSubType);
                         break;
-                    case TaskQueueCommandSchema.taskqueuecommandenum.PROGRESS:
+                    case TaskQueueCommandSchema.taskqueuecommandenum.TaskProgress:
                         processCommand = new ProcessCommand(ProcessProgress);
                         break;
-                    case TaskQueueCommandSchema.taskqueuecommandenum.OUTPUTPATH:
+                    case TaskQueueCommandSchema.taskqueuecommandenum.TaskOutputPath:
                         processCommand = new ProcessCommand(ProcessOutputPath);
                         break;
-                    case TaskQueueCommandSchema.taskqueuecommandenum.RESUME:
+                    case TaskQueueCommandSchema.taskqueuecommandenum.TaskResume:
                         processCommand = new ProcessCommand(ProcessResume);
                         break;
-                    case TaskQueueCommandSchema.taskqueuecommandenum.REMOVE:
+                    case TaskQueueCommandSchema.taskqueuecommandenum.TaskRemove:
                         processCommand = new ProcessCommand(ProcessRemove);
                         break;
                     default:
@@ -150,7 +150,7 @@ namespace TaskQueue.Requests
                 }
 
                 // Only these two task types are listed. Other task types stay hidden from clients.
-                TaskQueueDatabase.tasktypeenum Type = TaskQueueDatabase.tasktypeenum.MacroTask | TaskQueueDatabase.tasktypeenum.ENGINETask;
+                TaskQueueDatabase.tasktypeenum Type = TaskQueueDatabase.tasktypeenum.Macro | TaskQueueDatabase.tasktypeenum.Plugin;
                 List<TaskQueueDatabase.tabletypeTaskTableTask> Tasks = TaskQueueStorage.TaskQueueSchema.FindAllTasks(Type, Status, TaskQueueDatabase.taskpriorityenum.All, TaskSortOrder.CreationTimeDesc);
 
                 TaskQueueDatabase.tabletypeTaskTable taskTable = new TaskQueueDatabase.tabletypeTaskTable();
@@ -176,7 +176,7 @@ namespace TaskQueue.Requests
             {
                 Response = string.Empty;
 
-                List<TaskQueueDatabase.tabletypeTaskTableTask> Tasks = TaskQueueStorage.TaskQueueSchema.FindAllTasks(TaskQueueDatabase.tasktypeenum.MacroTask | TaskQueueDatabase.tasktypeenum.ENGINETask, TaskQueueDatabase.taskstatusenum.All);
+                List<TaskQueueDatabase.tabletypeTaskTableTask> Tasks = TaskQueueStorage.TaskQueueSchema.FindAllTasks(TaskQueueDatabase.tasktypeenum.Macro | TaskQueueDatabase.tasktypeenum.Plugin, TaskQueueDatabase.taskstatusenum.All);
                 if (Tasks.Count > 0)
                 {
                     TaskQueueDatabase.tabletypeTaskTableTask task = Tasks[Tasks.Count - 1];
@@ -291,90 +291,14 @@ namespace TaskQueue.Requests
         }
 
         /// <summary>
-        /// Console self-check of Dicom.GetMeshType against sample files. It prints "Ok" or "Ko" for
-        /// each case and is not reached from any command handler.
-        /// </summary>
-        static public void TestGetMeshType()
-        {
-            string fileName = string.Empty;
-            int result = -1;
-            int value = -1;
-
-            result = TaskQueue.Information.Dicom.GetMeshType(fileName);
-            Console.WriteLine("GetMeshType - Empty fileName : {0} -> {1}", (result == value ? "Ok" : "Ko"), result);
-
-            string basePathGypse = @"C:\Northwind\Volumes\Mesh\TaskQueue";
-            fileName = @"PlatreBas.dcm";
-            value = (int)TaskQueue.Information.Information.MeshType.UPPER;
-            result = TaskQueue.Information.Dicom.GetMeshType(GetDicomFile(System.IO.Path.Combine(basePathGypse, fileName)));
-            Console.WriteLine("GetMeshType - PlatreBas.dcm : {0} -> {1}", (result == value ? "Ok" : "Ko"), result);
-
-            fileName = @"PlatreHaut.dcm";
-            value = (int)TaskQueue.Information.Information.MeshType.UPPER;
-            result = TaskQueue.Information.Dicom.GetMeshType(GetDicomFile(System.IO.Path.Combine(basePathGypse, fileName)));
-            Console.WriteLine("GetMeshType - PlatreHaut.dcm : {0} -> {1}", (result == value ? "Ok" : "Ko"), result);
-
-            fileName = @"PlatreRegistrated.dcm";
-            value = (int)TaskQueue.Information.Information.MeshType.UPPER;
-            result = TaskQueue.Information.Dicom.GetMeshType(GetDicomFile(System.IO.Path.Combine(basePathGypse, fileName)));
-            Console.WriteLine("GetMeshType - PlatreRegistrated.dcm : {0} -> {1}", (result == value ? "Ok" : "Ko"), result);
-
-            fileName = @"Platre";
-            value = (int)TaskQueue.Information.Information.MeshType.UPPER;
-            result = TaskQueue.Information.Dicom.GetMeshType(GetDicomFile(System.IO.Path.Combine(basePathGypse, fileName)));
-            Console.WriteLine("GetMeshType - Platre Dir : {0} -> {1}", (result == value ? "Ok" : "Ko"), result);
-
-            string basePathAlginate = @"C:\Northwind\Volumes\Mesh\TaskQueue";
-            fileName = @"AlginateBas.dcm";
-            value = (int)TaskQueue.Information.Information.MeshType.LOWER;
-            result = TaskQueue.Information.Dicom.GetMeshType(GetDicomFile(System.IO.Path.Combine(basePathAlginate, fileName)));
-            Console.WriteLine("GetMeshType - AlginateBas.dcm : {0} -> {1}", (result == value ? "Ok" : "Ko"), result);
-
-            fileName = @"AlginateHaut.dcm";
-            value = (int)TaskQueue.Information.Information.MeshType.LOWER;
-            result = TaskQueue.Information.Dicom.GetMeshType(GetDicomFile(System.IO.Path.Combine(basePathAlginate, fileName)));
-            Console.WriteLine("GetMeshType - AlginateHaut.dcm : {0} -> {1}", (result == value ? "Ok" : "Ko"), result);
-
-            fileName = @"AlginateRegistrated.dcm";
-            value = (int)TaskQueue.Information.Information.MeshType.LOWER;
-            result = TaskQueue.Information.Dicom.GetMeshType(GetDicomFile(System.IO.Path.Combine(basePathAlginate, fileName)));
-            Console.WriteLine("GetMeshType - AlginateRegistrated.dcm : {0} -> {1}", (result == value ? "Ok" : "Ko"), result);
-
-            fileName = @"Alginate";
-            value = (int)TaskQueue.Information.Information.MeshType.LOWER;
-            result = TaskQueue.Information.Dicom.GetMeshType(GetDicomFile(System.IO.Path.Combine(basePathAlginate, fileName)));
-            Console.WriteLine("GetMeshType - Alginate Dir : {0} -> {1}", (result == value ? "Ok" : "Ko"), result);
-        }
-
-        /// <summary>
-        /// If the path is a directory, this returns its first top-level *.dcm file. Otherwise, or
-        /// when the directory holds no such file, it returns the path unchanged.
-        /// </summary>
-        static string GetDicomFile(string fileName)
-        {
-            if (Directory.Exists(fileName))
-            {
-                string[] files = Directory.GetFiles(fileName, "*.dcm", SearchOption.TopDirectoryOnly);
-                if (files.Length > 0)
-                {
-                    fileName = files[0];
-                }
-            }
-            Console.WriteLine(fileName);
-
-            return fileName;
-        }
-
-        /// <summary>
-        /// Maps a task to the subtype sent to clients. Error tasks are always SubError. Only the
-        /// ScanToStl and StlToDicom engine types inspect their output mesh, and every other type is
-        /// SubNone.
+        /// Maps a task to the subtype sent to clients. Error tasks are always SubTypeNotAvailable,
+        /// every other type is SubTypeNoSubtype.
         /// </summary>
         static TaskQueueDatabase.SubTypeEnum SubTypeFromTaskParam(TaskQueueDatabase.tabletypeTaskTableTask task)
         {
             TaskQueueDatabase.pluginparamtype param = TaskQueueStorage.TaskQueueSchema.FindTaskParams(task);
 
-            TaskQueueDatabase.SubTypeEnum subType = TaskQueueDatabase.SubTypeEnum.SubUnknown;
+            TaskQueueDatabase.SubTypeEnum subType = TaskQueueDatabase.SubTypeEnum.Unknown;
 
             string fileName = string.Empty;
             int type = -1;
@@ -382,46 +306,14 @@ namespace TaskQueue.Requests
             // The Error status is checked first, so a failed task never opens its output file.
             if (task.Status == TaskQueueDatabase.taskstatusenum.Error)
             {
-                subType = TaskQueueDatabase.SubTypeEnum.SubError;
+                subType = TaskQueueDatabase.SubTypeEnum.SubTypeNotAvailable;
             }
             else
             {
                 switch (task.Type)
                 {
-                    case TaskQueueDatabase.tasktypeenum.ENGINEScanToStl:
-                    case TaskQueueDatabase.tasktypeenum.ENGINEStlToDicom:
-                        // Needs the task parameters and their Output to be present, because no
-                        // null check is made before reading FullName.
-                        fileName = param.Output.FullName;
-                        fileName = GetDicomFile(fileName);
-
-                        type = TaskQueue.Information.Dicom.GetMeshType(fileName);
-                        // Mesh types map to subtypes one to one: UPPER to Imported, LOWER to
-                        // Exported, and the two CAST kinds to the Reader variants. Anything else,
-                        // including -1, gives SubUnknown.
-                        switch (type)
-                        {
-                            case ((int)TaskQueue.Information.Information.MeshType.UPPER):
-                                subType = TaskQueueDatabase.SubTypeEnum.SubImported;
-                                break;
-                            case ((int)TaskQueue.Information.Information.MeshType.LOWER):
-                                subType = TaskQueueDatabase.SubTypeEnum.SubExported;
-                                break;
-                            case ((int)TaskQueue.Information.Information.MeshType.UPPER_CAST):
-                                subType = TaskQueueDatabase.SubTypeEnum.SubReaderImported;
-                                break;
-                            case ((int)TaskQueue.Information.Information.MeshType.LOWER_CAST):
-                                subType = TaskQueueDatabase.SubTypeEnum.SubReaderExported;
-                                break;
-                            default:
-                                subType = TaskQueueDatabase.SubTypeEnum.SubUnknown;
-                                break;
-                        }
-
-                        break;
-
                     default:
-                        subType = TaskQueueDatabase.SubTypeEnum.SubNone;
+                        subType = TaskQueueDatabase.SubTypeEnum.SubTypeNoSubtype;
                         break;
                 }
             }
@@ -468,7 +360,7 @@ namespace TaskQueue.Requests
                     // the divider.
                     if (inner != null)
                     {
-                        if (inner.Type == TaskQueueDatabase.tasktypeenum.ENGINERegistrationTask)
+                        if (inner.Type == TaskQueueDatabase.tasktypeenum.Registration)
                         {
                             // registration is counted for 10 %
                             progress += this.GetTaskProgress(inner) / 10.0;
@@ -504,7 +396,7 @@ namespace TaskQueue.Requests
 
             if (t != null)
             {
-                if ((int)TaskQueueDatabase.tasktypeenum.MacroTask == (int)t.Type)
+                if ((int)TaskQueueDatabase.tasktypeenum.Macro == (int)t.Type)
                 {
                     progress = this.GetMacroTaskProgress(t);
                 }
@@ -516,7 +408,7 @@ namespace TaskQueue.Requests
                             progress = 1.0;
                             break;
 
-                        case TaskQueueDatabase.taskstatusenum.Started:
+                        case TaskQueueDatabase.taskstatusenum.Working:
                             // CurrentProgress is one static value, so every Started task reports
                             // the same number.
                             progress = CurrentProgress;
@@ -528,7 +420,7 @@ namespace TaskQueue.Requests
                 }
                 // A task still Started is capped at 0.999, so a client never sees completion
                 // before the status changes.
-                if (TaskQueueDatabase.taskstatusenum.Started == t.Status)
+                if (TaskQueueDatabase.taskstatusenum.Working == t.Status)
                     progress = Math.Min(progress, 0.999);
             }
 
@@ -548,7 +440,7 @@ namespace TaskQueue.Requests
                 TaskQueueDatabase.tabletypeTaskTableTask t = TaskQueueStorage.TaskQueueSchema.FindTask(CommandTask.TaskId);
 
                 double progress = 0.0;
-                if (t == null || t.Status == TaskQueueDatabase.taskstatusenum.Removed)
+                if (t == null || t.Status == TaskQueueDatabase.taskstatusenum.Deleted)
                 {
                     progress = -1;
                 }
@@ -590,7 +482,7 @@ namespace TaskQueue.Requests
             string fileName = string.Empty;
 
             TaskQueueDatabase.tabletypeTaskTableTask t = TaskQueueStorage.TaskQueueSchema.FindTask(guid);
-            if (t != null && t.Type == TaskQueueDatabase.tasktypeenum.ENGINERegistrationTask)
+            if (t != null && t.Type == TaskQueueDatabase.tasktypeenum.Registration)
             {
                 TaskQueueDatabase.pluginparamtype param = TaskQueueStorage.TaskQueueSchema.FindTaskParams(t);
                 if (param != null)
@@ -617,7 +509,7 @@ namespace TaskQueue.Requests
                 {
                     switch (t.Type)
                     {
-                        case TaskQueueDatabase.tasktypeenum.MacroTask:
+                        case TaskQueueDatabase.tasktypeenum.Macro:
                             {
                                 TaskQueueDatabase.tabletypeDependencyTableDependency dependency = TaskQueueStorage.TaskQueueSchema.FindTaskDependency(t);
                                 if (dependency != null && dependency.Parents != null && dependency.Parents.Parent.Count > 0)
@@ -662,7 +554,7 @@ namespace TaskQueue.Requests
 
                 if (t != null)
                 {
-                    if (t.Type == TaskQueueDatabase.tasktypeenum.MacroTask)
+                    if (t.Type == TaskQueueDatabase.tasktypeenum.Macro)
                     {
                         TaskQueueDatabase.tabletypeDependencyTableDependency dependency = TaskQueueStorage.TaskQueueSchema.FindTaskDependency(t);
                         if (dependency != null && dependency.Parents != null)
@@ -675,8 +567,8 @@ namespace TaskQueue.Requests
                                 // failed parents keep their status.
                                 switch (child.Status)
                                 {
-                                    case TaskQueueDatabase.taskstatusenum.CancelOnUserDemand:
-                                        TaskQueueStorage.TaskQueueSchema.ChangeTaskStatus(child.Key, TaskQueueDatabase.taskstatusenum.ReadyToStart, 0);
+                                    case TaskQueueDatabase.taskstatusenum.Error:
+                                        TaskQueueStorage.TaskQueueSchema.ChangeTaskStatus(child.Key, TaskQueueDatabase.taskstatusenum.Waiting, 0);
                                         // Sets the attempt count on the object returned by
                                         // FindTask after ChangeTaskStatus has been called.
                                         child.NbAttempts = 0;
@@ -691,8 +583,8 @@ namespace TaskQueue.Requests
 
                     switch (t.Status)
                     {
-                        case TaskQueueDatabase.taskstatusenum.CancelOnUserDemand:
-                            TaskQueueStorage.TaskQueueSchema.ChangeTaskStatus(t.Key, TaskQueueDatabase.taskstatusenum.ReadyToStart, 0);
+                        case TaskQueueDatabase.taskstatusenum.Error:
+                            TaskQueueStorage.TaskQueueSchema.ChangeTaskStatus(t.Key, TaskQueueDatabase.taskstatusenum.Waiting, 0);
                             break;
 
                         default:
@@ -719,19 +611,19 @@ namespace TaskQueue.Requests
 
                 if (t != null)
                 {
-                    if (t.Type == TaskQueueDatabase.tasktypeenum.MacroTask)
+                    if (t.Type == TaskQueueDatabase.tasktypeenum.Macro)
                     {
                         TaskQueueDatabase.tabletypeDependencyTableDependency dependency = TaskQueueStorage.TaskQueueSchema.FindTaskDependency(t);
                         if (dependency != null && dependency.Parents != null)
                         {
                             foreach (TaskQueueDatabase.taskcollectionParent p in dependency.Parents.Parent)
                             {
-                                TaskQueueStorage.TaskQueueSchema.ChangeTaskStatus(p.Key, TaskQueueDatabase.taskstatusenum.Removed, 0);
+                                TaskQueueStorage.TaskQueueSchema.ChangeTaskStatus(p.Key, TaskQueueDatabase.taskstatusenum.Deleted, 0);
                             }
                         }
                     }
 
-                    TaskQueueStorage.TaskQueueSchema.ChangeTaskStatus(t.Key, TaskQueueDatabase.taskstatusenum.Removed, 0);
+                    TaskQueueStorage.TaskQueueSchema.ChangeTaskStatus(t.Key, TaskQueueDatabase.taskstatusenum.Deleted, 0);
                 }
             }
 

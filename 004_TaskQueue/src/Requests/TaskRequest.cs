@@ -13,7 +13,6 @@ using TaskQueue.Database.Tables;
 using TaskQueue.Information;
 using TaskQueue.Network;
 using TaskQueue.Network.Tcp.Request.Specialized;
-using TaskQueue.Options.Preferences;
 using TaskQueue.Services;
 using TaskQueue.Utils;
 using TaskQueueDatabase;
@@ -166,7 +165,7 @@ namespace TaskQueue.Requests
     public class Taskinfo
     {
         Version version = new Version("1.0");
-        taskpriorityenum priorityLevel = taskpriorityenum.Normal;
+        taskpriorityenum priorityLevel = taskpriorityenum.Medium;
         String type = String.Empty;
         ParametersArray parameters = new ParametersArray();
         Script script = new Script();
@@ -333,7 +332,7 @@ namespace TaskQueue.Requests
         /// <returns></returns>
         public static tabletypeTaskTableTask CreateTaskRegistration(TaskQueueSchema Schema, List<tabletypeTaskTableTask> segmentations, DirectoryInfo Output)
         {
-            return CreateTaskRegistration(Schema, segmentations, Output, taskpriorityenum.Normal);
+            return CreateTaskRegistration(Schema, segmentations, Output, taskpriorityenum.Medium);
         }
 
         /// <summary>
@@ -390,7 +389,7 @@ namespace TaskQueue.Requests
         /// <returns></returns>
         public static tabletypeTaskTableTask CreateTaskSegmentation(tabletypeTaskTableTask stitch, DirectoryInfo Output)
         {
-            return CreateTaskSegmentation(stitch, Output, taskpriorityenum.Normal);
+            return CreateTaskSegmentation(stitch, Output, taskpriorityenum.Medium);
         }
         /// <summary>
         /// Creation d'un task segmentation
@@ -451,7 +450,7 @@ namespace TaskQueue.Requests
         /// <returns></returns>
         public static tabletypeTaskTableTask CreateTaskStitcher(List<tabletypeTaskTableTask> volumes, DirectoryInfo Output)
         {
-            return CreateTaskStitcher(volumes, Output, taskpriorityenum.Normal);
+            return CreateTaskStitcher(volumes, Output, taskpriorityenum.Medium);
         }
 
         /// <summary>
@@ -517,7 +516,7 @@ namespace TaskQueue.Requests
             DirectoryInfo Output,
             bool objrecons )
         {
-            return CreateTaskReconstruction(proj, Output, taskpriorityenum.Normal,objrecons);
+            return CreateTaskReconstruction(proj, Output, taskpriorityenum.Medium,objrecons);
         }
 
         /// <summary>
@@ -694,15 +693,11 @@ namespace TaskQueue.Requests
             string taskName;
             switch (taskType)
             {
-                case tasktypeenum.VolumeReconstruction:
+                case tasktypeenum.Reconstruction:
                     taskName = "VOL_";
                     break;
-                case tasktypeenum.VolumeStitch:
+                case tasktypeenum.Stitch:
                     taskName = "VOL_STITCH_";
-                    break;
-                case tasktypeenum.ModelReconstruction:
-                case tasktypeenum.ObjectReconstruction:
-                    taskName = "MODEL_";
                     break;
                 default:
                     taskName = "TASK_";
@@ -821,7 +816,7 @@ namespace TaskQueue.Requests
             catch (Exception ex)
             {
                 TraceLog.WriteError(10201, 1, "TaskQueueRequestHandler: Request Creation Error" , ex.Message);
-                RequestTest requestNotFound = RequestTest.FromCommand(RequestCommand.Unknown);
+                RequestTest requestNotFound = RequestTest.FromCommand(RequestCommand.Unkown);
                 
                 Console.WriteLine(DataSerializer<RequestTest>.ToXml(requestNotFound));
                 response = DataSerializer<ResponseTest>.ToXml(new ResponseTest() { Message = requestNotFound.CommandStr });

@@ -272,9 +272,9 @@ namespace TaskQueue.Requests
         private static bool SupportCommand(TaskQueueCommandSchema.taskqueuecommandenum commandName)
         {
             bool support = false;
-            support |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.Resume);
-            support |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.Suspend);
-            support |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.Status);
+            support |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.QueueResume);
+            support |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.QueueSuspend);
+            support |= (commandName == TaskQueueCommandSchema.taskqueuecommandenum.QueueStatus);
 
             return support;
         }
@@ -289,13 +289,13 @@ namespace TaskQueue.Requests
 
                 switch (CommandTaskQueue.Command)
                 {
-                    case TaskQueueCommandSchema.taskqueuecommandenum.Resume:
+                    case TaskQueueCommandSchema.taskqueuecommandenum.QueueResume:
                         method = new ProcessCommand(QueueResume);
                         break;
-                    case TaskQueueCommandSchema.taskqueuecommandenum.Suspend:
+                    case TaskQueueCommandSchema.taskqueuecommandenum.QueueSuspend:
                         method = new ProcessCommand(QueueSuspend);
                         break;
-                    case TaskQueueCommandSchema.taskqueuecommandenum.Status:
+                    case TaskQueueCommandSchema.taskqueuecommandenum.QueueStatus:
                         method = new ProcessCommand(QueueStatus);
                         break;
                 }

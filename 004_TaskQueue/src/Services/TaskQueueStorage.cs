@@ -42,17 +42,17 @@ namespace TaskQueue.Services
 
             if (table == TaskQueueSchema.TaskInfos)
             {
-                tableName |= TaskQueueSchemaSerializer.TableName.INFO;
+                tableName |= TaskQueueSchemaSerializer.TableName.TaskInfo;
             }
 
             if (table == TaskQueueSchema.TaskParams)
             {
-                tableName |= TaskQueueSchemaSerializer.TableName.PARAM;
+                tableName |= TaskQueueSchemaSerializer.TableName.TaskParams;
             }
 
             if (table == TaskQueueSchema.TaskDependencies)
             {
-                tableName |= TaskQueueSchemaSerializer.TableName.DEPENDENCY;
+                tableName |= TaskQueueSchemaSerializer.TableName.TaskDependencies;
             }
 
             Database.TaskQueueSchemaSerializer.Load(TaskQueuePath.DatabasePath, Prefix, TaskQueueSchema, key, tableName);
@@ -67,12 +67,12 @@ namespace TaskQueue.Services
             Console.WriteLine("Task Created: {0}", args.TaskId);
 
             // new Task created, Save Task
-            Database.TaskQueueSchemaSerializer.Save(TaskQueuePath.DatabasePath, Prefix, taskQueueSchema, TaskQueueSchemaSerializer.TableName.TASK);
+            Database.TaskQueueSchemaSerializer.Save(TaskQueuePath.DatabasePath, Prefix, taskQueueSchema, TaskQueueSchemaSerializer.TableName.Task);
 
             // new Task created, create task param and task info container
-            TaskQueueSchemaSerializer.TableName tableName = TaskQueueSchemaSerializer.TableName.INFO
-                                            | TaskQueueSchemaSerializer.TableName.PARAM
-                                            | TaskQueueSchemaSerializer.TableName.DEPENDENCY;
+            TaskQueueSchemaSerializer.TableName tableName = TaskQueueSchemaSerializer.TableName.TaskInfo
+                                            | TaskQueueSchemaSerializer.TableName.TaskParams
+                                            | TaskQueueSchemaSerializer.TableName.TaskDependencies;
 
             Database.TaskQueueSchemaSerializer.Save(TaskQueuePath.DatabasePath, Prefix,
                     taskQueueSchema,

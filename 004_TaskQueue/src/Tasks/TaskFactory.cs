@@ -36,7 +36,7 @@ namespace TaskQueue.Tasks
                     if ( taskParam.IsReconstruction && taskParam.Reconstruction.Volumizer.Init.ObjectRecons ) pluginName = "TaskVolumizer3DObject";
                     else pluginName = "TaskVolumizer";
                     break;
-                case TaskQueueDatabase.tasktypeenum.Stitcher:
+                case TaskQueueDatabase.tasktypeenum.Stitch:
                     pluginName = "TaskStitcher";
                     break;
                 case TaskQueueDatabase.tasktypeenum.Segmentation:

@@ -13,7 +13,7 @@ using TaskQueue.Plugin.Marshaling;
 using TaskQueue.Database;
 using TaskQueue.Network;
 using TaskQueue.Config;
-using TaskQueue.Config.Server;
+using MessageId = TaskQueue.Core.MessageId;
 using TaskQueue.Requests;
 using TaskQueue.Services;
 using TaskQueue.Threads;
@@ -60,7 +60,7 @@ namespace TaskQueue.Tasks
             // Fires once; the handler disables the timer and requests the autokill, so it never
             // re-arms by itself.
             timerReboot.AutoReset = false;
-            timerReboot.Enabled = ServerConf.ActivateAutoKill;
+            timerReboot.Enabled = Server.ServerConf.ActivateAutoKill;
             if (timerReboot.Enabled)
             {
                 TraceLog.WriteInformation((int)MessageId.TaskQueueRunnerStart, (int)Verbose.V2, "TaskQueueRunner", string.Format("Timer program for autokill in {0} ms", timerReboot.Interval));
@@ -92,14 +92,14 @@ namespace TaskQueue.Tasks
 			lock( TaskQueueMonitor.SyncRoot )
 			{
 				// The two counts are only logged; the selection below looks at plugin tasks alone.
-				int nb = TaskQueueStorage.TaskQueueSchema.CountPendingTasks(TaskQueueDatabase.tasktypeenum.TypeTaskQueueTask,TaskQueueDatabase.taskstatusenum.Waiting|TaskQueueDatabase.taskstatusenum.Canceled);
-				int nbPlugin = TaskQueueStorage.TaskQueueSchema.CountPendingTasks(TaskQueueDatabase.tasktypeenum.TypePluginTask,TaskQueueDatabase.taskstatusenum.Waiting|TaskQueueDatabase.taskstatusenum.Canceled);
+				int nb = TaskQueueStorage.TaskQueueSchema.CountPendingTasks(TaskQueueDatabase.tasktypeenum.Macro,TaskQueueDatabase.taskstatusenum.Waiting|TaskQueueDatabase.taskstatusenum.Canceled);
+				int nbPlugin = TaskQueueStorage.TaskQueueSchema.CountPendingTasks(TaskQueueDatabase.tasktypeenum.Plugin,TaskQueueDatabase.taskstatusenum.Waiting|TaskQueueDatabase.taskstatusenum.Canceled);
 
                 TraceLog.WriteInformation((int)MessageId.TaskProcessing, (int)Verbose.V1, "TaskQueueRunner: Run", string.Format("{0} waiting/canceled macro task(s), {1} waiting/canceled plugin task(s)",nb, nbPlugin));
 
 				// Canceled tasks are picked again as well as waiting ones, so a task interrupted
 				// by a stop is retried on the next run.
-				taskGuid = TaskQueueStorage.TaskQueueSchema.FindNextTask(TaskQueueDatabase.tasktypeenum.TypePluginTask,TaskQueueDatabase.taskstatusenum.Waiting|TaskQueueDatabase.taskstatusenum.Canceled);
+				taskGuid = TaskQueueStorage.TaskQueueSchema.FindNextTask(TaskQueueDatabase.tasktypeenum.Plugin,TaskQueueDatabase.taskstatusenum.Waiting|TaskQueueDatabase.taskstatusenum.Canceled);
 			}
 
 			return taskGuid;
@@ -126,7 +126,7 @@ namespace TaskQueue.Tasks
             TaskQueueMonitor.CurrentProgress = 0.0;
             
             bool bIsCanceled = false;
-            taskstatusenum taskstatus = taskstatusenum.Processing;
+            taskstatusenum taskstatus = taskstatusenum.Working;
             Int32 taskerrorcode = 0;
             pluginparamtype pluginpara = null;
             ITask task = null;
@@ -166,7 +166,7 @@ namespace TaskQueue.Tasks
                 {
 
                     // Affect guid for Tasks that need to know their UId (i.e. Volumizer) 
-                    if (tasktypeenum.TypeVolumizerTask == taskData.Type)
+                    if (tasktypeenum.Reconstruction == taskData.Type)
                     {
                         // Volumizer plugins need their own task uid inside their parameters.
                         pluginpara.Reconstruction.Volumizer.Init.Uid = taskData.Uid;
@@ -198,7 +198,7 @@ namespace TaskQueue.Tasks
                         // caught below.
                         task.Process();
                         taskerrorcode = 0;
-                        taskstatus = taskstatusenum.Completed;
+                        taskstatus = taskstatusenum.Done;
                     }
                     else
                     {
@@ -250,7 +250,7 @@ namespace TaskQueue.Tasks
                 // as an error rather than a normal end.
                 if ((bStoppingTask == true)
                     && (bIsCanceled == false)
-                    && (taskstatus != taskstatusenum.Completed))
+                    && (taskstatus != taskstatusenum.Done))
                 {
                     TraceLog.WriteError(-(int)MessageId.TaskCanceled, (int)Verbose.V1, "TaskQueueRunner: ProcessTask", "Cancel has been asked but the plugin exit status is not Cancel");
                     taskstatus = taskstatusenum.Error;
@@ -263,7 +263,7 @@ namespace TaskQueue.Tasks
             }
 
             // if the result is a true completion, task result may be kept
-            return taskstatusenum.Completed == taskstatus;
+            return taskstatusenum.Done == taskstatus;
         }
 
 
@@ -275,22 +275,16 @@ namespace TaskQueue.Tasks
         {
             switch(type)
             {
-            case TaskQueueDatabase.tasktypeenum.TypeVolumizerTask :	// '1000' error codes are associated to these tasks	  
+            case TaskQueueDatabase.tasktypeenum.Reconstruction :	// '1000' error codes are associated to these tasks	  
                 return 0;
 
-            case TaskQueueDatabase.tasktypeenum.Type3DConversionTask:	// '2000' error codes are associated to these tasks
-                return 1000;
-
-            case TaskQueueDatabase.tasktypeenum.SegmentatorTask :	// '3000' error codes are associated to these tasks
+            case TaskQueueDatabase.tasktypeenum.Segmentation :	// '3000' error codes are associated to these tasks
                 return 2000;
             
-            case TaskQueueDatabase.tasktypeenum.TypeOptimizerTask :	// '4000' error codes are associated to these tasks
-                return 3000;
-            
-            case TaskQueueDatabase.tasktypeenum.TypeSendToPublicTask:	// '5000' error codes are associated to these tasks  
+            case TaskQueueDatabase.tasktypeenum.Publication:	// '5000' error codes are associated to these tasks  
                 return 4000;
 
-            case TaskQueueDatabase.tasktypeenum.TypeTaskQueueTask:		// '6000' error codes are associated to these tasks
+            case TaskQueueDatabase.tasktypeenum.Macro:		// '6000' error codes are associated to these tasks
                 return 5000;
 
             default : 
@@ -327,7 +321,7 @@ namespace TaskQueue.Tasks
             tabletypeTaskTableTask task = TaskQueueStorage.TaskQueueSchema.FindTask(taskguid);
             if (null == task) return;
 
-            if (tasktypeenum.TypeTaskQueueTask != task.Type) return;
+            if (tasktypeenum.Macro != task.Type) return;
 
             TraceLog.WriteInformation((int)MessageId.TaskProjectionRemoved, (int)Verbose.V2, "TaskQueueRunner", string.Format("RemoveInput of {0}. Type {1}", task.Uid, task.Type.ToString()));
 
@@ -342,13 +336,13 @@ namespace TaskQueue.Tasks
 
                 switch(parentTask.Type)
                 {
-                    case TaskQueueDatabase.tasktypeenum.TypeVolumizerTask :
+                    case TaskQueueDatabase.tasktypeenum.Reconstruction :
                         this.RemoveInputProjections(parentTask);
                         this.RemoveOuputofTask(parentTask);
                         break;
 
                     // Outputs of send-to-public tasks are left in place.
-                    case TaskQueueDatabase.tasktypeenum.TypeSendToPublicTask :
+                    case TaskQueueDatabase.tasktypeenum.Publication :
                         break;
 
                     default :
@@ -366,7 +360,7 @@ namespace TaskQueue.Tasks
         private void SaveIntermediateOutputs(Guid taskguid) 
         {       
             tabletypeTaskTableTask task = TaskQueueStorage.TaskQueueSchema.FindTask(taskguid);
-            if (null == task || tasktypeenum.TypeTaskQueueTask != task.Type) return;
+            if (null == task || tasktypeenum.Macro != task.Type) return;
 
             tabletypeInfoTableInfo taskinfo = TaskQueueStorage.TaskQueueSchema.FindTaskInfoByDependancies(task);
             string outputprefix = "unknown";
@@ -398,12 +392,12 @@ namespace TaskQueue.Tasks
                
                 switch(parentTask.Type)
                 {
-                    case TaskQueueDatabase.tasktypeenum.TypeVolumizerTask :
+                    case TaskQueueDatabase.tasktypeenum.Reconstruction :
                         this.RemoveInputProjections(parentTask);
                         this.MoveTaskOuput(parentTask,privateDir);
                         break;
 
-                    case TaskQueueDatabase.tasktypeenum.TypeSendToPublicTask :
+                    case TaskQueueDatabase.tasktypeenum.Publication :
                         break;
 
                     default :
@@ -727,11 +721,11 @@ namespace TaskQueue.Tasks
             {
                 this.WakeUp();
             }
-            if (taskstatusenum.Completed == task.Status)
+            if (taskstatusenum.Done == task.Status)
             {
                 switch (task.Type)
                 {
-                    case TaskQueueDatabase.tasktypeenum.TypeTaskQueueTask:
+                    case TaskQueueDatabase.tasktypeenum.Macro:
                         {
                             // This runs on the thread that changed the status, so files are moved
                             // or deleted before that change call returns.

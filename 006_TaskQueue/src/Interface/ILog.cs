@@ -16,4 +16,16 @@ namespace TaskQueue.Interface
         Warning,
         Error
     }
+
+    public class LogEventArgs : System.EventArgs
+    {
+        public LogEventArgs(LogLevel level, string message)
+        {
+            Level = level;
+            Message = message;
+        }
+
+        public LogLevel Level { get; private set; }
+        public string Message { get; private set; }
+    }
 }

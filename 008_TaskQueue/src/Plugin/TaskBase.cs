@@ -47,6 +47,16 @@ namespace TaskQueue.Plugin {
 			}
 		}
 	}
+
+	/// <summary>
+	/// A task that ended because its cancel was asked for.
+	/// </summary>
+	[System.Serializable]
+	public class CancelTaskException : TaskException
+	{
+		public CancelTaskException(string message, int errorCode) : base(message, errorCode) {}
+		protected CancelTaskException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base (info, context) {}
+	}
 	
 	/// <summary>
 	/// Base for tasks. Its handlers are kept in private fields so every Fire method can skip null
@@ -88,7 +98,7 @@ namespace TaskQueue.Plugin {
 				// call.
 				if(null != this.progress) {
 					this.progress(this, new ProgressEventArgs(progress, this));
-					this.FireStatusChanged(TaskStatusInternal.RUN);
+					this.FireStatusChanged(TaskStatusInternal.Working);
 				}
 			}
 			catch {}
@@ -147,7 +157,7 @@ namespace TaskQueue.Plugin {
 			set {
 				this.cancelSync.Cancel = value;
 				if(this.cancelSync.Cancel) {
-					this.FireStatusChanged(TaskStatusInternal.CANCELING);
+					this.FireStatusChanged(TaskStatusInternal.Canceling);
 				}
 			}
 		}

@@ -15,7 +15,7 @@ namespace TaskQueue.Plugin {
 		public TaskChain() {}
 
 		public override void Process() {
-			FireStatusChanged(TaskStatusInternal.STARTING);
+			FireStatusChanged(TaskStatusInternal.Starting);
 			this.currentTaskId = 0;
 			foreach(ITask task in this.tasks) {
 				try {
@@ -33,7 +33,7 @@ namespace TaskQueue.Plugin {
 				}
 			}
 			// Reports SUCCESS even when tasks failed, because their exceptions were swallowed.
-			FireStatusChanged(this.Cancel ? TaskStatusInternal.CANCEL : TaskStatusInternal.SUCCESS);
+			FireStatusChanged(this.Cancel ? TaskStatusInternal.Canceled : TaskStatusInternal.Done);
 		}
 		
 		private void BubbleProgress() {

@@ -8,10 +8,10 @@ namespace TaskQueue.Plugin {
 	public class TaskXCopy : TaskBase {
 
 		public override void Process() {
-			FireStatusChanged(TaskStatusInternal.STARTING);
+			FireStatusChanged(TaskStatusInternal.Starting);
 
 			FireProgress(1.0);
-			FireStatusChanged(TaskStatusInternal.SUCCESS);
+			FireStatusChanged(TaskStatusInternal.Done);
 		}
 	}
 }

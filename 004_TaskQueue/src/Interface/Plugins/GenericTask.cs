@@ -143,7 +143,7 @@ namespace TaskQueue.Interface.Plugins
                 }
                 if ( Status != null )
                 {
-                    TaskQueue.Interface.TaskStatusEventArgs s = new TaskQueue.Interface.TaskStatusEventArgs( TaskQueue.Interface.TaskStatusInternal.Processing );
+                    TaskQueue.Interface.TaskStatusEventArgs s = new TaskQueue.Interface.TaskStatusEventArgs( TaskQueue.Interface.TaskStatusInternal.Working );
                     Status( this, s );
                 } 
             }

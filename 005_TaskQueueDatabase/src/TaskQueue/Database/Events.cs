@@ -2,7 +2,7 @@ using System;
 
 namespace TaskQueue.Database
 {
-	using TaskQueueSchemaSerializer;
+	using static TaskQueueSchemaSerializer;
 
 	public class TaskCreatedEventArgs : EventArgs
 	{

@@ -678,7 +678,7 @@ namespace TaskQueue.Database
                                     // Status and priority must be subsets of the given masks, so
                                     // the combined masks (such as All) match many values. Tasks of
                                     // type None are always excluded.
-                                    if ((t.Type != TaskQueueDatabase.tasktypeenum.None)
+                                    if ((t.Type != TaskQueueDatabase.tasktypeenum.Unknown)
                                     && ((t.Type & taskType) != 0)
                                     && ((t.Status & taskStatus) == t.Status)
                                     && ((taskPriority & t.PriorityLevel) == t.PriorityLevel))
@@ -690,6 +690,8 @@ namespace TaskQueue.Database
                 // again; this works because Monitor locks are reentrant.
                 if (sortOrder == TaskSortOrder.Priority)
                     this.SortTaskByPriority(taskListResult);
+                else if (sortOrder == TaskSortOrder.CreationTimeDesc)
+                    taskListResult.Sort((a, b) => b.Date.CompareTo(a.Date));
             }
 
             return taskListResult;

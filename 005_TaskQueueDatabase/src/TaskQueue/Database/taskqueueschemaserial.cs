@@ -539,5 +539,6 @@ namespace TaskQueue.Database
     {
         None = 0,
         Priority = 1,
+        CreationTimeDesc = 2,
     }
 }

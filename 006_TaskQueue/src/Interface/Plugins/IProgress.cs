@@ -22,5 +22,9 @@ namespace TaskQueue.Interface.Plugins
         string Params { get; set; }
     }
 
+    public interface IEntry
+    {
+    }
+
     public delegate void ProgressHandler(IProgress sender, ProgressEventArgs args);
 }

@@ -14,7 +14,7 @@ namespace TaskQueue.Plugin.Tasks {
 	public class TaskPublication: TaskBase {
 		
 		public override void Process() {
-			FireStatusChanged(TaskStatusInternal.STARTING);
+			FireStatusChanged(TaskStatusInternal.Starting);
 			try {
 				StringArgs args = StringUtils.XmlToNameValue(this.Params);
 				string InputPath = args["PluginInputPath"];
@@ -52,13 +52,13 @@ namespace TaskQueue.Plugin.Tasks {
 			}
 			catch(Exception ex) {
 				TraceLog.WriteError(0,0,"TaskPublication", string.Format("TaskPublication failed. Catch exception: {0}", ex.Message.ToString()));
-				FireStatusChanged(TaskStatusInternal.ERROR);
+				FireStatusChanged(TaskStatusInternal.Error);
 				TaskException te = new TaskException(ex.Message, 1);
 				throw te;
 			}
 
 			FireProgress(1.0);
-			FireStatusChanged(TaskStatusInternal.SUCCESS);
+			FireStatusChanged(TaskStatusInternal.Done);
 		}
 
 		/// <summary>
