@@ -8,11 +8,9 @@ using Xunit;
 
 namespace TaskQueue.Tests
 {
+    [Collection("Server")]
     public class StorageTests
     {
-        /// <summary>One storage for the test run: each instance joins the static schema to the database again.</summary>
-        internal static readonly TaskQueueStorage Storage = new TaskQueueStorage();
-
         [Fact]
         public void TaskCreatedInTheSchemaIsSavedAndReadBackByLoadAll()
         {
@@ -20,7 +18,7 @@ namespace TaskQueue.Tests
 
             var loaded = new TaskQueueSchema();
             loaded.Register((table, key) => { });
-            TaskQueueSchemaSerializer.LoadAll(loaded, TaskQueuePath.DatabasePath, Storage.Prefix);
+            TaskQueueSchemaSerializer.LoadAll(loaded, TaskQueuePath.DatabasePath, TaskQueueService.Singleton.RequestStorage.Prefix);
 
             tabletypeTaskTableTask read = loaded.FindTask(macro.Key);
             Assert.NotNull(read);

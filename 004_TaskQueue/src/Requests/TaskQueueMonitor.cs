@@ -138,7 +138,7 @@ namespace TaskQueue.Requests
                     // "All" is not parsed by name. It ORs in the full All mask directly.
                     if (ls != TaskQueueCommandSchema.taskqueuestatusenum.All)
                     {
-                        if (!EnumHelper<TaskQueueDatabase.taskstatusenum>.Parse(ls.ToString(), out nStatus, nStatus))
+                        if (EnumHelper<TaskQueueDatabase.taskstatusenum>.Parse(ls.ToString(), out nStatus, nStatus))
                         {
                             Status |= nStatus;
                         }
@@ -585,6 +585,7 @@ namespace TaskQueue.Requests
                     {
                         case TaskQueueDatabase.taskstatusenum.Error:
                             TaskQueueStorage.TaskQueueSchema.ChangeTaskStatus(t.Key, TaskQueueDatabase.taskstatusenum.Waiting, 0);
+                            t.NbAttempts = 0;
                             break;
 
                         default:

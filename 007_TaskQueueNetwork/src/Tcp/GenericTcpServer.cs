@@ -96,11 +96,13 @@ namespace TaskQueue.Network.Tcp {
 		}
 
 		/// <summary>
-		/// Connects to its own listener and sends four zero bytes, so the blocked AcceptTcpClient
-		/// returns, then spins until IsRunning is false.
+		/// Clears IsRunning, then connects to its own listener and sends four zero bytes, so the
+		/// blocked AcceptTcpClient returns and the accept loop ends.
 		/// </summary>
 		public void Stop() {
 			try {
+				if (!this.IsRunning) return;
+				this.IsRunning = false;
 
 				TcpClient requestClient = new TcpClient(this.hostName, this.port);
 
@@ -111,10 +113,6 @@ namespace TaskQueue.Network.Tcp {
 					stream.Close();
 				}
 				requestClient.Close();
-
-				while (this.IsRunning) {
-					Threads.ThreadHandler.Yield();
-				}
 			}
 			catch {
 			}
@@ -145,6 +143,7 @@ namespace TaskQueue.Network.Tcp {
                         TaskQueue.Common.Utils.TraceLog.WriteCritical(-1, 1, "TcpServer", "AcceptTcpClient fails");
                     }
                 }
+				tcpListener.Stop();
 			}
 			catch {
                 TaskQueue.Common.Utils.TraceLog.WriteCritical(-1, 1, "TcpServer", "TcpListener Bind Error");
