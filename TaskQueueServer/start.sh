@@ -6,4 +6,5 @@ set -euo pipefail
 cd "$(dirname "$0")/bin/Debug/net48"
 common="$PWD/CommonFiles"
 cp -f "$(readlink -f "$(command -v mono)")" TaskQueueServer
+export PATH="$common/Contoso/Services/TaskQueue/Plugins:$PATH"
 exec env MONO_IOMAP=all "CommonProgramFiles=$common" "CommonProgramFiles(x86)=$common" ./TaskQueueServer TaskQueueServer.exe
