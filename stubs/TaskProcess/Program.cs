@@ -4,7 +4,7 @@
 // queue over XML-RPC in ten steps (TASKPROCESS_STEP_MS apart, 200 ms by default), asks
 // KeepProgressing before each step and exits with 2 when told to stop, then writes
 // <Plugin>.txt into its output folder (PluginOutputPath or OutputDirectory), naming the plugin,
-// the task and its inputs, and exits with 0.
+// the task and its inputs, and exits with 0. An input folder that does not exist ends it with 3.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -46,6 +46,15 @@ static class Program
         {
             Console.Error.WriteLine("no output folder");
             return 1;
+        }
+
+        foreach (var value in values)
+        {
+            if ((value.Key.StartsWith("InputDirectory") || value.Key == "SourceDirectory-Path") && !Directory.Exists(value.Value))
+            {
+                Console.Error.WriteLine("input folder not found: " + value.Value);
+                return 3;
+            }
         }
 
         int stepMs;

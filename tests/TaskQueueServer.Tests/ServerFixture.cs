@@ -12,8 +12,9 @@ namespace TaskQueue.Tests
 {
     /// <summary>
     /// One TaskQueueService for the tests that need the running server, started as Main starts it,
-    /// with its plugin folder under a temporary CommonProgramFiles. The task runner is suspended so
-    /// that the tests' tasks keep the status they are given.
+    /// with its plugin folder (holding the TaskProcess stand-in) under a temporary
+    /// CommonProgramFiles and on the PATH, as start.sh does. The task runner is suspended so that the
+    /// tests' tasks keep the status they are given.
     /// </summary>
     public class ServerFixture : IDisposable
     {
@@ -27,6 +28,11 @@ namespace TaskQueue.Tests
         public ServerFixture()
         {
             Directory.CreateDirectory(PluginsDirectory);
+            string host = Path.Combine(PluginsDirectory, "TaskProcess.exe");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TaskProcess.exe"), host, true);
+            System.Diagnostics.Process.Start("chmod", "+x " + host).WaitForExit();
+            Environment.SetEnvironmentVariable("PATH", PluginsDirectory + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+            Environment.SetEnvironmentVariable("TASKPROCESS_STEP_MS", "20");
             Environment.SetEnvironmentVariable("CommonProgramFiles(x86)", CommonFiles);
             Environment.SetEnvironmentVariable("CommonProgramFiles", CommonFiles);
             Service = new TaskQueueService();

@@ -27,5 +27,28 @@ namespace TaskQueue.Tests
             Assert.Equal(taskstatusenum.Waiting, read.Status);
             Assert.NotNull(loaded.FindTaskParams(read));
         }
+
+        [Fact]
+        public void LoadAllPurgesDeletedAndOldFinishedTasksAndPutsWorkingTasksBackToWaiting()
+        {
+            TaskQueueSchema schema = TaskQueueStorage.TaskQueueSchema;
+            tabletypeTaskTableTask deleted = ServerFixture.Macro();
+            tabletypeTaskTableTask oldDone = ServerFixture.Macro();
+            tabletypeTaskTableTask oldWaiting = ServerFixture.Macro();
+            tabletypeTaskTableTask working = ServerFixture.Macro();
+            ServerFixture.SetStatus(deleted, taskstatusenum.Deleted);
+            ServerFixture.SetStatus(oldDone, taskstatusenum.Done);
+            ServerFixture.SetStatus(working, taskstatusenum.Working);
+            oldDone.Date = oldWaiting.Date = DateTime.Now.AddDays(-3);
+            ServerFixture.SetStatus(oldWaiting, taskstatusenum.Waiting);
+
+            var loaded = new TaskQueueSchema();
+            loaded.Register((table, key) => { });
+            TaskQueueSchemaSerializer.LoadAll(loaded, TaskQueuePath.DatabasePath, "");
+
+            Assert.DoesNotContain(loaded.Tasks.Tasks, t => t.Key == deleted.Key || t.Key == oldDone.Key);
+            Assert.Equal(taskstatusenum.Waiting, loaded.FindTask(oldWaiting.Key).Status);
+            Assert.Equal(taskstatusenum.Waiting, loaded.FindTask(working.Key).Status);
+        }
     }
 }

@@ -1,0 +1,269 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Xml;
+using TaskQueue.Requests;
+using TaskQueue.Services;
+using TaskQueueDatabase;
+using Xunit;
+using static TaskQueue.Tests.ServerFixture;
+using trophy = TaskQueue.Requests.trophy;
+
+namespace TaskQueue.Tests
+{
+    /// <summary>Jobs added from TaskInfo files and run by the server through the plugin host.</summary>
+    [Collection("Server")]
+    public class JobTests
+    {
+        readonly ServerFixture server;
+
+        public JobTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
+        static string NewFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "tq-job-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        /// <summary>Writes two DICOM projections in each folder (or in the scan folder itself).</summary>
+        static string Scan(string job, params string[] subfolders)
+        {
+            string scan = Path.Combine(job, "scan");
+            foreach (string folder in subfolders.Length == 0 ? new[] { "" } : subfolders)
+            {
+                Directory.CreateDirectory(Path.Combine(scan, folder));
+                for (int i = 0; i < 2; i++)
+                    DicomFile.Write(Path.Combine(scan, folder, "proj" + i + ".dcm"), "Doe^Jane", true);
+            }
+            return scan;
+        }
+
+        static string TaskInfoFile(string job, string programId, string scan, string version = "1.0", string sequence = "")
+        {
+            var taskInfo = new trophy();
+            taskInfo.TaskInfo.Version = version;
+            taskInfo.TaskInfo.Parameters = new[] { new Parameter { Key = "ProgramId", Value = programId } };
+            taskInfo.TaskInfo.Script.TaskQueue.Plugin.SourceDirectory.Path = scan;
+            taskInfo.TaskInfo.Script.TaskQueue.Plugin.Output.Root = Path.Combine(job, "publication");
+            taskInfo.TaskInfo.Sequence.Command = sequence;
+            string file = Path.Combine(job, "TaskInfo.xml");
+            Utils.DataSerializer<trophy>.SaveXml(file, taskInfo);
+            return file;
+        }
+
+        static string AddTaskInfo(string file)
+        {
+            return Send(Request(string.Format(
+                "<Command><TaskQueueMacro Name=\"TaskInfo\" Command=\"AddTaskInfo\"><TaskInfo FileName=\"{0}\"/></TaskQueueMacro></Command>", file)));
+        }
+
+        static tabletypeTaskTableTask Added(string reply)
+        {
+            return TaskQueueStorage.TaskQueueSchema.FindTask(new Guid(Xml(reply).SelectSingleNode("//Task/@TaskId").Value));
+        }
+
+        static List<tabletypeTaskTableTask> Parents(tabletypeTaskTableTask macro)
+        {
+            return TaskQueueStorage.TaskQueueSchema.FindTaskDependency(macro).Parents.Parent
+                .Select(p => TaskQueueStorage.TaskQueueSchema.FindTask(p.Key)).ToList();
+        }
+
+        static string[] Types(tabletypeTaskTableTask macro)
+        {
+            return Parents(macro).Select(t => t.Type.ToString()).OrderBy(t => t).ToArray();
+        }
+
+        static void WaitFor(tabletypeTaskTableTask task, taskstatusenum status, int seconds = 60)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (task.Status != status && DateTime.Now < end) Thread.Sleep(50);
+            Assert.Equal(status, task.Status);
+        }
+
+        [Fact]
+        public void AJobFromATaskInfoFileRunsToDoneAndIsPublished()
+        {
+            string job = NewFolder();
+            tabletypeTaskTableTask macro = Added(AddTaskInfo(TaskInfoFile(job, "1", Scan(job))));
+            try
+            {
+                server.Service.Resume();
+                WaitFor(macro, taskstatusenum.Done);
+            }
+            finally
+            {
+                server.Service.Suspend();
+            }
+
+            string published = Directory.GetFiles(Path.Combine(job, "publication"), "*.txt", SearchOption.AllDirectories).Single();
+            Assert.Equal("TaskVolumizer3DObject.txt", Path.GetFileName(published));
+            Assert.Contains("SourceDirectory-Path=" + Path.Combine(job, "scan"), File.ReadAllText(published));
+            Assert.Equal("Doe", Xml(Send("TaskInfo", macro.Key)).SelectSingleNode("//Patient/Name/@Family").Value);
+        }
+
+        [Fact]
+        public void SuspendingTheQueueCancelsTheRunningPluginWhichRunsAgainAfterResume()
+        {
+            string job = NewFolder();
+            tabletypeTaskTableTask macro = Added(AddTaskInfo(TaskInfoFile(job, "1", Scan(job))));
+            tabletypeTaskTableTask reconstruction = Parents(macro).Single(t => t.Type == tasktypeenum.Reconstruction);
+            Environment.SetEnvironmentVariable("TASKPROCESS_STEP_MS", "300");
+            try
+            {
+                server.Service.Resume();
+                WaitFor(reconstruction, taskstatusenum.Working);
+                Thread.Sleep(500);
+                Assert.Equal("Ok", Send(Request(Command("QueueSuspend"))));
+                Assert.Equal(taskstatusenum.Canceled, reconstruction.Status);
+                Assert.Empty(Directory.GetFiles(Path.Combine(job, "publication"), "*.txt", SearchOption.AllDirectories));
+
+                Environment.SetEnvironmentVariable("TASKPROCESS_STEP_MS", "20");
+                Assert.Equal("Ok", Send(Request(Command("QueueResume"))));
+                WaitFor(macro, taskstatusenum.Done);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TASKPROCESS_STEP_MS", "20");
+                server.Service.Suspend();
+            }
+            Assert.Single(Directory.GetFiles(Path.Combine(job, "publication"), "*.txt", SearchOption.AllDirectories));
+        }
+
+        [Fact]
+        public void AStandardProgramStitchesTheReconstructionsOfItsSubfolders()
+        {
+            string job = NewFolder();
+
+            tabletypeTaskTableTask macro = Added(AddTaskInfo(TaskInfoFile(job, "2", Scan(job, "a", "b"))));
+
+            Assert.Equal(new[] { "Publication", "Reconstruction", "Reconstruction", "Stitch" }, Types(macro));
+        }
+
+        [Theory]
+        [InlineData("101", new[] { "Publication", "Reconstruction", "Reconstruction", "Reconstruction", "Reconstruction", "Segmentation", "Segmentation", "Stitch", "Stitch" })]
+        [InlineData("103", new[] { "Publication", "Reconstruction", "Reconstruction", "Reconstruction", "Reconstruction", "Registration", "Segmentation", "Segmentation", "Stitch", "Stitch" })]
+        public void AProgramOfAHundredOrMoreSegmentsEachJawAndRegistersThemFor103(string programId, string[] types)
+        {
+            string job = NewFolder();
+
+            tabletypeTaskTableTask macro = Added(AddTaskInfo(TaskInfoFile(job, programId, Scan(job, "maxilla1", "maxilla2", "mandible1", "mandible2"))));
+
+            Assert.Equal(types, Types(macro));
+        }
+
+        [Fact]
+        public void AVersion2SequenceCreatesItsTasksAndAPublication()
+        {
+            string job = NewFolder();
+            Scan(job, "a", "b");
+            string file = TaskInfoFile(job, "1", "", "2.0", "Volumizer_1=a; Volumizer_2=b; Stitcher_1=Volumizer_1,Volumizer_2");
+            File.Move(file, Path.Combine(job, "scan", "TaskInfo.xml"));
+
+            tabletypeTaskTableTask macro = Added(AddTaskInfo(Path.Combine(job, "scan", "TaskInfo.xml")));
+
+            Assert.Equal(new[] { "Publication", "Reconstruction", "Reconstruction", "Stitch" }, Types(macro));
+            tabletypeTaskTableTask stitch = Parents(macro).Single(t => t.Type == tasktypeenum.Stitch);
+            Assert.Equal(2, TaskQueueStorage.TaskQueueSchema.FindTaskDependency(stitch).Parents.Parent.Count);
+        }
+
+        [Fact]
+        public void ABadProgramIdSequenceOrScanGetsItsErrorAnswer()
+        {
+            string job = NewFolder();
+            string scan = Scan(job, "a");
+
+            Assert.Equal("Invalid ProgId", AddTaskInfo(TaskInfoFile(job, "50", scan)));
+            string sequence = TaskInfoFile(job, "1", "", "2.0", "Volumizer_1=a; Stitcher_1=Volumizer_9");
+            File.Copy(sequence, Path.Combine(scan, "TaskInfo.xml"));
+            Assert.Equal("Invalid TaskInfoSequence", AddTaskInfo(Path.Combine(scan, "TaskInfo.xml")));
+            string empty = Directory.CreateDirectory(Path.Combine(job, "empty")).FullName;
+            Assert.Equal("Invalid TaskInfo", AddTaskInfo(TaskInfoFile(job, "1", empty)));
+        }
+
+        [Fact]
+        public void APluginExitCodeIsRecodedIntoTheBlockOfItsTaskTypeAfterTheSecondAttempt()
+        {
+            var param = new pluginparamtype { Item = new pluginparamtypeStitch { Stitcher = new stitchertype() } };
+            param.Stitcher.Stitcher.Volumes.Volume.Add(new volumeinputtype { Item = new volumeinputdirectory { Path = Path.Combine(NewFolder(), "missing") } });
+            param.Output.FullName = NewFolder();
+            tabletypeTaskTableTask stitch = TaskQueueStorage.TaskQueueSchema.CreateTaskStitcher(param, taskpriorityenum.High);
+            try
+            {
+                server.Service.Resume();
+                WaitFor(stitch, taskstatusenum.Error);
+            }
+            finally
+            {
+                server.Service.Suspend();
+            }
+
+            Assert.Equal(2, stitch.NbAttempts);
+            Assert.Equal(6003, stitch.ErrorCode);
+        }
+    }
+
+    /// <summary>Writes small DICOM files (Part 10, little endian) for the tests.</summary>
+    static class DicomFile
+    {
+        public static void Write(string path, string patientName, bool explicitVr)
+        {
+            using (var writer = new BinaryWriter(File.Create(path)))
+            {
+                writer.Write(new byte[128]);
+                writer.Write(Encoding.ASCII.GetBytes("DICM"));
+                string syntax = explicitVr ? "1.2.840.10008.1.2.1" : "1.2.840.10008.1.2";
+                Element(writer, 0x0002, 0x0010, "UI", Text(syntax, true), true);
+                Element(writer, 0x0008, 0x0020, "DA", Text("20240315", false), explicitVr);
+                Element(writer, 0x0008, 0x0030, "TM", Text("101530.25", false), explicitVr);
+                Element(writer, 0x0008, 0x0060, "CS", Text("IO", false), explicitVr);
+                Element(writer, 0x0008, 0x1090, "LO", Text("Model 9000", false), explicitVr);
+                Element(writer, 0x0010, 0x0010, "PN", Text(patientName, false), explicitVr);
+                Element(writer, 0x0010, 0x0030, "DA", Text("19800102", false), explicitVr);
+                Element(writer, 0x0010, 0x0040, "CS", Text("F", false), explicitVr);
+                Element(writer, 0x0018, 0x1030, "SQ", new byte[0], explicitVr, true);
+                Element(writer, 0x0020, 0x0011, "IS", Text("7", false), explicitVr);
+                Element(writer, 0x0028, 0x0010, "US", BitConverter.GetBytes((ushort)480), explicitVr);
+                Element(writer, 0x0028, 0x0011, "US", BitConverter.GetBytes((ushort)640), explicitVr);
+                Element(writer, 0x7FE0, 0x0010, "OW", new byte[16], explicitVr);
+            }
+        }
+
+        static byte[] Text(string value, bool uid)
+        {
+            if (value.Length % 2 == 1) value += uid ? "\0" : " ";
+            return Encoding.ASCII.GetBytes(value);
+        }
+
+        /// <summary>An element; an undefined-length sequence gets one empty item and its delimiter.</summary>
+        static void Element(BinaryWriter writer, ushort group, ushort element, string vr, byte[] value, bool explicitVr, bool undefinedLength = false)
+        {
+            writer.Write(group);
+            writer.Write(element);
+            bool longForm = vr == "OB" || vr == "OW" || vr == "SQ" || vr == "UN";
+            if (explicitVr)
+            {
+                writer.Write(Encoding.ASCII.GetBytes(vr));
+                if (longForm) writer.Write((ushort)0);
+            }
+            if (undefinedLength)
+            {
+                writer.Write(0xFFFFFFFF);
+                writer.Write((ushort)0xFFFE); writer.Write((ushort)0xE000); writer.Write(0xFFFFFFFF);
+                Element(writer, 0x0018, 0x0015, "CS", Text("SKULL", false), explicitVr);
+                writer.Write((ushort)0xFFFE); writer.Write((ushort)0xE00D); writer.Write(0u);
+                writer.Write((ushort)0xFFFE); writer.Write((ushort)0xE0DD); writer.Write(0u);
+                return;
+            }
+            if (explicitVr && !longForm) writer.Write((ushort)value.Length);
+            else writer.Write((uint)value.Length);
+            writer.Write(value);
+        }
+    }
+}
