@@ -20,6 +20,7 @@ using TaskQueueImport.Commands;
 using TaskQueueImport.Data;
 
 using TaskQueueCallback;
+using TaskStatus = TaskQueue.Monitor.Data.TaskStatus;
 
 namespace TaskQueue.Monitor
 {
@@ -380,7 +381,7 @@ namespace TaskQueue.Monitor
                 ret.TaskStatus = status;
             }
 
-            if (t.Type == TaskType.MireF3d)
+            if (t.Type == TaskType.Macro)
             {
                 FillPatientInfo(ret);
             }

@@ -381,8 +381,8 @@ namespace TaskQueue.Monitor
                 });
 
             // sorting and splitting              
-            if (TaskStatus.Terminated == (statusFilter & TaskStatus.Terminated)
-                || TaskStatus.Aborted == (statusFilter & TaskStatus.Aborted))
+            if (TaskStatus.Done == (statusFilter & TaskStatus.Done)
+                || TaskStatus.Error == (statusFilter & TaskStatus.Error))
             {
                 result.Infos.Sort(SortTaskInfobyDescendingDate);
             }
@@ -400,9 +400,9 @@ namespace TaskQueue.Monitor
                 secondDeckInfos.AddRange(result.Infos);
                 thirdDeckInfos.AddRange(result.Infos);
 
-                mainDeckInfos.RemoveAll(ti => ti.PriorityLevel != TaskQueueImport.Data.TaskPriority.Urgent);
-                secondDeckInfos.RemoveAll(ti => ti.PriorityLevel != TaskQueueImport.Data.TaskPriority.High);
-                thirdDeckInfos.RemoveAll(ti => ti.PriorityLevel != TaskQueueImport.Data.TaskPriority.Normal);
+                mainDeckInfos.RemoveAll(ti => ti.PriorityLevel != TaskQueueImport.Data.TaskPriority.High);
+                secondDeckInfos.RemoveAll(ti => ti.PriorityLevel != TaskQueueImport.Data.TaskPriority.Medium);
+                thirdDeckInfos.RemoveAll(ti => ti.PriorityLevel != TaskQueueImport.Data.TaskPriority.Low);
 
                 result.Infos.Clear();
                 result.Infos.AddRange(mainDeckInfos);

@@ -5,7 +5,7 @@ namespace TaskQueue.Monitor.Controls
     /// <summary>
     /// Carries the page number of a page change; the value is fixed at construction.
     /// </summary>
-    public class PageChangeEventArgs:EventArgs
+    public partial class PageChangeEventArgs:EventArgs
     {
         private int pageId=-1;
         public PageChangeEventArgs(int pageId)

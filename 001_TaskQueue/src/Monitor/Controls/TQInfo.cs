@@ -131,8 +131,6 @@ namespace TaskQueue.Monitor.Controls
                     
 					switch(ti.TaskStatus)
 					{
-						case TaskStatus.Resume:
-							break;
 						case TaskStatus.Waiting:
 							waitCount++;
 							break;

@@ -19,7 +19,7 @@ namespace TaskQueue.Monitor.Data
         TaskStatus taskStatus;
         double progress;
         int errorCode;
-        TaskPriority priorityLevel = TaskPriority.MEDIUM;
+        TaskPriority priorityLevel = TaskPriority.Medium;
 
         public TaskInfo()
         { }
