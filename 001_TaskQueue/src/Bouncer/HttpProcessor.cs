@@ -194,12 +194,12 @@ namespace TaskQueue.Bouncer
                 }
                 else
                 {
-                    // A positive length from the host callback stands in for the file. Zero, no
-                    // handler or an exception in the handler falls back to the file.
+                    // A positive length means the host callback has answered, header included, in
+                    // place of the file. Zero, no handler or an exception in the handler falls
+                    // back to the file.
                     int length = server.FireUrlReWrite(this, ns, fileName);
                     if (length > 0)
                     {
-                        writeSuccess(length);
                         ns.Flush();
                     }
                     else

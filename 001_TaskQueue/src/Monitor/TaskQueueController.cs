@@ -506,6 +506,7 @@ namespace TaskQueue.Monitor
             {
                 return;
             }
+            RegisterBouncer();
 
             while ((bool)isRunning)
             {

@@ -357,9 +357,8 @@ namespace TaskQueue.Monitor
         /// <summary>
         /// Keeps only "Macro" tasks. The status filter is a flag set, and a task stays only if all
         /// its status bits are in it. The name match is case-insensitive and never removes a
-        /// Working task. With Terminated or Aborted in the filter the list is newest first.
-        /// Otherwise it is oldest first, grouped Urgent, High, Normal, and other priorities are
-        /// dropped.
+        /// Working task. With Done or Error in the filter the list is newest first. Otherwise it
+        /// is oldest first, grouped High, Medium, Low, and other priorities are dropped.
         /// </summary>
         private TaskInfos GetTaskInfosToDisplay(TaskInfos taskInfos)
         {

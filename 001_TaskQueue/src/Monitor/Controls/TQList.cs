@@ -108,8 +108,22 @@ namespace TaskQueue.Monitor.Controls
 
         #endregion
 
+        /// <summary>
+        /// Shows the page of the running task. With reset, a fresh layout pass does it, as the
+        /// first pass does, so later layout changes keep following the running task.
+        /// </summary>
         public void SelectActivePage(Boolean reset)
         {
+            if (reset)
+            {
+                ResetLastStatus();
+                CreateControls();
+            }
+            else if (RunningPage != -1)
+            {
+                Pager.SelectPage(RunningPage);
+            }
+            lastHighLightPage = RunningPage;
         }
         protected void ResetLastStatus()
         {
