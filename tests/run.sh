@@ -1,12 +1,17 @@
 #!/usr/bin/env bash
-# Builds everything and runs every test assembly under Mono with the xunit console runner.
-set -euo pipefail
+# Builds everything and runs the test assemblies under Mono with the xunit console runner: the
+# server's tests first (they start the service in their own process), then the monitor's, which
+# start the server as TaskQueueServer/start.sh does and need a display (xvfb-run without one).
+set -uo pipefail
 cd "$(dirname "$0")/.."
-dotnet build TaskQueue.slnx -nologo -v q
+dotnet build TaskQueue.slnx -nologo -v q || exit 1
 runner=$(find ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48 -name xunit.console.exe | head -1)
-status=0
 export MONO_IOMAP=all
-mono "$runner" tests/*/bin/Debug/net48/*.Tests.dll -noshadow | tee /tmp/xunit.out || status=$?
+display=()
+[ -n "${DISPLAY:-}" ] || display=(xvfb-run -a -s "-screen 0 1024x768x24")
+status=0
+mono "$runner" tests/TaskQueueServer.Tests/bin/Debug/net48/TaskQueueServer.Tests.dll -noshadow | tee /tmp/xunit.out || status=1
+"${display[@]}" mono "$runner" tests/TaskQueuePanel.Tests/bin/Debug/net48/TaskQueuePanel.Tests.dll -noshadow | tee -a /tmp/xunit.out || status=1
 # The closing line a reader of the run looks for.
 awk '/Total:/ { gsub(",", ""); for (i = 1; i <= NF; i++) { if ($i == "Total:") t += $(i+1); if ($i == "Failed:" || $i == "Errors:") f += $(i+1) } }
      END { print (t - f) " passed, " f " failed" }' /tmp/xunit.out
