@@ -10,8 +10,8 @@ export MONO_IOMAP=all
 display=()
 [ -n "${DISPLAY:-}" ] || display=(xvfb-run -a -s "-screen 0 1024x768x24")
 status=0
-mono "$runner" tests/TaskQueueServer.Tests/bin/Debug/net48/TaskQueueServer.Tests.dll -noshadow | tee /tmp/xunit.out || status=1
-"${display[@]}" mono "$runner" tests/TaskQueuePanel.Tests/bin/Debug/net48/TaskQueuePanel.Tests.dll -noshadow | tee -a /tmp/xunit.out || status=1
+timeout 1200 mono "$runner" tests/TaskQueueServer.Tests/bin/Debug/net48/TaskQueueServer.Tests.dll -noshadow | tee /tmp/xunit.out || status=1
+"${display[@]}" timeout 1200 mono "$runner" tests/TaskQueuePanel.Tests/bin/Debug/net48/TaskQueuePanel.Tests.dll -noshadow | tee -a /tmp/xunit.out || status=1
 # The closing line a reader of the run looks for.
 awk '/Total:/ { gsub(",", ""); for (i = 1; i <= NF; i++) { if ($i == "Total:") t += $(i+1); if ($i == "Failed:" || $i == "Errors:") f += $(i+1) } }
      END { print (t - f) " passed, " f " failed" }' /tmp/xunit.out
