@@ -236,13 +236,14 @@ namespace TaskQueue.Monitor
         }
 
         /// <summary>
-        /// Means "not minimized", not "has focus".
+        /// Means "shown and not minimized", not "has focus". A hidden window counts as minimized
+        /// even where the platform reports it Normal, as Mono does for a window it has hidden.
         /// </summary>
         public Boolean IsActive
         {
             get
             {
-                return (this.WindowState != FormWindowState.Minimized);
+                return this.Visible && (this.WindowState != FormWindowState.Minimized);
             }
         }
 

@@ -69,7 +69,7 @@ namespace TaskQueue.Monitor.Controls
             {
                 var bounds = new Rectangle(x, 0, Math.Max(0, this.Width - x), this.Height);
                 TextRenderer.DrawText(gfx, this.TextButton, this.Font, bounds, this.ForeColor,
-                    TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
+                    TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
             }
         }
     }
