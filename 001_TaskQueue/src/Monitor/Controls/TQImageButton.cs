@@ -11,6 +11,7 @@ namespace TaskQueue.Monitor.Controls
     public class TQImageButton : Control
     {
         private bool isToggled;
+        private string textButton;
 
         public TQImageButton()
         {
@@ -18,7 +19,11 @@ namespace TaskQueue.Monitor.Controls
             this.LowOpacity = 255;
         }
 
-        public string TextButton { get; set; }
+        public string TextButton
+        {
+            get { return this.textButton; }
+            set { this.textButton = value; this.Invalidate(); }
+        }
         public Image ImageButton { get; set; }
         public Color ImageColor { get; set; }
         public Brush CustumBrush { get; set; }
