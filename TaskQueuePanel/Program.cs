@@ -5,6 +5,8 @@ namespace TaskQueue.Monitor
 {
     /// <summary>
     /// Runs the monitor window while the native task queue services and callback are registered.
+    /// The process ends with the window: a background refresh may still wait on the closed window,
+    /// and Mono would wait for it.
     /// </summary>
     public static class Program
     {
@@ -16,6 +18,7 @@ namespace TaskQueue.Monitor
             {
                 Application.Run(new TaskQueuePanel());
             }
+            Environment.Exit(0);
         }
     }
 }

@@ -140,14 +140,15 @@ namespace TaskQueue.Bouncer
         }
 
         /// <summary>
-        /// Starts listening on a new foreground thread and returns at once, so bind errors surface
-        /// on that thread, not here.
+        /// Starts listening on a new background thread, which does not keep the program alive,
+        /// and returns at once, so bind errors surface on that thread, not here.
         /// </summary>
         public static HttpServer ServerStart(string ip, int port, string docRoot)
         {
             HttpServer server = new HttpServer(ip, port, docRoot);
             Thread thread = new Thread(new
             ThreadStart(server.listen));
+            thread.IsBackground = true;
             thread.Start();
 
             return server;
