@@ -95,6 +95,7 @@ namespace CookComputing.XmlRpc
             return ServerProcessing.Complete;
         }
 
+        /// <summary>The method implementing the interface method marked with this XML-RPC name.</summary>
         static MethodInfo FindMethod(Type type, string name)
         {
             foreach (Type face in type.GetInterfaces())
@@ -105,11 +106,6 @@ namespace CookComputing.XmlRpc
                     var attribute = (XmlRpcMethodAttribute)Attribute.GetCustomAttribute(map.InterfaceMethods[i], typeof(XmlRpcMethodAttribute));
                     if (attribute != null && attribute.Method == name) return map.TargetMethods[i];
                 }
-            }
-            foreach (MethodInfo method in type.GetMethods())
-            {
-                var attribute = (XmlRpcMethodAttribute)Attribute.GetCustomAttribute(method, typeof(XmlRpcMethodAttribute));
-                if (attribute != null && attribute.Method == name) return method;
             }
             throw new MissingMethodException("Unknown XML-RPC method " + name);
         }
