@@ -158,9 +158,11 @@ namespace TaskQueue.Tests
         public void TaskProgressOfAMacroAveragesItsParents()
         {
             tabletypeTaskTableTask macro = Macro(PluginTask(taskstatusenum.Error), PluginTask(taskstatusenum.Waiting));
+            tabletypeTaskTableTask halfDone = Macro(PluginTask(taskstatusenum.Done), PluginTask(taskstatusenum.Waiting));
             tabletypeTaskTableTask removed = PluginTask(taskstatusenum.Deleted);
 
             Assert.Equal(0.5, Progress(Send("TaskProgress", macro.Key)));
+            Assert.Equal(0.5, Progress(Send("TaskProgress", halfDone.Key)));
             Assert.Equal(-1, Progress(Send("TaskProgress", removed.Key)));
             Assert.Equal("Ko", Send("TaskProgress", Guid.NewGuid()));
         }

@@ -386,8 +386,8 @@ namespace TaskQueue.Requests
         }
 
         /// <summary>
-        /// Progress runs from 0.0 to 1.0. A macro task recurses through its parents. An Error task
-        /// counts as 1.0, meaning finished. A Started task reads the shared CurrentProgress, and
+        /// Progress runs from 0.0 to 1.0. A macro task recurses through its parents. A Done or Error
+        /// task counts as 1.0, meaning finished. A Started task reads the shared CurrentProgress, and
         /// every other status counts as 0.
         /// </summary>
         double GetTaskProgress(TaskQueueDatabase.tabletypeTaskTableTask t)
@@ -404,6 +404,7 @@ namespace TaskQueue.Requests
                 {
                     switch (t.Status)
                     {
+                        case TaskQueueDatabase.taskstatusenum.Done:
                         case TaskQueueDatabase.taskstatusenum.Error:
                             progress = 1.0;
                             break;
