@@ -544,8 +544,8 @@ namespace TaskQueue.Requests
         }
 
         /// <summary>
-        /// Puts user-cancelled tasks back to ReadyToStart, first the macro task's parents and then
-        /// the task itself. The reply is the status after the change.
+        /// Puts failed tasks back to Waiting with no attempts used, first the macro task's parents
+        /// and then the task itself. The reply is the status after the change.
         /// </summary>
         string ProcessResume()
         {
@@ -564,8 +564,8 @@ namespace TaskQueue.Requests
                             {
                                 TaskQueueDatabase.tabletypeTaskTableTask child = TaskQueueStorage.TaskQueueSchema.FindTask(p.Key);
 
-                                // Only CancelOnUserDemand entries are reset. Running, finished or
-                                // failed parents keep their status.
+                                // Only Error entries are reset. Waiting, running or finished
+                                // parents keep their status.
                                 switch (child.Status)
                                 {
                                     case TaskQueueDatabase.taskstatusenum.Error:
