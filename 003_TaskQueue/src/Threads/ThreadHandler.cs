@@ -42,11 +42,20 @@ namespace TaskQueue.Threads
 
     private void Start()
     {
+      // The pool thread gets its own priority back once Run ends.
+      ThreadPriority poolPriority = Thread.CurrentThread.Priority;
       Thread.CurrentThread.Priority = threadPriority;
       // Signal only after the priority is set, then run; the caller is released before Run
       // finishes.
       threadStart.Set();
-      Run();
+      try
+      {
+        Run();
+      }
+      finally
+      {
+        Thread.CurrentThread.Priority = poolPriority;
+      }
     }
 
     /// <summary>

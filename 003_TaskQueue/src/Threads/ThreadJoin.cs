@@ -64,14 +64,10 @@ namespace TaskQueue.Threads
     public IJoin From(Thread thread)
     {
       IJoin join = null;
-      // Exists and the read take the lock separately, so a Remove between them can still make the
-      // indexer throw.
-      if (Exists(thread))
+      // The check and the read are one step under the lock, so a Remove can not come between them.
+      lock (threadJoinLocker)
       {
-        lock (threadJoinLocker)
-        {
-          join = threadJoin[thread];
-        }
+        threadJoin.TryGetValue(thread, out join);
       }
       return join;
     }

@@ -122,7 +122,9 @@ namespace TaskQueue.Utils
     /// <param name="tw">the TextWriter where we want the results written to</param>
     public static void ToXml(T data, TextWriter tw)
     {
-      DataSerializer<T>.XmlSerializer.Serialize(tw, data, DataSerializer<T>.NS);
+      // Under SyncRoot, so a namespace swapped for a moment by LoadXml is never read here.
+      lock (SyncRoot)
+        DataSerializer<T>.XmlSerializer.Serialize(tw, data, DataSerializer<T>.NS);
     }
     /// <summary>
     /// Take the type T and serialize it to it's xml representation
@@ -132,7 +134,8 @@ namespace TaskQueue.Utils
     /// <param name="xw">the XmlTextWriter where we want the results written to</param>
     public static void ToXml(T data, XmlWriter xw)
     {
-      DataSerializer<T>.XmlSerializer.Serialize(xw, data, DataSerializer<T>.NS);
+      lock (SyncRoot)
+        DataSerializer<T>.XmlSerializer.Serialize(xw, data, DataSerializer<T>.NS);
     }
     /// <summary>
     /// parse a xml string to type T
@@ -171,7 +174,8 @@ namespace TaskQueue.Utils
     /// <returns>a new instance of type T</returns>
     public static T ParseXml(TextReader sr)
     {
-      return (T)DataSerializer<T>.XmlSerializer.Deserialize(sr);
+      lock (SyncRoot)
+        return (T)DataSerializer<T>.XmlSerializer.Deserialize(sr);
     }
     /// <summary>
     /// parse a XmlReader to type T
@@ -181,7 +185,8 @@ namespace TaskQueue.Utils
     /// <returns>a new instance of type T</returns>
     public static T ParseXml(XmlReader xr)
     {
-      return (T)DataSerializer<T>.XmlSerializer.Deserialize(xr);
+      lock (SyncRoot)
+        return (T)DataSerializer<T>.XmlSerializer.Deserialize(xr);
     }
 
     /// <summary>
@@ -209,6 +214,8 @@ namespace TaskQueue.Utils
       catch (Exception ex)
       {
         Console.WriteLine("{0}", ex.Message);
+        // The caller must know the file was not written.
+        throw;
       }
     }
     /// <summary>
@@ -219,9 +226,8 @@ namespace TaskQueue.Utils
     /// <returns>null on failure otherwise a type T object</returns>
     public static T LoadXml(string fileName)
     {
-      // Loads with "trophy" as the namespace, matching the default used by
-      // SafeTableSerializer.SaveXml.
-      return LoadXml(fileName, "trophy");
+      // Loads with the current Xmlns, the namespace SaveXml writes with.
+      return LoadXml(fileName, DataSerializer<T>.Xmlns);
     }
 
     /// <summary>

@@ -99,7 +99,7 @@ namespace TaskQueue.Utils
         if (fiOriginal.Length > 0)
         {
           // try to Load the xml file to a type T
-          table = DataSerializer<T>.LoadXml(fileName);
+          table = DataSerializer<T>.LoadXml(fileName, "trophy");
         }
         else
         {

@@ -25,6 +25,9 @@ namespace TaskQueue.Utils
   /// <typeparam name="T2"></typeparam>
   public class TypeConverter<T1, T2>
   {
+    private static XmlSerializer serializer;
+
+
     public static T2 Convert(T1 src)
     {
       string xml = DataSerializer<T1>.ToXml(src);
@@ -44,8 +47,8 @@ namespace TaskQueue.Utils
         xmlRoot = new System.Xml.Serialization.XmlRootAttribute(rootName);
       }
       // Building an XmlSerializer with a root override creates a new generated assembly each time,
-      // which is not cached.
-      XmlSerializer xmlSerializer = new XmlSerializer(typeof(T2), xmlRoot);
+      // so the one built for this pair of types is kept.
+      XmlSerializer xmlSerializer = serializer = serializer ?? new XmlSerializer(typeof(T2), xmlRoot);
       try
       {
         using (TextReader textreader = new StringReader(xml))
@@ -56,8 +59,8 @@ namespace TaskQueue.Utils
       catch (Exception ex)
       {
         Console.WriteLine(ex.Message);
-        // InnerException may be null, in which case this line throws out of the catch.
-        Console.WriteLine(ex.InnerException.Message);
+        // InnerException may be null.
+        Console.WriteLine(ex.InnerException?.Message);
       }
       // default(T2) is returned when deserialization failed.
       return dst;

@@ -97,9 +97,8 @@ namespace TaskQueue.Utils
     {
       double value = defaultValue;
       string text = GetText(xpath);
-      // Uses the current culture, so a decimal point or comma is read according to the machine
-      // settings.
-      if (text != null && (double.TryParse(text, out value) == false))
+      // XML writes numbers with a dot, whatever the machine's culture.
+      if (text != null && (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value) == false))
         value = defaultValue;
       return value;
     }

@@ -119,6 +119,7 @@ namespace TaskQueue.Network.Tcp {
 		}
 
 		public void Start() {
+			TcpListener tcpListener = null;
 			try {
 				System.Net.IPAddress ipAddress = System.Net.IPAddress.Loopback;
 
@@ -129,7 +130,7 @@ namespace TaskQueue.Network.Tcp {
 					ipAddress= hostEntry.AddressList[0];
 				}
 
-                TcpListener tcpListener = new TcpListener(ipAddress, this.port);
+                tcpListener = new TcpListener(ipAddress, this.port);
 				tcpListener.Start();
 				this.IsRunning = true;
 				// Each connection is handled on its own thread, so requests are processed
@@ -143,11 +144,14 @@ namespace TaskQueue.Network.Tcp {
                         TaskQueue.Common.Utils.TraceLog.WriteCritical(-1, 1, "TcpServer", "AcceptTcpClient fails");
                     }
                 }
-				tcpListener.Stop();
 			}
 			catch {
                 TaskQueue.Common.Utils.TraceLog.WriteCritical(-1, 1, "TcpServer", "TcpListener Bind Error");
             }
+			finally {
+				// However Start ends, the port is given back.
+				if (tcpListener != null) tcpListener.Stop();
+			}
 		}
 		#endregion
 

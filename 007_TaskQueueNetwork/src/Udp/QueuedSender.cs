@@ -21,7 +21,9 @@ namespace TaskQueue.Network.Udp {
         /// Constructing an instance starts Run on a new thread; Run returns at once if a loop is
         /// already running.
         /// </summary>
-        public QueuedSender() { RunAsync(); }
+        public QueuedSender() : this(true) { }
+
+        private QueuedSender(bool run) { if (run) RunAsync(); }
 
         public void RunAsync()
         {
@@ -30,12 +32,13 @@ namespace TaskQueue.Network.Udp {
 
         #region Singleton
         /// <summary>
-        /// Creates a throwaway instance only to reach the shared static state and stop the loop.
+        /// Creates a throwaway instance, which starts no loop, only to reach the shared static state
+        /// and stop the loop.
         /// </summary>
         public static void Shutdown()
         {
             System.Console.WriteLine("Shutdown QueuedSender");
-            QueuedSender q = new QueuedSender();
+            QueuedSender q = new QueuedSender(false);
             q.Stop();
         }
 

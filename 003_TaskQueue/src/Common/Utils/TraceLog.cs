@@ -14,7 +14,8 @@ namespace TaskQueue.Common.Utils
   /// </summary>
   public class TraceLog
   {
-		static SafeBloolean isTracing = new SafeBloolean( false );
+		// One flag a thread: a write on one thread says nothing of the others.
+		[ThreadStatic] static bool isTracing;
 		/// <summary>
 		/// Gets a value indicating whether this instance is tracing.
 		/// </summary>
@@ -22,7 +23,7 @@ namespace TaskQueue.Common.Utils
 		///   <c>true</c> if this instance is tracing; otherwise, <c>false</c>.
 		/// </value>
 		public static bool IsTracing {
-			get { return isTracing.Value; }
+			get { return isTracing; }
 		}
 
     public static void WriteInformation( int eventId, int priority, string title, string message )
@@ -84,9 +85,9 @@ namespace TaskQueue.Common.Utils
     public static void Write( TraceEventType eventType, int eventId, int priority, string title, string message )
     {
 			// The flag is set around the write so EnsureDirectory, reached through the listener
-			// file path, throws instead of logging back into TraceLog. It is static, so concurrent
-			// writers share it.
-			isTracing.Value = true;
+			// file path, throws instead of logging back into TraceLog. It belongs to the writing
+			// thread alone.
+			isTracing = true;
       try
       {
         if ( Logger.IsLoggingEnabled() )
@@ -108,7 +109,7 @@ namespace TaskQueue.Common.Utils
 			}
 			finally
 			{
-				isTracing.Value = false;
+				isTracing = false;
       }
     }
   }
