@@ -164,16 +164,15 @@ namespace TaskQueue
                 serviceResumables.Dispose();
                 serviceResumables = null;
 
-                // Clearing these makes the next Start build fresh instances. Because
-                // requestStorage is cleared first, the RequestStorage.Stop below creates and stops
-                // a new storage, not the one that was started.
+                // Clearing these makes the next Start build fresh instances. The storage that was
+                // started is stopped first, then cleared.
                 requestListener = null;
+                RequestStorage.Stop();
                 requestStorage = null;
                 queueController = null;
             }
             
 
-            RequestStorage.Stop();
             TraceLog.WriteInformation( 10102, 0, "TaskQueueService", "TaskQueueService Stopped" );
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Xml;
 using TaskQueue.Services;
 using TaskQueueDatabase;
@@ -208,6 +209,22 @@ namespace TaskQueue.Tests
             Assert.Equal("Waiting", StatusOf(failed.Key).Status);
             Assert.Equal(0, StatusOf(failed.Key).Attempts);
             Assert.Equal("Done", StatusOf(done.Key).Status);
+        }
+
+        [Fact]
+        public void TaskResumeOfAMacroPassesOverAPartThatIsGone()
+        {
+            tabletypeTaskTableTask failed = PluginTask();
+            tabletypeTaskTableTask gone = PluginTask();
+            tabletypeTaskTableTask macro = Macro(failed, gone);
+            SetStatus(failed, taskstatusenum.Error);
+            TaskQueueStorage.TaskQueueSchema.Tasks.Remove(new List<Guid> { gone.Key });
+            TaskQueueStorage.TaskQueueSchema.Tasks.Insert(new tabletypeTaskTableTask[0]);
+
+            string reply = Send("TaskResume", macro.Key);
+
+            Assert.Equal("Waiting", Xml(reply).SelectSingleNode("//@Status").Value);
+            Assert.Equal("Waiting", StatusOf(failed.Key).Status);
         }
 
         [Fact]

@@ -24,6 +24,7 @@ namespace TaskQueue.Tests
                 Element(writer, 0x0010, 0x0040, "CS", Text("F", false), explicitVr);
                 Element(writer, 0x0018, 0x1030, "SQ", new byte[0], explicitVr, true);
                 Element(writer, 0x0020, 0x0011, "IS", Text("7", false), explicitVr);
+                Element(writer, 0x0028, 0x0002, "US", BitConverter.GetBytes((ushort)1), explicitVr);
                 Element(writer, 0x0028, 0x0010, "US", BitConverter.GetBytes((ushort)480), explicitVr);
                 Element(writer, 0x0028, 0x0011, "US", BitConverter.GetBytes((ushort)640), explicitVr);
                 Element(writer, 0x7FE0, 0x0010, "OW", new byte[16], explicitVr);

@@ -31,6 +31,7 @@ namespace TaskQueue.Tests
             Assert.Equal("Model 9000", info.Equipement.ModelName);
             Assert.Equal(480, info.Instance.Image.Rows.Value);
             Assert.Equal(640, info.Instance.Image.Columns.Value);
+            Assert.Equal(1, info.Instance.Image.SamplesPerPixel.Value);
         }
     }
 }

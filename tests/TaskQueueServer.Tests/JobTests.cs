@@ -159,6 +159,33 @@ namespace TaskQueue.Tests
         }
 
         [Fact]
+        public void AJawWithASingleScanIsSegmentedWithoutAStitchAndRegistered()
+        {
+            string job = NewFolder();
+
+            tabletypeTaskTableTask macro = Added(AddTaskInfo(TaskInfoFile(job, "103", Scan(job, "maxilla1", "mandible1", "mandible2"))));
+
+            Assert.Equal(new[] { "Publication", "Reconstruction", "Reconstruction", "Reconstruction", "Registration", "Segmentation", "Segmentation", "Stitch" }, Types(macro));
+            tabletypeTaskTableTask registration = Parents(macro).Single(t => t.Type == tasktypeenum.Registration);
+            Assert.Equal(2, TaskQueueStorage.TaskQueueSchema.FindTaskDependency(registration).Parents.Parent.Count);
+        }
+
+        [Fact]
+        public void PublicationsOfOneNameGetTheirOwnNumberedFolders()
+        {
+            string job = NewFolder();
+            Scan(job, "a");
+            string file = TaskInfoFile(job, "1", "", "2.0", "Volumizer_1=a; Publication_1=Volumizer_1,Case; Publication_2=Volumizer_1,Case");
+            File.Move(file, Path.Combine(job, "scan", "TaskInfo.xml"));
+
+            tabletypeTaskTableTask macro = Added(AddTaskInfo(Path.Combine(job, "scan", "TaskInfo.xml")));
+
+            string[] outputs = Parents(macro).Where(t => t.Type == tasktypeenum.Publication)
+                .Select(t => Path.GetFileName(TaskQueueStorage.TaskQueueSchema.FindTaskParams(t).Output.FullName)).OrderBy(n => n).ToArray();
+            Assert.Equal(new[] { "Case1", "Case2" }, outputs);
+        }
+
+        [Fact]
         public void AVersion2SequenceCreatesItsTasksAndAPublication()
         {
             string job = NewFolder();
@@ -182,6 +209,9 @@ namespace TaskQueue.Tests
             Assert.Equal("Invalid ProgId", AddTaskInfo(TaskInfoFile(job, "50", scan)));
             string sequence = TaskInfoFile(job, "1", "", "2.0", "Volumizer_1=a; Stitcher_1=Volumizer_9");
             File.Copy(sequence, Path.Combine(scan, "TaskInfo.xml"));
+            Assert.Equal("Invalid TaskInfoSequence", AddTaskInfo(Path.Combine(scan, "TaskInfo.xml")));
+            File.Delete(Path.Combine(scan, "TaskInfo.xml"));
+            File.Copy(TaskInfoFile(job, "1", "", "2.0", "Volumizer_1=a; Publication_1=Stitcher_9"), Path.Combine(scan, "TaskInfo.xml"));
             Assert.Equal("Invalid TaskInfoSequence", AddTaskInfo(Path.Combine(scan, "TaskInfo.xml")));
             string empty = Directory.CreateDirectory(Path.Combine(job, "empty")).FullName;
             Assert.Equal("Invalid TaskInfo", AddTaskInfo(TaskInfoFile(job, "1", empty)));

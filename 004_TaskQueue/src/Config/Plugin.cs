@@ -19,11 +19,13 @@ namespace TaskQueue.Config
 			{
 				var outerXml = section.SelectSingleNode("Volumizer").OuterXml;
 
-				ret = Utils.DataSerializer<Volumizer>.ParseXml(outerXml);
+				ret = Utils.DataSerializer<Volumizer>.ParseXml(new System.IO.StringReader(outerXml));
 			}
 			catch (Exception e)
 			{
 				Console.WriteLine(e.Message);
+				// The section's callers need its value: the cause goes to them.
+				throw new ConfigurationErrorsException(e.Message, e, section);
 			}
 
 			return ret;

@@ -20,11 +20,13 @@ namespace TaskQueue.Config
 			{
 				var outerXml = section.SelectSingleNode("ServerConf").OuterXml;
 
-				ret = Utils.DataSerializer< ServerConf >.ParseXml( outerXml );
+				ret = Utils.DataSerializer< ServerConf >.ParseXml( new System.IO.StringReader( outerXml ) );
 			}
 			catch ( Exception e )
 			{
 				Console.WriteLine( e.Message );
+				// The section's callers need its value: the cause goes to them.
+				throw new ConfigurationErrorsException( e.Message, e, section );
 			}
 
 			return ret;

@@ -58,8 +58,8 @@ namespace TaskQueue.Information
             Value(instance, "number", "number", tag(0x0020, 0x0013));
 
             XmlElement image = Section(instance, "image");
-            Value(image, "number", "numberofframes", tag(0x0028, 0x0008) ?? "1")
-                .SetAttribute("samplesperpixel", tag(0x0028, 0x0002) ?? "");
+            Value(image, "number", "numberofframes", tag(0x0028, 0x0008) ?? "1");
+            Value(image, "number", "samplesperpixel", tag(0x0028, 0x0002));
             Value(image, "string", "photometricinterpretation", tag(0x0028, 0x0004));
             Value(image, "number", "rows", tag(0x0028, 0x0010));
             Value(image, "number", "columns", tag(0x0028, 0x0011));

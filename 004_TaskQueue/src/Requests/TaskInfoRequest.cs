@@ -256,6 +256,11 @@ namespace TaskQueue.Requests
 					stitchedTask.Add(volumeTask.Key);
 					taskList.Add(volumeTask);
 				}
+				// A single scan needs no stitch: its reconstruction is segmented itself.
+				else if (tasksToStitch.Count == 1)
+				{
+					stitchedTask.Add(tasksToStitch[0].Key);
+				}
 			}
 
 			// Create Voxel task
@@ -511,7 +516,8 @@ namespace TaskQueue.Requests
 				}
 				else if (taskNameObj.StartsWith("Publication"))
 				{
-					if (taskDependancy.Length > 2)
+					// The first name is the published task, which must come earlier in the sequence.
+					if (taskDependancy.Length > 2 || !taskNameList.Contains(taskDependancy[0]))
 					{
 						return false;
 					}

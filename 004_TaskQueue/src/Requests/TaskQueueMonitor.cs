@@ -563,6 +563,8 @@ namespace TaskQueue.Requests
                             foreach (TaskQueueDatabase.taskcollectionParent p in dependency.Parents.Parent)
                             {
                                 TaskQueueDatabase.tabletypeTaskTableTask child = TaskQueueStorage.TaskQueueSchema.FindTask(p.Key);
+                                // A parent that no longer exists has nothing to reset.
+                                if (child == null) continue;
 
                                 // Only Error entries are reset. Waiting, running or finished
                                 // parents keep their status.

@@ -711,8 +711,8 @@ namespace TaskQueue.Requests
 
 
             string outputName;
-            // The lock only covers picking the number; nothing is created here, so two calls can
-            // still get the same number until the folder is made.
+            // The folder is made under the lock that picks its number, so two calls never get the
+            // same number.
             lock (sync)
             {
                 int nDirName = GetNextDirSuffix(baseOutputDir, taskName);
@@ -721,15 +721,16 @@ namespace TaskQueue.Requests
 
                 outputName = System.IO.Path.Combine(
                    baseOutputDir.ToString(), strName + strNumber);
+                Directory.CreateDirectory(outputName);
             }
 
             return outputName;
         }
 
         /// <summary>
-        /// Returns one more than the largest number after the last '_' among subfolders that start
-        /// with the prefix. Example: VOL_1 and VOL_4 give 5; with none, or on an I/O error, it
-        /// returns 1.
+        /// Returns one more than the largest number that follows the prefix in the names of the
+        /// subfolders that start with it. Example: VOL_1 and VOL_4 give 5; with none, or on an I/O
+        /// error, it returns 1.
         /// </summary>
         private static int GetNextDirSuffix(DirectoryInfo targetDirectory, string prefix)
         {
@@ -740,13 +741,12 @@ namespace TaskQueue.Requests
                 // select all directory having the prefix
                 if (targetDirectory.Exists)
                 {
-                    // "VOL_*" also matches "VOL_STITCH_2", so stitch folders push up the next VOL_
-                    // number.
+                    // "VOL_*" also matches "VOL_STITCH_2", whose rest is no number, so it is skipped.
                     foreach (DirectoryInfo di in targetDirectory.GetDirectories(prefix + "*", SearchOption.TopDirectoryOnly))
                     {
                         // extract the suffix value
                         int value = -1;
-                        string strValue = di.FullName.Substring(di.FullName.LastIndexOf('_') + 1);
+                        string strValue = di.Name.Substring(prefix.Length);
                         if (Int32.TryParse(strValue, out value))
                         {
                             iResult = Math.Max(iResult, value);
@@ -790,8 +790,8 @@ namespace TaskQueue.Requests
                 TraceLog.WriteVerbose(10201, 2, "TaskQueueRequestHandler", "Creating Request");
                 IRequest req = null;
                 // The namespace is swapped on a shared static while the request is parsed, so both
-                // the swap and the restore are done under the shared lock. If parsing throws, the
-                // restore line is skipped.
+                // the swap and the restore are done under the shared lock. The restore runs even
+                // when parsing throws.
                 lock (DataSerializer<TaskProgress>.SyncRoot)
                 {
                     // keep current xmlns
@@ -799,10 +799,15 @@ namespace TaskQueue.Requests
 
                     // definit namespace for parser
                     DataSerializer<TaskProgress>.Xmlns = "trophyyyy";
-                    req = CreateRequest(xmlRequest);
-
-                    // restore output result xmlns
-                    DataSerializer<TaskProgress>.Xmlns = saveXmlns;
+                    try
+                    {
+                        req = CreateRequest(xmlRequest);
+                    }
+                    finally
+                    {
+                        // restore output result xmlns
+                        DataSerializer<TaskProgress>.Xmlns = saveXmlns;
+                    }
                 }
 
                 // Runs outside the lock, so a slow command does not block other parsing.

@@ -24,7 +24,8 @@ namespace TaskQueue.Services
         #region IService Membres
 
         /// <summary>
-        /// ServiceReady is set before the server starts, so it reads true even if Start throws.
+        /// ServiceReady is set before the server starts, as Start blocks while it listens; it reads
+        /// true only while the server listens.
         /// </summary>
         public void Start()
         {
@@ -41,7 +42,7 @@ namespace TaskQueue.Services
         SafeBloolean isReady = new SafeBloolean(false);
         public bool ServiceReady
         {
-            get { return isReady; }
+            get { return isReady && server.IsRunning; }
             set { isReady.Value = value; }
         }
 

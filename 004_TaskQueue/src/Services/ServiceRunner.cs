@@ -169,10 +169,11 @@ namespace TaskQueue.Services
 
         #region IDisposable Members
 
+        /// <summary>
+        /// Each runner's Dispose stops its service, so every service is stopped once.
+        /// </summary>
         public void Dispose()
         {
-            Stop();
-
             foreach( var service in services )
             {
                 service.Dispose();

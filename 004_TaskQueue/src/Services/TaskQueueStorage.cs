@@ -25,8 +25,8 @@ namespace TaskQueue.Services
 
         public TaskQueueStorage()
         {
-            // Handlers are attached to the static schema each time an instance is built. A second
-            // instance would save each change twice.
+            // Handlers are attached to the static schema each time an instance is built, and Stop
+            // takes them off again, so only a running storage saves the changes.
             taskQueueSchema.TaskCreated += new TaskCreatedEvent(OnTaskCreated);
             taskQueueSchema.TaskModified += new TaskModifiedEvent(OnTaskModified);
 
@@ -132,6 +132,8 @@ namespace TaskQueue.Services
         public void Stop()
         {
             TraceLog.WriteInformation(20102, 1, "TaskQueueStorage:Stop", "TaskQueueStorage service is stopped");
+            taskQueueSchema.TaskCreated -= new TaskCreatedEvent(OnTaskCreated);
+            taskQueueSchema.TaskModified -= new TaskModifiedEvent(OnTaskModified);
             this.ServiceReady = false;
         }
 

@@ -32,8 +32,8 @@ namespace TaskQueue.Tasks
             {
                 case TaskQueueDatabase.tasktypeenum.Reconstruction:
                     // Object reconstruction picks a separate plugin; this only applies when the
-                    // parameter really is a reconstruction.
-                    if ( taskParam.IsReconstruction && taskParam.Reconstruction.Volumizer.Init.ObjectRecons ) pluginName = "TaskVolumizer3DObject";
+                    // parameter really is a reconstruction. A null parameter ends in a null task.
+                    if ( taskParam != null && taskParam.IsReconstruction && taskParam.Reconstruction.Volumizer.Init.ObjectRecons ) pluginName = "TaskVolumizer3DObject";
                     else pluginName = "TaskVolumizer";
                     break;
                 case TaskQueueDatabase.tasktypeenum.Stitch:

@@ -566,14 +566,17 @@ namespace TaskQueue.Tasks
 
                 }
 
-                // Only reached when IsRunning drops; if an exception ends the loop this is never
-                // set and Stop blocks forever.
-                runOver.Set();
-
             }
             catch (Exception ex)
             {
+                // The loop is over, so a later Stop does not wait for it.
+                IsRunning = false;
                 TraceLog.WriteCritical((int)MessageId.TaskQueueCoreFatalError, (int)Verbose.V1, "TaskQueueRunner: Unexpected exception", ex.Message);
+            }
+            finally
+            {
+                // Set however the loop ends, so Stop never waits for a loop that is gone.
+                runOver.Set();
             }
 		}
 

@@ -146,8 +146,9 @@ namespace TaskQueueDatabase
                         {
                             tabletypeTaskTableTask parentTask = schema.FindTask(parent.Key);
                             pluginparamtype param = schema.FindTaskParams(parentTask);
-                            // Only stitcher parents of a segmentation are taken.
-                            if (param.IsStitcher)
+                            // Only stitcher parents of a segmentation are taken; a parent
+                            // without parameters is skipped.
+                            if (param != null && param.IsStitcher)
                             {
                                 taskParams.Add(param);
                             }
@@ -162,8 +163,9 @@ namespace TaskQueueDatabase
                         {
                             tabletypeTaskTableTask parentTask = schema.FindTask(parent.Key);
                             pluginparamtype param = schema.FindTaskParams(parentTask);
-                            // Only segmentation parents of a registration are taken.
-                            if (param.IsSegmentation)
+                            // Only segmentation parents of a registration are taken; a parent
+                            // without parameters is skipped.
+                            if (param != null && param.IsSegmentation)
                             {
                                 taskParams.Add(param);
                             }

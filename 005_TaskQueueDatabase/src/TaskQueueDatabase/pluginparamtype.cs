@@ -107,7 +107,7 @@ namespace TaskQueueDatabase
       pluginparamtype param = new pluginparamtype();
       param.Version = "1.0";
       param.Key = task.Key;
-      reconstruction = reconstruction ?? param.Reconstruction;
+      reconstruction = reconstruction ?? new pluginparamtypeReconstruction();
       param.Reconstruction = reconstruction.Clone();
       return param;
     }
@@ -118,7 +118,7 @@ namespace TaskQueueDatabase
       {
         DirectoryInfo di = new DirectoryInfo(this.Output.FullName);
         if (di.Exists)
-          di.Delete();
+          di.Delete(true);
       }
       catch (Exception ex)
       { Console.WriteLine(ex.StackTrace);
@@ -138,6 +138,8 @@ namespace TaskQueueDatabase
       { 
         Console.WriteLine(ex.StackTrace);
         Console.WriteLine(ex.Message); 
+        // A task without its output folder can not run: the caller learns it now.
+        throw;
       }
     }
 

@@ -22,6 +22,8 @@ namespace TaskQueueDatabase
 
     public pluginparamtype FindByTask(tabletypeTaskTableTask task)
     {
+      if (task == null)
+        return null;
       return this.FindById(task.Key);
     }
 

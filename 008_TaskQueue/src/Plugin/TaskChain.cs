@@ -4,8 +4,8 @@ namespace TaskQueue.Plugin {
 	using TaskQueue.Interface.Plugins;
 
 	/// <summary>
-	/// Runs its tasks in order. An exception from one task is swallowed and the chain goes on to
-	/// the next task.
+	/// Runs its tasks in order. An exception from one task ends the chain in error and reaches the
+	/// caller; the later tasks do not run.
 	/// </summary>
 	public class TaskChain : TaskBase {
 		private TaskCollection tasks = new TaskCollection();
@@ -27,12 +27,14 @@ namespace TaskQueue.Plugin {
 						break;
 					}
 				}
-				catch {}
+				catch {
+					FireStatusChanged(TaskStatusInternal.Error);
+					throw;
+				}
 				finally {
 					this.currentTaskId++;
 				}
 			}
-			// Reports SUCCESS even when tasks failed, because their exceptions were swallowed.
 			FireStatusChanged(this.Cancel ? TaskStatusInternal.Canceled : TaskStatusInternal.Done);
 		}
 		
@@ -47,8 +49,8 @@ namespace TaskQueue.Plugin {
 				return;
 			}
 			
-			//can not add cyclically
-			if(object.ReferenceEquals(this, task)) {
+			//can not add cyclically: neither itself nor a chain that already holds it
+			if(object.ReferenceEquals(this, task) || (task is TaskChain && ((TaskChain)task).Exists(this))) {
 				return;
 			}
 

@@ -56,7 +56,7 @@ namespace TaskQueue.Interface.Plugins
         #region ITask Members
 
         // 64-bit OS
-        private bool IsSystem64 { get { return !string.IsNullOrEmpty( Environment.GetEnvironmentVariable( "PROCESSOR_ARCHITEW6432" ) ); } }
+        private bool IsSystem64 { get { return Environment.Is64BitOperatingSystem; } }
         // 64-bit Plugin exists
         private bool IsPlugin64
         {
@@ -69,8 +69,8 @@ namespace TaskQueue.Interface.Plugins
 
         public void Process()
         {
-            // The 64-bit host is used only on a 64-bit OS, where PROCESSOR_ARCHITEW6432 is set,
-            // and when the plugin's _64 dll exists; otherwise it falls back to the 32-bit pair.
+            // The 64-bit host is used only on a 64-bit OS and when the plugin's _64 dll exists;
+            // otherwise it falls back to the 32-bit pair.
             var _startInfo = GetProcessInfo( pluginName, IsSystem64 && IsPlugin64, taskParam );
             int ret = ExecuteProcess( _startInfo, true );
 
@@ -300,9 +300,12 @@ namespace TaskQueue.Interface.Plugins
             {
                 if( hidden ) startInfo.WindowStyle = ProcessWindowStyle.Hidden;
 
-                Process process = System.Diagnostics.Process.Start( startInfo );
-                process.WaitForExit();
-                int ExitCode = process.ExitCode;
+                int ExitCode;
+                using( Process process = System.Diagnostics.Process.Start( startInfo ) )
+                {
+                    process.WaitForExit();
+                    ExitCode = process.ExitCode;
+                }
                 if ( ExitCode == 0 )
                     TraceLog.WriteVerbose( 10303, 1, "GenericTask: ExecuteProcess", "Finished" );
                 else

@@ -428,6 +428,7 @@ namespace TaskQueue.Database
                 if (changed == true)
                     task.ModifiedDate = DateTime.Now;
 
+                bool wasWorking = (task.Status == TaskQueueDatabase.taskstatusenum.Working);
                 task.Status = status;
                 task.ErrorCode = errorCode;
 
@@ -438,7 +439,7 @@ namespace TaskQueue.Database
 
                     // A cancel takes back the attempt counted when the task went Working, so a
                     // canceled run does not use up the single retry.
-                    if (status == TaskQueueDatabase.taskstatusenum.Canceled)
+                    if (status == TaskQueueDatabase.taskstatusenum.Canceled && wasWorking)
                         task.NbAttempts--;
                     
                     // The first failure of a non-macro task is turned back into Waiting with error
@@ -741,8 +742,8 @@ namespace TaskQueue.Database
         }
 
         /// <summary>
-        /// This returns the first macro whose parents include the given task, or null. Lookup
-        /// errors, such as a macro with no dependency entry, are swallowed and also give null.
+        /// This returns the first macro whose parents include the given task, or null. A macro with
+        /// no dependency entry is passed over; other lookup errors are swallowed and give null.
         /// </summary>
         public TaskQueueDatabase.tabletypeTaskTableTask FindMacroTaskof(TaskQueueDatabase.tabletypeTaskTableTask task)
         {
@@ -758,6 +759,9 @@ namespace TaskQueue.Database
                 foreach (TaskQueueDatabase.tabletypeTaskTableTask taskMacro in macroList)
                 {
                     taskDependency = this.FindTaskDependency(taskMacro);
+                    // A macro without a dependency entry holds no parent: the search goes on.
+                    if (taskDependency == null || taskDependency.Parents == null)
+                        continue;
 
                     foreach (TaskQueueDatabase.taskcollectionParent parentTask in taskDependency.Parents.Parent)
                     {

@@ -31,6 +31,8 @@ namespace TaskQueue.Response
                 Console.WriteLine(ex.StackTrace);
                 Console.WriteLine("ResponseBuilder.Serialize");
                 Console.WriteLine(ex.Message);
+                // No response is made: the caller answers the failure, not an empty reply.
+                throw;
             }
 
             return xml;

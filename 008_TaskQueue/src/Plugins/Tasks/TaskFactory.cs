@@ -151,6 +151,8 @@ namespace TaskQueue.Plugins.Tasks {
 			}
 			catch(Exception ex)	{
 				Console.WriteLine(ex.Message); 
+				// The caller learns why no task was made.
+				throw;
 			}
 			return task;
 		}

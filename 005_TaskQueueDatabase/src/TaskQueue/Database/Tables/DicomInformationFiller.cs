@@ -87,9 +87,7 @@ namespace TaskQueue.Database.Tables
       // Frame, row and column counts are cast to ushort, so values above 65535 wrap; 70000 becomes
       // 4464.
       Image.NumberOfFrames.Value = (ushort)ParseInt("number", "numberofframes", "value", Image.NumberOfFrames.Value);
-      // Samples per pixel is read as an attribute of the numberofframes element, not from an
-      // element of its own.
-      Image.SamplesPerPixel.Value = (byte)ParseInt("number", "numberofframes", "samplesperpixel", Image.SamplesPerPixel.Value);
+      Image.SamplesPerPixel.Value = (byte)ParseInt("number", "samplesperpixel", "value", Image.SamplesPerPixel.Value);
       Image.PhotometricInterpretation = GetAttribute("string", "photometricinterpretation", "value");
       Image.Rows.Value = (ushort)ParseInt("number", "rows", "value", Image.Rows.Value);
       Image.Columns.Value = (ushort)ParseInt("number", "columns", "value", Image.Columns.Value);
