@@ -39,8 +39,9 @@ namespace TaskQueueImport
     {
       get
       {
-        // A zero pointer gives a length of 0 and an empty string.
+        // A zero pointer gives an empty string.
         IntPtr xml = Api.TaskQueueXml.GetXml(hxml);
+        if (IntPtr.Zero == xml) return string.Empty;
         int l = Api.TaskQueueXml.ZeroStringLength(xml);
         var buffer = new byte[l];
         Marshal.Copy(xml, buffer, 0, buffer.Length);

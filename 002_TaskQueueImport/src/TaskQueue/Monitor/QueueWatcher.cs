@@ -86,11 +86,14 @@ namespace TaskQueue.Monitor
         #endregion
 
         #region Method to watch the queue
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public void WatchQueueAsync()
         {
-            // A call is ignored while a watch is already running.
+            // A call is ignored while a watch is already running; the flag is set here, in the
+            // same locked step as the check, so a second call can not start another loop.
             if (IsRunning)
                 return;
+            IsRunning = true;
             RunAsync(new VoidCB(WatchQueue));
         }
 

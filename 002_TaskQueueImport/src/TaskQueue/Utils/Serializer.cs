@@ -104,14 +104,17 @@ namespace TaskQueue.Utils
         /// </summary>
         static public void ToXml(T data, TextWriter tw)
         {
-            XmlSerializer.Serialize(tw, data, NS);
+            // Under SyncRoot, so a namespace swapped for a moment by LoadXml is never read here.
+            lock (SyncRoot)
+                XmlSerializer.Serialize(tw, data, NS);
         }
         /// <summary>
         /// Serializes the Object to XML with the built in serializer.
         /// </summary>
         static public void ToXml(T data, XmlWriter xw)
         {
-            XmlSerializer.Serialize(xw, data, NS);
+            lock (SyncRoot)
+                XmlSerializer.Serialize(xw, data, NS);
         }
         #endregion
 
@@ -151,7 +154,8 @@ namespace TaskQueue.Utils
         static public T ParseXml(TextReader sr)
         {
             // Unlike the string overload, this lets exceptions reach the caller.
-            return (T)XmlSerializer.Deserialize(sr);
+            lock (SyncRoot)
+                return (T)XmlSerializer.Deserialize(sr);
         }
         /// <summary>
         /// Parses an XML string to rebuild an Object
@@ -160,7 +164,8 @@ namespace TaskQueue.Utils
         /// <returns>An Instance of Object</returns>
         static public T ParseXml(XmlReader xr)
         {
-            return (T)XmlSerializer.Deserialize(xr);
+            lock (SyncRoot)
+                return (T)XmlSerializer.Deserialize(xr);
         }
         #endregion
 
@@ -173,7 +178,7 @@ namespace TaskQueue.Utils
         static public void SaveXml(string fileName, T data)
         {
             // FileMode.Create truncates an existing file before writing. Errors are printed to the
-            // console and are not rethrown.
+            // console and rethrown, so the caller knows the file was not written.
             try
             {
                 using (FileStream fs = System.IO.File.Open(fileName, FileMode.Create))
@@ -190,6 +195,7 @@ namespace TaskQueue.Utils
             catch (Exception exc)
             {
                 System.Console.WriteLine("{0}", exc.Message);
+                throw;
             }
         }
 
@@ -200,9 +206,8 @@ namespace TaskQueue.Utils
         /// <param name="data">The instance of object </param>
         static public T LoadXml(string fileName)
         {
-            // Reads with "trophy" as the default namespace, the same one
-            // SafeTableSerializer.SaveXml writes with.
-            return LoadXml(fileName, "trophy");
+            // Reads with the current Xmlns, the namespace SaveXml writes with.
+            return LoadXml(fileName, DataSerializer<T>.Xmlns);
         }
 
         /// <summary>
@@ -331,7 +336,7 @@ namespace TaskQueue.Utils
                 // A zero-length main file is deleted rather than parsed, which keeps the prepared
                 // result.
                 if (fn.Length > 0)
-                    result = DataSerializer<T>.LoadXml(fileName);
+                    result = DataSerializer<T>.LoadXml(fileName, "trophy");
                 else
                     fn.Delete();
                 // File.Delete does not throw when the backup is already gone.
@@ -351,8 +356,7 @@ namespace TaskQueue.Utils
         /// <param name="table">The instance of object </param>
         static public bool SaveXml(string fileName, T table)
         {
-            // Always writes with the "trophy" namespace, which DataSerializer.LoadXml reads by
-            // default.
+            // Always writes with the "trophy" namespace, which LoadXml reads with.
             return SaveXml(fileName, table, "trophy");
         }
 

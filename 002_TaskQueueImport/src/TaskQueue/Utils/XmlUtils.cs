@@ -74,7 +74,8 @@ namespace TaskQueue.Utils
     {
       double d = defaultValue;
       string s = GetText(xpath);
-      if (null != s && !double.TryParse(s, out d))
+      // XML writes numbers with a dot, whatever the machine's culture.
+      if (null != s && !double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out d))
       {
         d = defaultValue;
       }

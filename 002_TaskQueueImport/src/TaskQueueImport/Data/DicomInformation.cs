@@ -318,14 +318,15 @@ namespace TaskQueueImport.Data
 
         #region Deep Copy
         /// <summary>
-        /// Name and Sex are copied into the existing objects; BirthDay is a value and is assigned
-        /// directly.
+        /// Name and Sex are copied into the existing objects; Family and BirthDay are values and are
+        /// assigned directly.
         /// </summary>
         public void Copy(Patient src)
         {
             if (this == src)
                 return;
             Name.Copy(src.Name);
+            Family = src.Family;
             BirthDay = src.BirthDay;
             Sex.Copy(src.Sex);
         }

@@ -69,9 +69,7 @@ namespace TaskQueueImport.Data
     {
       prefix = "//instance/image";
       Image.NumberOfFrames.Value = ParseInt("number", "numberofframes", "value", Image.NumberOfFrames.Value);
-      // The key here is "numberofframes" and the attribute is "samplesperpixel", unlike the other
-      // number lookups.
-      Image.SamplesPerPixel.Value = ParseInt("number", "numberofframes", "samplesperpixel", Image.SamplesPerPixel.Value);
+      Image.SamplesPerPixel.Value = ParseInt("number", "samplesperpixel", "value", Image.SamplesPerPixel.Value);
       Image.PhotometricInterpretation = GetAttribute("string", "photometricinterpretation", "value");
       Image.Rows.Value = ParseInt("number", "rows", "value", Image.Rows.Value);
       Image.Columns.Value = ParseInt("number", "columns", "value", Image.Columns.Value);
