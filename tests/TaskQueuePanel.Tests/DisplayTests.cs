@@ -126,5 +126,74 @@ namespace TaskQueue.Monitor.Tests
                 Assert.Equal(2, list.PublicPager.PageCurrent);
             }
         }
+
+        static TaskInfos Running(int count, int running)
+        {
+            var infos = new TaskInfos();
+            for (int i = 0; i < count; i++)
+                infos.Infos.Add(Info("job " + i, "Macro", i == running ? TaskStatus.Working : TaskStatus.Waiting, TaskPriority.Medium, count - i));
+            return infos;
+        }
+
+        [Fact]
+        public void TheListShowsOneRowATaskOnTheRunningPageAndFollowsItWhenResized()
+        {
+            using (var form = new System.Windows.Forms.Form())
+            using (var list = new ListUnderTest())
+            {
+                form.Controls.Add(list);
+                form.Show();
+                list.SetTaskList(Running(27, 25));
+
+                list.SelectActivePage(true);
+                Assert.Equal(2, list.PublicPager.PageCurrent);
+                Assert.Equal(5, list.Controls.OfType<TQListItem>().Count());
+
+                list.SetTaskList(Running(30, 14));
+                list.PublicPager.SelectPage(1);
+                list.Height -= 5 * 33;
+                Assert.Equal(2, list.PublicPager.PageCurrent);
+            }
+        }
+
+        [Fact]
+        public void TheRunButtonHidesWhileTheQueueIsOff()
+        {
+            using (var form = new System.Windows.Forms.Form())
+            using (var info = new TQInfo())
+            {
+                form.Controls.Add(info);
+                form.Show();
+                var infos = new TaskInfos();
+                infos.Infos.Add(Info("running", "Macro", TaskStatus.Working, TaskPriority.Medium, 1));
+                MethodInfo update = typeof(TQInfo).GetMethod("OnNewTaskInfo", BindingFlags.Instance | BindingFlags.NonPublic);
+
+                update.Invoke(info, new object[] { TaskQueueStatus.Active, infos });
+                Assert.True(Field<TQImageButton>(info, "btnRun").Visible);
+                update.Invoke(info, new object[] { TaskQueueStatus.Off, infos });
+                Assert.False(Field<TQImageButton>(info, "btnRun").Visible);
+            }
+        }
+
+        [Fact]
+        public void DetailsKeepTheirValuesWhenTheJobLeavesTheQueue()
+        {
+            using (var detail = new DetailPanel(Guid.NewGuid()))
+            {
+                typeof(DetailPanel).GetMethod("OnNewTaskInfo", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(detail, new object[] { TaskQueueStatus.Active, new TaskInfos() });
+
+                Assert.StartsWith("Loading", Field<TQImageButton>(detail, "tqTaskGuidButton").TextButton);
+            }
+        }
+
+        [Fact]
+        public void ErrorCodesAreNamedByTheirWholeRange()
+        {
+            MethodInfo name = typeof(TaskQueuePanel).Assembly.GetType("TaskQueue.Monitor.ErrorCodeUser").GetMethod("GetErrorStringForUser");
+
+            Assert.Equal("ERR_S_TQ_CORE_9999", name.Invoke(null, new object[] { 19999 }));
+            Assert.Equal("ERR_S_TQ_DDB_9999", name.Invoke(null, new object[] { 29999 }));
+        }
     }
 }

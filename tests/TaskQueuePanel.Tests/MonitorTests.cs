@@ -130,6 +130,30 @@ namespace TaskQueue.Monitor.Tests
         }
 
         [Fact]
+        public void AJobWhosePatientIsNotFoundIsNamedNotAvailable()
+        {
+            var task = new TaskQueueImport.Data.Task { Uid = Guid.NewGuid(), Type = TaskQueueImport.Data.TaskType.Macro };
+            MethodInfo info = typeof(TaskQueueController).GetMethod("GetTaskInfo", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(TaskQueueImport.Data.Task) }, null);
+
+            Assert.Equal("N/A", ((TaskInfo)info.Invoke(TaskQueueController.Singleton, new object[] { task })).PatientName);
+        }
+
+        [Fact]
+        public void AControlThatIsDisposedGetsNoMoreQueueUpdates()
+        {
+            int updates = 0;
+            var control = new System.Windows.Forms.Control();
+            new TaskInfosEventSynchronizer(control, (status, infos) => updates++);
+
+            Refresh();
+            Assert.True(updates > 0);
+            control.Dispose();
+            updates = 0;
+            Refresh();
+            Assert.Equal(0, updates);
+        }
+
+        [Fact]
         public void ThePortOf8001AnswersTheTaskListWithOneHeader()
         {
             TaskQueueController.Singleton.StartAsync();

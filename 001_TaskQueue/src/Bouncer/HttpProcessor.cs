@@ -66,12 +66,22 @@ namespace TaskQueue.Bouncer
                             break;
                         }
                     }
+                    else
+                    {
+                        // Bad or cut headers end the connection: what follows is no request.
+                        break;
+                    }
                 }
+            }
+            catch (IOException)
+            {
+                // The client went away; only this connection ends.
             }
             finally
             {
                 Interlocked.Decrement(ref
                 threads);
+                s.Close();
             }
         }
         public bool parseRequest()
@@ -80,7 +90,7 @@ namespace TaskQueue.Bouncer
             // Above 500 concurrent connections the request is refused before its line is read.
             if (threads > 500)
             {
-                writeError(502, "Server temporarily overloaded");
+                writeError(503, "Server temporarily overloaded");
                 return false;
             }
             try
@@ -121,13 +131,16 @@ namespace TaskQueue.Bouncer
                 return false;
             }
             int p = 0;
-            // HexUnescape moves p past a %XX escape, or by one character past a lone %, so the
-            // loop always ends. "/a%20b" becomes "/a b".
+            // HexUnescape moves p past a %XX escape, or by one character past a lone %; the search
+            // goes on just after the character put in its place, so the loop always ends.
+            // "/a%20b" becomes "/a b".
             while ((p = url.IndexOf("%", p)) !=
             -1)
             {
+                int start = p;
                 url = url.Substring(0, p) + Uri.HexUnescape(url, ref p) +
                 url.Substring(p);
+                p = start + 1;
             }
             protocol = x[2];
             if (!protocol.StartsWith("HTTP/"))
@@ -204,20 +217,23 @@ namespace TaskQueue.Bouncer
                     }
                     else
                     {
-                        FileStream file = new FileStream(f, FileMode.Open, FileAccess.Read);
-                        long l = fileName.Length;
-                        writeSuccess(l);
-                        BufferedStream bs = new BufferedStream(file);
-                        int read;
-                        // Copies at most the length sent in Content-Length, in chunks of the
-                        // 4096-byte buffer.
-                        while (l > 0 && (read = bs.Read(bytes, 0, (int)Math.Min(l, bytes.Length))) != 0)
+                        // Closed on every path, a failed write included.
+                        using (FileStream file = new FileStream(f, FileMode.Open, FileAccess.Read))
                         {
-                            ns.Write(bytes, 0, read);
-                            l -= read;
+                            long l = fileName.Length;
+                            writeSuccess(l);
+                            BufferedStream bs = new BufferedStream(file);
+                            int read;
+                            // Copies at most the length sent in Content-Length, in chunks of the
+                            // 4096-byte buffer.
+                            while (l > 0 && (read = bs.Read(bytes, 0, (int)Math.Min(l, bytes.Length))) != 0)
+                            {
+                                ns.Write(bytes, 0, read);
+                                l -= read;
+                            }
+                            ns.Flush();
+                            bs.Close();
                         }
-                        ns.Flush();
-                        bs.Close();
                     }
                 }
             }
@@ -227,6 +243,11 @@ namespace TaskQueue.Bouncer
             }
             catch (DirectoryNotFoundException e)
             {
+                writeForbidden();
+            }
+            catch (UnauthorizedAccessException e)
+            {
+                // A folder, or a file that may not be read.
                 writeForbidden();
             }
         }

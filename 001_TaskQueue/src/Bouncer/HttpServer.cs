@@ -82,6 +82,11 @@ namespace TaskQueue.Bouncer
                 {
                     Console.WriteLine("Accept failed.  Another process might be bound to port " + this.port);
                 }
+                catch (SocketException e)
+                {
+                    // One failed accept does not end the listening.
+                    Console.WriteLine("Accept failed: " + e.Message);
+                }
             }
         }
 

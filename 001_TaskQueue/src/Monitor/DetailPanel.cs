@@ -54,6 +54,8 @@ namespace TaskQueue.Monitor
 		private void OnNewTaskInfo(TaskQueueStatus status, TaskInfos taskInfos)
 		{
 			TaskInfo taskInfo = taskInfos.Infos.Find(ti => ti.Guid == Uid);
+			// A job no longer in the queue keeps the values last shown.
+			if (taskInfo == null) return;
 
 			tqTaskGuidButton.TextButton = "Id: " + Uid.ToString();
 			tqTaskTypeButton.TextButton = "Type: " + taskInfo.Type.ToString();
@@ -78,6 +80,7 @@ namespace TaskQueue.Monitor
 			if (taskDependency.Count == 0)
 			{
 				tqSubTaskButton.TextButton = "Dependencies: None";
+				tqList1.Hide();
 				return;
 			}
 

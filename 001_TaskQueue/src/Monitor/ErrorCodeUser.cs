@@ -16,12 +16,12 @@ namespace TaskQueue.Monitor
                 // A code that matches no range, such as a negative one or 5000 to 9999, gets the
                 // bare prefix followed by the full number.
                 int ErrorNoAAfficher = ErrorCode;
-                if (ErrorCode >= 10000 && ErrorCode < 19999)
+                if (ErrorCode >= 10000 && ErrorCode < 20000)
                 {
                     Error += "CORE_";
                     ErrorNoAAfficher = ErrorCode - 10000;
                 }
-                else if (ErrorCode >= 20000 && ErrorCode < 29999)
+                else if (ErrorCode >= 20000 && ErrorCode < 30000)
                 {
                     Error += "DDB_";
                     ErrorNoAAfficher = ErrorCode - 20000;

@@ -33,10 +33,15 @@ namespace TaskQueue.Monitor
             Marshal.WriteByte(ptr, pp.Length, 0); /* null-terminate the buffer */
             Marshal.Copy(pp, 0, ptr, pp.Length);
 
-            var retPtr = AddReconstruction(ptr, ptr);
-            var result = StringFromPtr(retPtr);
-            Marshal.FreeHGlobal(ptr);
-            return result;
+            try
+            {
+                var retPtr = AddReconstruction(ptr, ptr);
+                return StringFromPtr(retPtr);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(ptr);
+            }
         }
 
         private static string CommonProgramFilesx86

@@ -174,9 +174,9 @@ namespace TaskQueue.Monitor
             }
             set
             {
-                this.bouncerTaskInfo.Clear();
                 lock (this.bouncerTaskInfo)
                 {
+                    this.bouncerTaskInfo.Clear();
                     this.bouncerTaskInfo.AddRange(value.ToArray());
                 }
             }
@@ -429,7 +429,8 @@ namespace TaskQueue.Monitor
             }
             catch (Exception)
             {
-                firstName = patientName[id];
+                // No cached entry when the lookup answered nothing: the name stays "N/A".
+                patientName.TryGetValue(id, out firstName);
             }
             name = string.Format("{0} {1}", lastName, firstName);
             ret.PatientName = name.Trim();

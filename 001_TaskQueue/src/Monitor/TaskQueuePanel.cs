@@ -268,9 +268,12 @@ namespace TaskQueue.Monitor
 
         }
 
+        /// <summary>
+        /// The first click of a double click has already toggled the window (MouseClick), so a
+        /// second toggle here would put it back.
+        /// </summary>
         private void notifyIcon1_DoubleClick(object sender, EventArgs e)
         {
-            ToggleVisibility();
         }
         /// <summary>
         /// lastState restores Normal or Maximized on show. Before the first hide it holds its

@@ -167,9 +167,9 @@ namespace TaskQueue.Monitor.Controls
 				}
 
 				//
-				// Display the run button only if there's a current task.
+				// Display the run button only if there's a current task, and the queue is on.
 				//
-				this.btnRun.Visible = this.processingTask;
+				this.btnRun.Visible = this.processingTask && !switchOff;
 				
 				//
 				// Current task name and progress.
@@ -379,6 +379,7 @@ namespace TaskQueue.Monitor.Controls
                 
 				Rectangle bounds = rect;
                 Point pt = bounds.Location;
+				format.Dispose();
 								
 			}
 			catch

@@ -187,10 +187,6 @@ namespace TaskQueue.Monitor.Controls
                 if (count < MaxVisibleCount)
                     Pager.PageCurrent = 0;
 
-                // Example: 23 tasks, 11 per page, page 2 gives min(11, 23 - 22) = 1 row.
-                Int32 visibleCountOnActivePage =
-                    Math.Min(MaxVisibleCount, count - (MaxVisibleCount * Pager.PageCurrent));
-
                 Int32 runningPageIndex = RunningPage;
 
                 // When rows per page change, pick a new page. A user who was on the highlighted
@@ -209,6 +205,11 @@ namespace TaskQueue.Monitor.Controls
                     else Pager.PageCurrent = 0;
                 }
 
+                // Counted on the page just chosen. Example: 23 tasks, 11 per page, page 2 gives
+                // min(11, 23 - 22) = 1 row.
+                Int32 visibleCountOnActivePage =
+                    Math.Min(MaxVisibleCount, count - (MaxVisibleCount * Pager.PageCurrent));
+
                 // True when the number of row controls must change. All of them are then removed
                 // and rebuilt rather than resized.
                 Boolean isNull = (visibleCountOnActivePage != this.items.Count);
@@ -218,6 +219,7 @@ namespace TaskQueue.Monitor.Controls
                     foreach (TQListItem item in this.items)                        
                     {
                         this.Controls.Remove(item);
+                        item.Dispose();
                     }
                     this.items.Clear();
                    
@@ -226,6 +228,7 @@ namespace TaskQueue.Monitor.Controls
                 lastMaxVisibleCount = MaxVisibleCount;
                 lastCurrentPage = Pager.PageCurrent;
                 lastPageCount = Pager.PageCount;
+                lastHighLightPage = runningPageIndex;
 
                 footerPad = System.Drawing.Rectangle.Empty;
 

@@ -473,6 +473,7 @@ namespace TaskQueue.Monitor.Controls
 					gfx.DrawString(strInfo, ft, brsh, rcInfo, sformat);
 				}
 			}
+			sformat.Dispose();
 
 			gfx.Restore(gs);
 		}
@@ -779,6 +780,8 @@ namespace TaskQueue.Monitor.Controls
 		{
 			DetailPanel dlg = new DetailPanel(this.TaskInfo.Guid);
 			dlg.ShowDialog();
+			// A dialog shown modally is not disposed by closing it.
+			dlg.Dispose();
 			dlg = null;
 		}
 
@@ -862,8 +865,10 @@ namespace TaskQueue.Monitor.Controls
 					}
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				// The user is told why the task does not open.
+				MessageBox.Show(string.Format("Open: {0}", ex.Message), "Warning");
 			}
 			finally
 			{
@@ -923,8 +928,10 @@ namespace TaskQueue.Monitor.Controls
 					}
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
+				// The user is told why the task does not open.
+				MessageBox.Show(string.Format("Open: {0}", ex.Message), "Warning");
 			}
 			finally
 			{

@@ -18,8 +18,8 @@ namespace TaskQueue.Monitor.Controls
             public int bottom;
         }
         /// <summary>
-        /// Mirrors the shell APPBARDATA layout field for field; cbSize is left at zero in every
-        /// call here.
+        /// Mirrors the shell APPBARDATA layout field for field; cbSize is set to the struct's size
+        /// before every call, as the shell asks.
         /// </summary>
         private struct APPBARDATA
         {
@@ -175,6 +175,7 @@ namespace TaskQueue.Monitor.Controls
         private static void GetTaskBarInfo(out TaskBarEdge taskBarEdge, out int height, out bool autoHide)
         {
             APPBARDATA abd = new APPBARDATA();
+            abd.cbSize = Marshal.SizeOf(abd);
             // Outputs start as bottom, zero and not hidden, so an unknown edge or state returns
             // these defaults.
             height = 0;
@@ -211,6 +212,7 @@ namespace TaskQueue.Monitor.Controls
             // A fresh struct is passed so nothing from the position query carries into the state
             // query.
             abd = new APPBARDATA();
+            abd.cbSize = Marshal.SizeOf(abd);
             // For this message the state comes back as the return value, not inside the struct.
             uint infoReturned = SHAppBarMessage((int)ABMsg.ABM_GETSTATE, ref abd);
             // Any value other than the four listed leaves autoHide false.

@@ -40,9 +40,11 @@ namespace TaskQueue.Monitor.Controls
         {
             this.control = control;
             // Each instance subscribes once here; the subscription lasts until UnRegister runs,
-            // either called directly or from the finalizer.
+            // called directly or when the control is disposed. The static event holds the
+            // instance, so the finalizer would not run before that.
             TaskQueueController.NewTaskInfo += new TaskInfosHandlerSync(OnNewTaskInfoSafe);
             h += newTaskInfo;
+            control.Disposed += (sender, e) => UnRegister();
         }
         /// <summary>
         /// 同步器析构，取消对监听的响应
