@@ -16,6 +16,7 @@ namespace TaskQueue.Monitor.Tests
         static HttpTests()
         {
             File.WriteAllText(Path.Combine(DocRoot, "a  b.txt"), "two spaces");
+            File.WriteAllBytes(Path.Combine(DocRoot, "large.dcm"), new byte[8 << 20]);
             Directory.CreateDirectory(Path.Combine(DocRoot, "sub"));
             HttpServer.ServerStart("127.0.0.1", Port, DocRoot);
         }
@@ -53,9 +54,19 @@ namespace TaskQueue.Monitor.Tests
         }
 
         [Fact]
-        public void AFolderIsForbiddenAndTheServerGoesOn()
+        public void AFolderOrAClientThatResetsItsConnectionLeavesTheServerRunning()
         {
             Assert.StartsWith("HTTP/1.0 403", Get("GET /sub HTTP/1.0\r\n\r\n"));
+
+            using (var client = new TcpClient("127.0.0.1", Port))
+            {
+                byte[] bytes = Encoding.ASCII.GetBytes("GET /large.dcm HTTP/1.0\r\n\r\n");
+                client.GetStream().Write(bytes, 0, bytes.Length);
+                client.GetStream().Read(new byte[16], 0, 16);
+                client.LingerState = new LingerOption(true, 0);
+            }
+            System.Threading.Thread.Sleep(500);
+
             Assert.StartsWith("HTTP/1.0 200 OK", Get("GET /a%20%20b.txt HTTP/1.0\r\n\r\n"));
         }
 
