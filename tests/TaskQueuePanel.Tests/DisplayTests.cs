@@ -101,6 +101,15 @@ namespace TaskQueue.Monitor.Tests
             Assert.Equal(2, told);
         }
 
+        /// <summary>Waiting macros, newest last, with the one at index running Working.</summary>
+        static TaskInfos Running(int count, int running)
+        {
+            var infos = new TaskInfos();
+            for (int i = 0; i < count; i++)
+                infos.Infos.Add(Info("job " + i, "Macro", i == running ? TaskStatus.Working : TaskStatus.Waiting, TaskPriority.Medium, count - i));
+            return infos;
+        }
+
         class ListUnderTest : TQList
         {
             public IPager PublicPager { get { return this.Pager; } }
@@ -114,10 +123,7 @@ namespace TaskQueue.Monitor.Tests
             {
                 form.Controls.Add(list);
                 form.Show();
-                var infos = new TaskInfos();
-                for (int i = 0; i < 30; i++)
-                    infos.Infos.Add(Info("job " + i, "Macro", i == 25 ? TaskStatus.Working : TaskStatus.Waiting, TaskPriority.Medium, 30 - i));
-                list.SetTaskList(infos);
+                list.SetTaskList(Running(30, 25));
                 Assert.Equal(3, list.PublicPager.PageCount);
                 list.PublicPager.SelectPage(0);
 
@@ -125,14 +131,6 @@ namespace TaskQueue.Monitor.Tests
 
                 Assert.Equal(2, list.PublicPager.PageCurrent);
             }
-        }
-
-        static TaskInfos Running(int count, int running)
-        {
-            var infos = new TaskInfos();
-            for (int i = 0; i < count; i++)
-                infos.Infos.Add(Info("job " + i, "Macro", i == running ? TaskStatus.Working : TaskStatus.Waiting, TaskPriority.Medium, count - i));
-            return infos;
         }
 
         [Fact]
