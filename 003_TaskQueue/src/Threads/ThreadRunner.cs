@@ -18,8 +18,7 @@ namespace TaskQueue.Threads
       // A null runnable is silently ignored here, whereas the constructor throws for it.
       if (runnable == null)
         return;
-      TaskQueue.Threads.ThreadRunner runner = new TaskQueue.Threads.ThreadRunner(runnable);
-      runner.RunAsync(priority);
+      new ThreadRunner(runnable).RunAsync(priority);
     }
 
     public static void RunAsync(IRunnable runnable)

@@ -145,8 +145,7 @@ namespace TaskQueue.Utils
     /// <returns>if success return a new instance of Type T</returns>
     public static T ParseXml(string xml)
     {
-      T returnData;
-      returnData = default(T);
+      T returnData = default(T);
 
       // Any parse failure is written to the console and default(T) is returned, so callers cannot
       // tell bad XML from a null result.

@@ -68,7 +68,7 @@ namespace TaskQueue.Utils
         doc.XmlResolver = null;
         doc.LoadXml(xml);
         // Any parse error leaves an empty result instead of a partial one.
-        nv = Exctract(doc.DocumentElement);
+        nv = Extract(doc.DocumentElement);
       }
       catch (Exception ex)
       {
@@ -76,13 +76,13 @@ namespace TaskQueue.Utils
       }
       return nv; 
     }
-    private static StringArgs Exctract(XmlNode node)
+    private static StringArgs Extract(XmlNode node)
     {
       StringArgs nv = new StringArgs();
-      Exctract(ref nv, node);
+      Extract(ref nv, node);
       return nv;
     }
-    private static void Exctract(ref StringArgs nv, XmlNode node)
+    private static void Extract(ref StringArgs nv, XmlNode node)
     {
       if (node == null)
         return;
@@ -116,7 +116,7 @@ namespace TaskQueue.Utils
         }
         else
         {
-          Exctract(ref nv, item);
+          Extract(ref nv, item);
         }
       }
     }
