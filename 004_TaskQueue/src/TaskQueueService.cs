@@ -93,7 +93,7 @@ namespace TaskQueue
             get { lock( taskQueueSyncRoot ) queueController = queueController ?? new TaskQueueController(); return queueController; }
         }
 
-        private SafeBloolean pluginsReady = new SafeBloolean( false );
+        private SafeBoolean pluginsReady = new SafeBoolean( false );
         public bool PluginsReady
         {
             get { return pluginsReady; }

@@ -104,7 +104,7 @@ namespace TaskQueue.Monitor
 		{
           instance = null;
           instanceLocker = new Object();
-          isRunning = new SafeBloolean(false);
+          isRunning = new SafeBoolean(false);
           syncRoot = new object();
           yieldTime = new SafeInteger(100);
           refreshTaskInfosLocker = new object();
@@ -641,7 +641,7 @@ namespace TaskQueue.Monitor
         {
             isRunning.Value = false;
         }
-		static TaskQueue.Common.Utils.SafeBloolean isRunning;
+		static TaskQueue.Common.Utils.SafeBoolean isRunning;
 		
 		[MethodImpl(MethodImplOptions.Synchronized)]
         bool SetRunningAtomic()

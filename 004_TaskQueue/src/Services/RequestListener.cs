@@ -39,7 +39,7 @@ namespace TaskQueue.Services
             this.ServiceReady = false;
         }
 
-        SafeBloolean isReady = new SafeBloolean(false);
+        SafeBoolean isReady = new SafeBoolean(false);
         public bool ServiceReady
         {
             get { return isReady && server.IsRunning; }

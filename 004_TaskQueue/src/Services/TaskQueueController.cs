@@ -62,7 +62,7 @@ namespace TaskQueue.Services
             get { return runner.IsRunning; }
         }
 
-        TaskQueue.Common.Utils.SafeBloolean isReady = new TaskQueue.Common.Utils.SafeBloolean(false);
+        TaskQueue.Common.Utils.SafeBoolean isReady = new TaskQueue.Common.Utils.SafeBoolean(false);
         public bool ServiceReady
         {
             get { return isReady; }

@@ -21,7 +21,7 @@ namespace TaskQueue.Services
 
         static TaskQueueSchema taskQueueSchema = new TaskQueueSchema();
 
-        TaskQueue.Common.Utils.SafeBloolean isReady = new TaskQueue.Common.Utils.SafeBloolean(false);
+        TaskQueue.Common.Utils.SafeBoolean isReady = new TaskQueue.Common.Utils.SafeBoolean(false);
 
         public TaskQueueStorage()
         {

@@ -14,7 +14,7 @@ namespace TaskQueue.Services
     {
         XmlRpcServer server;
 
-        private SafeBloolean isReady = new SafeBloolean( false );
+        private SafeBoolean isReady = new SafeBoolean( false );
 
 
 

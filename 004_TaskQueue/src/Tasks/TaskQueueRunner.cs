@@ -35,8 +35,8 @@ namespace TaskQueue.Tasks
        // Used to ask for the end
         readonly EventWaitHandle runOver = new AutoResetEvent(true);
         readonly EventWaitHandle jobToDo = new ManualResetEvent(false);
-        readonly SafeBloolean isRunning = new SafeBloolean(false);
-        readonly SafeBloolean isCanceling = new SafeBloolean(false);
+        readonly SafeBoolean isRunning = new SafeBoolean(false);
+        readonly SafeBoolean isCanceling = new SafeBoolean(false);
         readonly SafeDouble progress = new SafeDouble(0.0);
 
 

@@ -85,7 +85,7 @@ namespace TaskQueue.Network.Tcp {
 			this.port = port;
 		}
 
-		private Common.Utils.SafeBloolean isRunning = new Common.Utils.SafeBloolean(false);
+		private Common.Utils.SafeBoolean isRunning = new Common.Utils.SafeBoolean(false);
 		public bool IsRunning {
 			get {
 				return this.isRunning.Value;

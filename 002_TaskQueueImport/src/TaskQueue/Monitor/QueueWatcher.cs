@@ -123,21 +123,21 @@ namespace TaskQueue.Monitor
         /// <summary>
         /// These flags are read and written by both the caller's thread and the pool thread.
         /// </summary>
-        private TaskQueue.Common.Utils.SafeBloolean isRunning = new TaskQueue.Common.Utils.SafeBloolean(false);
+        private TaskQueue.Common.Utils.SafeBoolean isRunning = new TaskQueue.Common.Utils.SafeBoolean(false);
         public bool IsRunning
         {
             get { return isRunning.Value; }
             set { isRunning.Value = value; }
         }
 
-        private TaskQueue.Common.Utils.SafeBloolean stopDeamon = new TaskQueue.Common.Utils.SafeBloolean(false);
+        private TaskQueue.Common.Utils.SafeBoolean stopDeamon = new TaskQueue.Common.Utils.SafeBoolean(false);
         public bool StopDeamon
         {
             get { return stopDeamon.Value; }
             set { stopDeamon.Value = value; }
         }
 
-        private TaskQueue.Common.Utils.SafeBloolean taskQueueReady = new TaskQueue.Common.Utils.SafeBloolean(false);
+        private TaskQueue.Common.Utils.SafeBoolean taskQueueReady = new TaskQueue.Common.Utils.SafeBoolean(false);
         public bool TaskQueueReady
         {
             get { return taskQueueReady.Value; }

@@ -43,9 +43,9 @@ namespace TaskQueue.Common.Utils
       return src.Value;
     }
   }
-	public class SafeBloolean : SafeValue<bool>
+	public class SafeBoolean : SafeValue<bool>
 	{
-		public SafeBloolean( bool value ) :
+		public SafeBoolean( bool value ) :
 			base()
 		{
 			Value = value;

@@ -20,7 +20,7 @@ namespace TaskQueue.Interface.Plugins
         private string pluginName = string.Empty;
         private TaskQueueDatabase.pluginparamtype taskParam;
         private SafeString param = new SafeString();
-        private SafeBloolean cancel = new SafeBloolean( false );
+        private SafeBoolean cancel = new SafeBoolean( false );
 
         /// <summary>
         /// Creates a TaskQueue.Interface.Plugins.GenericTask

@@ -37,9 +37,9 @@ namespace TaskQueue.Common.Utils
     }
   }
 
-  public class SafeBloolean : SafeValue<bool>
+  public class SafeBoolean : SafeValue<bool>
   {
-    public SafeBloolean(bool value)
+    public SafeBoolean(bool value)
     {
       this.Value = value;
     }
