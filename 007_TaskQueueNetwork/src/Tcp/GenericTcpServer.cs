@@ -77,7 +77,7 @@ namespace TaskQueue.Network.Tcp {
 		}
 		#endregion
 
-		#region Opration Controll
+		#region Operation Control
 		private string hostName = "localhost";
 		private int port = 54321;
 		public GenericTcpServer(string hostName, int port) {

@@ -23,11 +23,10 @@ namespace TaskQueue.Network.Udp {
         /// 0x1A2B gives "1A2B": the high byte comes first.
         /// </summary>
         public static string ToHexaString(ushort val) {
-            byte valLow = (byte)(val & 0xff); ;
-            byte valHi = (byte)((val >> 8) & 0xff); ;
+            byte valLow = (byte)(val & 0xff);
+            byte valHi = (byte)((val >> 8) & 0xff);
 
-            byte[] bytes;
-            bytes = new byte[] { valHi, valLow };
+            byte[] bytes = new byte[] { valHi, valLow };
             return BitConverter.ToString(bytes).Replace("-","");
         }
 
@@ -40,8 +39,7 @@ namespace TaskQueue.Network.Udp {
             byte val2 = (byte)((val >> 16) & 0xffU);
             byte val3 = (byte)((val >> 24) & 0xffU);
 
-            byte[] bytes;
-            bytes = new byte[] { val3, val2, val1, val0 };
+            byte[] bytes = new byte[] { val3, val2, val1, val0 };
             return BitConverter.ToString(bytes).Replace("-", "");
         }
     }

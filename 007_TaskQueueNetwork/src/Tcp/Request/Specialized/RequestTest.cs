@@ -45,7 +45,7 @@ namespace TaskQueue.Network.Tcp.Request.Specialized {
             }
         }
 
-		private Specialized.RequestCommand command = Network.Tcp.Request.Specialized.RequestCommand.Unkown;
+		private RequestCommand command = RequestCommand.Unkown;
         [System.Xml.Serialization.XmlIgnore()]
 		public RequestCommand Command {
 			get{
