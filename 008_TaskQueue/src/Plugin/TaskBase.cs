@@ -86,7 +86,7 @@ namespace TaskQueue.Plugin {
 		}
 		
 		/// <summary>
-		/// Every progress report also raises RUN status, but only when a progress handler is
+		/// Every progress report also raises Working status, but only when a progress handler is
 		/// attached. Without one, no status is sent either.
 		/// </summary>
 		public void FireProgress(double progress) {
@@ -150,7 +150,7 @@ namespace TaskQueue.Plugin {
 		}
 
 		/// <summary>
-		/// Only setting true raises CANCELING. Clearing the flag raises no status.
+		/// Only setting true raises Canceling. Clearing the flag raises no status.
 		/// </summary>
 		public bool Cancel {
 			get { return this.cancelSync.Cancel; }

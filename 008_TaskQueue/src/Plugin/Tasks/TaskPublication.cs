@@ -51,10 +51,9 @@ namespace TaskQueue.Plugin.Tasks {
 				}
 			}
 			catch(Exception ex) {
-				TraceLog.WriteError(0,0,"TaskPublication", string.Format("TaskPublication failed. Catch exception: {0}", ex.Message.ToString()));
+				TraceLog.WriteError(0,0,"TaskPublication", string.Format("TaskPublication failed. Catch exception: {0}", ex.Message));
 				FireStatusChanged(TaskStatusInternal.Error);
-				TaskException te = new TaskException(ex.Message, 1);
-				throw te;
+				throw new TaskException(ex.Message, 1);
 			}
 
 			FireProgress(1.0);
@@ -90,7 +89,7 @@ namespace TaskQueue.Plugin.Tasks {
 			foreach (DirectoryInfo objSourceSubDir in objSourceDir.GetDirectories())
 			{
 				String sSubDir = Path.Combine(objTargetDir.ToString(), objSourceSubDir.Name);
-				CopyDirectoryContents(objSourceSubDir.FullName.ToString(), sSubDir);
+				CopyDirectoryContents(objSourceSubDir.FullName, sSubDir);
 			}
 			//// Copy each files 
 			foreach (FileInfo objSourceFile in objSourceDir.GetFiles())
@@ -121,7 +120,7 @@ namespace TaskQueue.Plugin.Tasks {
 					{
 						throw; 
 					}
-					TraceLog.WriteWarning(0,0,"TaskPublication", string.Format("Failed to move directory. Retry in {0} ms", timeout.ToString() ));
+					TraceLog.WriteWarning(0,0,"TaskPublication", string.Format("Failed to move directory. Retry in {0} ms", timeout));
 					retryCount -- ; 
 					Thread.Sleep(timeout);
 					timeout *= 10;		

@@ -8,13 +8,13 @@ namespace TaskQueue.Plugin.Utils {
 
 		//Send event only when progress change above this trigger
 		//We'll notify on increments of 0.5%
-		const double PROGRESS_CHANGE_THREASHOLD = 0.005f;
+		const double PROGRESS_CHANGE_THRESHOLD = 0.005f;
 
 		/// <summary>
 		/// Starts at 1 so no event fires before Reset is called or a value of 0 or below comes in.
 		/// </summary>
 		private double dLastProgress = 1 ; 
-		private double dProgressStep = PROGRESS_CHANGE_THREASHOLD ; 
+		private double dProgressStep = PROGRESS_CHANGE_THRESHOLD ; 
 
 		//Important part of the code!!! all our events should be generated after the initial start of the task.. 
 		public ProgressHelper()
