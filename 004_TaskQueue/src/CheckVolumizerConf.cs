@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 
 using TaskQueue.Utils;
 using TaskQueue.Common.Utils;
+using TaskQueue.Core;
 
 
 
@@ -42,7 +43,7 @@ namespace TaskQueue
             catch
             {
                 ret = 1;
-                TraceLog.WriteCritical( 10100, 1, "Plugin Initialization failed", "No Cuda capabilities found" );
+                TraceLog.WriteCritical( (int)MessageId.Services, (int)Verbose.V1, "Plugin Initialization failed", "No Cuda capabilities found" );
             }
             finally
             {

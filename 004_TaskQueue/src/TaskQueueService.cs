@@ -8,6 +8,7 @@ using TaskQueue.Utils;
 
 using TaskQueue.Threads;
 using TaskQueue.Common.Utils;
+using TaskQueue.Core;
 using TaskQueue.Services;
 
 
@@ -138,7 +139,7 @@ namespace TaskQueue
                 }
             }
             
-            TraceLog.WriteInformation( 10101, 0, "TaskQueueService", "TaskQueueService Started" );
+            TraceLog.WriteInformation( (int)MessageId.ServiceStart, (int)Verbose.V0, "TaskQueueService", "TaskQueueService Started" );
         }
 
         public void Stop()
@@ -173,7 +174,7 @@ namespace TaskQueue
             }
             
 
-            TraceLog.WriteInformation( 10102, 0, "TaskQueueService", "TaskQueueService Stopped" );
+            TraceLog.WriteInformation( (int)MessageId.ServiceStop, (int)Verbose.V0, "TaskQueueService", "TaskQueueService Stopped" );
         }
 
         public bool ServiceReady
@@ -189,13 +190,13 @@ namespace TaskQueue
         public void Suspend()
         {
             serviceResumables.Suspend();
-            TraceLog.WriteInformation( 10103, 0, "TaskQueueService", "Suspended TaskQueueService" );
+            TraceLog.WriteInformation( (int)MessageId.ServiceSuspend, (int)Verbose.V0, "TaskQueueService", "Suspended TaskQueueService" );
         }
 
         public void Resume()
         {
             serviceResumables.Resume();
-            TraceLog.WriteInformation( 10104, 0, "TaskQueueService", "Resumed TaskQueueService" );
+            TraceLog.WriteInformation( (int)MessageId.ServiceResume, (int)Verbose.V0, "TaskQueueService", "Resumed TaskQueueService" );
         }
 
         #endregion

@@ -1,5 +1,6 @@
 using System;
 using TaskQueue.Common.Utils;
+using TaskQueue.Core;
 
 namespace TaskQueue.Requests
 {
@@ -27,11 +28,11 @@ namespace TaskQueue.Requests
 
 			if (request != null)
 			{
-				TraceLog.WriteVerbose(10204, 1, "MacroRequest: Macro Created", macro.Name);
+				TraceLog.WriteVerbose((int)MessageId.RequestMacro, (int)Verbose.V1, "MacroRequest: Macro Created", macro.Name);
 			}
 			else
 			{
-				TraceLog.WriteWarning(10204, 1, "MacroRequest: Unknown Macro", macro.Name);
+				TraceLog.WriteWarning((int)MessageId.RequestMacro, (int)Verbose.V1, "MacroRequest: Unknown Macro", macro.Name);
 			}
 
 			return request;

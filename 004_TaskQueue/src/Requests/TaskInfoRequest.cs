@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using TaskQueue.Common.Utils;
+using TaskQueue.Core;
 using TaskQueue.Response;
 using TaskQueue.Utils;
 using Task = TaskQueue.Response.Task;
@@ -99,11 +100,11 @@ namespace TaskQueue.Requests
 		{
 			TaskQueueDatabase.tabletypeTaskTableTask volumeTask = null;
 
-			TraceLog.WriteInformation(10200, 0, "TaskInfoRequest", string.Format("Receive TaskInfoCommand standard (progId={0})", progId));
+			TraceLog.WriteInformation((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", string.Format("Receive TaskInfoCommand standard (progId={0})", progId));
 
 			if (progId >= 100)
 			{
-				TraceLog.WriteError(10200, 0, "TaskInfoRequest", "Command failed: invalid program ID");
+				TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: invalid program ID");
 				return "Invalid ProgId";
 			}
 
@@ -119,7 +120,7 @@ namespace TaskQueue.Requests
 					volumeTask = VolumizerRequest.CreateTaskReconstruction(sourceDir, temporaryDirectory, true);
 					if (volumeTask == null)
 					{
-						TraceLog.WriteError(10200, 0, "TaskInfoRequest", "Command failed: create Reconstruction task failed");
+						TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: create Reconstruction task failed");
 						return "Invalid TaskInfo";
 					}
 					taskList.Add(volumeTask);
@@ -136,7 +137,7 @@ namespace TaskQueue.Requests
 							volumeTask = VolumizerRequest.CreateTaskReconstruction(dir, temporaryDirectory, true);
 							if (volumeTask == null)
 							{
-								TraceLog.WriteError(10200, 0, "TaskInfoRequest", "Command failed: create Reconstruction task failed");
+								TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: create Reconstruction task failed");
 								return "Invalid TaskInfo";
 							}
 							taskList.Add(volumeTask);
@@ -148,7 +149,7 @@ namespace TaskQueue.Requests
 							volumeTask = StitcherRequest.CreateTaskStitcher(stitchTasks, temporaryDirectory);
 							if (volumeTask == null)
 							{
-								TraceLog.WriteError(10200, 0, "TaskInfoRequest", "Command failed: create Stitch task failed");
+								TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: create Stitch task failed");
 								return "Invalid TaskInfo";
 							}
 							taskList.Add(volumeTask);
@@ -156,20 +157,20 @@ namespace TaskQueue.Requests
 						break;
 					}
 				default:
-					TraceLog.WriteError(10200, 0, "TaskInfoRequest", "Command failed: invalid program ID");
+					TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: invalid program ID");
 					return "Invalid ProgId";
 			}
 
 			if (volumeTask == null)
 			{
-				TraceLog.WriteError(10200, 0, "TaskInfoRequest", "Command failed: create task failed");
+				TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: create task failed");
 				return "Invalid TaskInfo";
 			}
 
 			TaskQueueDatabase.tabletypeTaskTableTask publicationTask = PublicationRequest.CreateTaskPublication(Schema, volumeTask, destination, taskInfo.PriorityLevel, "");
 			if (publicationTask == null)
 			{
-				TraceLog.WriteError(10200, 0, "TaskInfoRequest", "Command failed: create Publication task failed");
+				TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: create Publication task failed");
 				return "Invalid TaskInfo";
 			}
 			taskList.Add(publicationTask);
@@ -183,7 +184,7 @@ namespace TaskQueue.Requests
 			TaskQueueDatabase.tabletypeTaskTableTask macro = Schema.CreateMacroTask(dependencies, taskInfo.PriorityLevel);
 			if (macro == null)
 			{
-				TraceLog.WriteError(10200, 0, "TaskInfoRequest", "Command failed: Failed to create Macro task");
+				TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: Failed to create Macro task");
 				return "Invalid TaskInfo";
 			}
 
@@ -195,11 +196,11 @@ namespace TaskQueue.Requests
 
 		private string ProcessTaskInfoCommand(Taskinfo taskInfo, int progId)
 		{
-			TraceLog.WriteInformation(10200, 0, "TaskInfoRequest", string.Format("Receive TaskInfoCommand without sequence (progId={0})", progId));
+			TraceLog.WriteInformation((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", string.Format("Receive TaskInfoCommand without sequence (progId={0})", progId));
 
 			if (progId < 100)
 			{
-				TraceLog.WriteError(10200, 0, "TaskInfoRequest", "Command failed: invalid program ID");
+				TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: invalid program ID");
 				return "Invalid ProgId";
 			}
 
@@ -236,7 +237,7 @@ namespace TaskQueue.Requests
 					volumeTask = VolumizerRequest.CreateTaskReconstruction(dir, temporaryDirectory, true);
 					if (volumeTask == null)
 					{
-						TraceLog.WriteError(10200, 0, "TaskInfoRequest", "Command failed: create Reconstruction task failed");
+						TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: create Reconstruction task failed");
 						return "Invalid TaskInfo";
 					}
 					taskList.Add(volumeTask);
@@ -249,7 +250,7 @@ namespace TaskQueue.Requests
 					volumeTask = StitcherRequest.CreateTaskStitcher(tasksToStitch, temporaryDirectory);
 					if (volumeTask == null)
 					{
-						TraceLog.WriteError(10200, 0, "TaskInfoRequest", "Command failed: create Stitch task failed");
+						TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: create Stitch task failed");
 						return "Invalid TaskInfo";
 					}
 
@@ -278,7 +279,7 @@ namespace TaskQueue.Requests
 				volumeTask = SegmentationRequest.CreateTaskSegmentation(prevTask, temporaryDirectory);
 				if (volumeTask == null)
 				{
-					TraceLog.WriteError(10200, 0, "TaskInfoRequest", "Command failed: create Segmentation task failed");
+					TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: create Segmentation task failed");
 					return "Invalid TaskInfo";
 				}
 
@@ -311,7 +312,7 @@ namespace TaskQueue.Requests
 				volumeTask = RegistrationRequest.CreateTaskRegistration(Schema, prevTaskList, temporaryDirectory);
 				if (volumeTask == null)
 				{
-					TraceLog.WriteError(10200, 0, "TaskInfoRequest", "Command failed: create Registration task failed");
+					TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: create Registration task failed");
 					return "Invalid TaskInfo";
 				}
 				taskList.Add(volumeTask);
@@ -319,7 +320,7 @@ namespace TaskQueue.Requests
 
 			if (volumeTask == null)
 			{
-				TraceLog.WriteError(10200, 0, "TaskInfoRequest", "Command failed: create task failed");
+				TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: create task failed");
 				return "Invalid TaskInfo";
 			}
 
@@ -327,7 +328,7 @@ namespace TaskQueue.Requests
 			volumeTask = PublicationRequest.CreateTaskPublication(Schema, volumeTask, destination, taskInfo.PriorityLevel, "");
 			if (volumeTask == null)
 			{
-				TraceLog.WriteError(10200, 0, "TaskInfoRequest", "Command failed: create Publication task failed");
+				TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: create Publication task failed");
 				return "Invalid TaskInfo";
 			}
 			taskList.Add(volumeTask);
@@ -342,7 +343,7 @@ namespace TaskQueue.Requests
 			volumeTask = Schema.CreateMacroTask(dependencies, taskInfo.PriorityLevel);
 			if (volumeTask == null)
 			{
-				TraceLog.WriteError(10200, 0, "TaskInfoRequest", "Command failed: Failed to create Macro task");
+				TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: Failed to create Macro task");
 				return "Invalid TaskInfo";
 			}
 
@@ -354,7 +355,7 @@ namespace TaskQueue.Requests
 
 		private string ProcessTaskInfoCommandSequence(Taskinfo taskInfo, int progId)
 		{
-			TraceLog.WriteInformation(10200, 0, "TaskInfoRequest", "Receive TaskInfoCommand with Sequence");
+			TraceLog.WriteInformation((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Receive TaskInfoCommand with Sequence");
 
 			DirectoryInfo sourceDir = new DirectoryInfo(taskInfo.Script.TaskQueue.Plugin.SourceDirectory.Path);
 			DirectoryInfo destination = new DirectoryInfo(taskInfo.Script.TaskQueue.Plugin.Output.Root);
@@ -362,7 +363,7 @@ namespace TaskQueue.Requests
 
 			if (!CheckTaskQueueSequence(sourceDir, taskInfo.Sequence))
 			{
-				TraceLog.WriteError(10200, 0, "TaskInfoRequest", "Command failed: invalid sequence");
+				TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: invalid sequence");
 				return "Invalid TaskInfoSequence";
 			}
 
@@ -416,13 +417,13 @@ namespace TaskQueue.Requests
 				}
 				else
 				{
-					TraceLog.WriteError(10205, 1, "RequestSequence: Unknown type of task", taskName);
+					TraceLog.WriteError((int)MessageId.RequestSequence, (int)Verbose.V1, "RequestSequence: Unknown type of task", taskName);
 					taskCreated = null;
 				}
 
 				if (taskCreated == null)
 				{
-					TraceLog.WriteError(10205, 0, "TaskInfoRequest", "Command failed: create task failed");
+					TraceLog.WriteError((int)MessageId.RequestSequence, (int)Verbose.V0, "TaskInfoRequest", "Command failed: create task failed");
 					return "Invalid TaskInfo";
 				}
 
@@ -440,7 +441,7 @@ namespace TaskQueue.Requests
 				taskCreated = PublicationRequest.CreateTaskPublication(Schema, taskCreated, destination, taskInfo.PriorityLevel, "");
 				if (taskCreated == null)
 				{
-					TraceLog.WriteError(10200, 0, "TaskInfoRequest", "Command failed: create Publication task failed");
+					TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: create Publication task failed");
 					return "Invalid TaskInfo";
 				}
 
@@ -456,7 +457,7 @@ namespace TaskQueue.Requests
 			taskCreated = Schema.CreateMacroTask(dependencies2, taskInfo.PriorityLevel);
 			if (taskCreated == null)
 			{
-				TraceLog.WriteError(10200, 0, "TaskInfoRequest", "Command failed: Failed to create Macro task");
+				TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: Failed to create Macro task");
 				return "Invalid TaskInfo";
 			}
 
@@ -488,7 +489,7 @@ namespace TaskQueue.Requests
 		{
 			if (sequence.NameValues.AllKeys.Length == 0)
 			{
-				TraceLog.WriteError(10205, 1, "RequestSequence", "No Task in sequence");
+				TraceLog.WriteError((int)MessageId.RequestSequence, (int)Verbose.V1, "RequestSequence", "No Task in sequence");
 				return false;
 			}
 
@@ -505,12 +506,12 @@ namespace TaskQueue.Requests
 				{
 					if (1 != taskDependancy.Length)
 					{
-						TraceLog.WriteError(10205, 1, "RequestSequence: Invalid list of parameters", taskNameObj);
+						TraceLog.WriteError((int)MessageId.RequestSequence, (int)Verbose.V1, "RequestSequence: Invalid list of parameters", taskNameObj);
 						return false;
 					}
 					if (!Directory.Exists(SourceDir.FullName + "\\" + taskDependancy[0]))
 					{
-						TraceLog.WriteError(10205, 1, "RequestSequence: Invalid directory in task definition", taskNameObj);
+						TraceLog.WriteError((int)MessageId.RequestSequence, (int)Verbose.V1, "RequestSequence: Invalid directory in task definition", taskNameObj);
 						return false;
 					}
 				}
@@ -528,14 +529,14 @@ namespace TaskQueue.Requests
 					{
 						if (!taskNameList.Contains(dependency))
 						{
-							TraceLog.WriteError(10205, 1, "RequestSequence: Dependancy error in task definition", taskNameObj);
+							TraceLog.WriteError((int)MessageId.RequestSequence, (int)Verbose.V1, "RequestSequence: Dependancy error in task definition", taskNameObj);
 							return false;
 						}
 					}
 				}
 				else
 				{
-					TraceLog.WriteError(10205, 1, "RequestSequence: Unknown type of task", taskNameObj);
+					TraceLog.WriteError((int)MessageId.RequestSequence, (int)Verbose.V1, "RequestSequence: Unknown type of task", taskNameObj);
 					return false;
 				}
 

@@ -8,6 +8,7 @@ using System.Xml;
 using System.Xml.Serialization;
 
 using TaskQueue.Common.Utils;
+using TaskQueue.Core;
 using TaskQueue.Database;
 using TaskQueue.Database.Tables;
 using TaskQueue.Information;
@@ -15,6 +16,7 @@ using TaskQueue.Network;
 using TaskQueue.Network.Tcp.Request.Specialized;
 using TaskQueue.Services;
 using TaskQueue.Utils;
+using MessageId = TaskQueue.Core.MessageId;
 using TaskQueueDatabase;
 
 namespace TaskQueue.Requests
@@ -787,7 +789,7 @@ namespace TaskQueue.Requests
             string response = string.Empty;
             try
             {
-                TraceLog.WriteVerbose(10201, 2, "TaskQueueRequestHandler", "Creating Request");
+                TraceLog.WriteVerbose((int)MessageId.RequestProcess, (int)Verbose.V2, "TaskQueueRequestHandler", "Creating Request");
                 IRequest req = null;
                 // The namespace is swapped on a shared static while the request is parsed, so both
                 // the swap and the restore are done under the shared lock. The restore runs even
@@ -814,13 +816,13 @@ namespace TaskQueue.Requests
                 response = req.Process(string.Empty);
                 if (response != null)
                 {
-                    TraceLog.WriteVerbose(10201, 3, "Xml Request", xmlRequest);
+                    TraceLog.WriteVerbose((int)MessageId.RequestProcess, 3, "Xml Request", xmlRequest);
                 }
 
             }
             catch (Exception ex)
             {
-                TraceLog.WriteError(10201, 1, "TaskQueueRequestHandler: Request Creation Error" , ex.Message);
+                TraceLog.WriteError((int)MessageId.RequestProcess, (int)Verbose.V1, "TaskQueueRequestHandler: Request Creation Error" , ex.Message);
                 RequestTest requestNotFound = RequestTest.FromCommand(RequestCommand.Unkown);
                 
                 Console.WriteLine(DataSerializer<RequestTest>.ToXml(requestNotFound));

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using TaskQueue.Network.Tcp.Request.Specialized;
 using TaskQueue.Common.Utils;
+using TaskQueue.Core;
 using TaskQueue.Services;
 using System.IO;
 
@@ -37,11 +38,11 @@ namespace TaskQueue.Requests
 
             if (request != null)
             {
-                TraceLog.WriteVerbose(10202, 1, "TaskQueueRequest: Command Created", string.Empty);
+                TraceLog.WriteVerbose((int)MessageId.RequestTaskQueue, (int)Verbose.V1, "TaskQueueRequest: Command Created", string.Empty);
             }
             else
             {
-                TraceLog.WriteWarning(10202, 1, "TaskQueueRequest: Failed to create command", string.Empty);
+                TraceLog.WriteWarning((int)MessageId.RequestTaskQueue, (int)Verbose.V1, "TaskQueueRequest: Failed to create command", string.Empty);
             }
 
             return request;

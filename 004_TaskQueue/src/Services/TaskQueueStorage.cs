@@ -3,6 +3,8 @@ using System.IO;
 
 using TaskQueue.Database;
 using TaskQueue.Common.Utils;
+using TaskQueue.Core;
+using MessageId = TaskQueue.Database.MessageId;
 
 using TaskQueueDatabase;
 
@@ -114,7 +116,7 @@ namespace TaskQueue.Services
             }
             catch
             {
-                TraceLog.WriteCritical(20102, 1, "TaskQueueStorage:Start", "Failed to load Schema from xml database -> destroy Database and restart from stratch");
+                TraceLog.WriteCritical((int)MessageId.TableLoad, (int)Verbose.V1, "TaskQueueStorage:Start", "Failed to load Schema from xml database -> destroy Database and restart from stratch");
 
                 //  Failed to load Schema from xml database
                 //  -> destroy Database and restart from stratch
@@ -125,13 +127,13 @@ namespace TaskQueue.Services
             }
 
             // Ready is set only after the schema has loaded.
-            TraceLog.WriteInformation(20102, 1, "TaskQueueStorage:Start", "TaskQueueStorage service is ready (Schema loaded)");
+            TraceLog.WriteInformation((int)MessageId.TableLoad, (int)Verbose.V1, "TaskQueueStorage:Start", "TaskQueueStorage service is ready (Schema loaded)");
             this.ServiceReady = true;
         }
 
         public void Stop()
         {
-            TraceLog.WriteInformation(20102, 1, "TaskQueueStorage:Stop", "TaskQueueStorage service is stopped");
+            TraceLog.WriteInformation((int)MessageId.TableLoad, (int)Verbose.V1, "TaskQueueStorage:Stop", "TaskQueueStorage service is stopped");
             taskQueueSchema.TaskCreated -= new TaskCreatedEvent(OnTaskCreated);
             taskQueueSchema.TaskModified -= new TaskModifiedEvent(OnTaskModified);
             this.ServiceReady = false;

@@ -6,6 +6,7 @@ using System.IO;
 
 using TaskQueue.Plugin;
 using TaskQueue.Common.Utils;
+using TaskQueue.Core;
 using TaskQueue.Interface.Plugins;
 using TaskQueue.XmlRpc;
 
@@ -307,9 +308,9 @@ namespace TaskQueue.Interface.Plugins
                     ExitCode = process.ExitCode;
                 }
                 if ( ExitCode == 0 )
-                    TraceLog.WriteVerbose( 10303, 1, "GenericTask: ExecuteProcess", "Finished" );
+                    TraceLog.WriteVerbose( (int)MessageId.TaskProcessing, (int)Verbose.V1, "GenericTask: ExecuteProcess", "Finished" );
                 else
-                    TraceLog.WriteError( 10303, 1, "GenericTask: ExecuteProcess", "Failed" );
+                    TraceLog.WriteError( (int)MessageId.TaskProcessing, (int)Verbose.V1, "GenericTask: ExecuteProcess", "Failed" );
 
                 ret = ExitCode;
 
@@ -319,7 +320,7 @@ namespace TaskQueue.Interface.Plugins
             }
             catch( Exception e )
             {
-                TraceLog.WriteCritical( 10303, 1, "GenericTask: ExecuteProcess", e.Message );
+                TraceLog.WriteCritical( (int)MessageId.TaskProcessing, (int)Verbose.V1, "GenericTask: ExecuteProcess", e.Message );
                 // Start or wait failures are reported with code -1, unlike exit codes, which come
                 // back through the return value.
                 throw new TaskException( e.Message, -1 );
