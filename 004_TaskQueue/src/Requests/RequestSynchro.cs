@@ -7,7 +7,7 @@ namespace TaskQueue.Requests
 	{
 		protected override ProcessCommand ProcessCommand
 		{
-			get { return new ProcessCommand( ProcessSyncho ); }
+			get { return new ProcessCommand( ProcessSynchro ); }
 		}
 
 		private IRequest prev = null;
@@ -19,7 +19,7 @@ namespace TaskQueue.Requests
 			this.next = next;
 		}
 
-		public string ProcessSyncho()
+		public string ProcessSynchro()
 		{
 			string ret = "RequestSynchro fails";
 			try

@@ -188,10 +188,10 @@ namespace TaskQueue.Requests
 				return "Invalid TaskInfo";
 			}
 
-			var task2 = new Task();
-			task2.TaskId = macro.Key;
+			var reply = new Task();
+			reply.TaskId = macro.Key;
 
-			return ResponseBuilder<Task>.Serialize("taskqueue", task2);
+			return ResponseBuilder<Task>.Serialize("taskqueue", reply);
 		}
 
 		private string ProcessTaskInfoCommand(Taskinfo taskInfo, int progId)
@@ -294,12 +294,11 @@ namespace TaskQueue.Requests
 				stitchedTask.Add(volumeTask.Key);
 			}
 
-			bool allResult = false;
-			allResult |= 103 == (int)progId;
-			allResult |= 104 == (int)progId;
-			allResult |= 203 == (int)progId;
-			allResult |= 204 == (int)progId;
-			bool generateRegistration = allResult;
+			bool generateRegistration = false;
+			generateRegistration |= 103 == progId;
+			generateRegistration |= 104 == progId;
+			generateRegistration |= 203 == progId;
+			generateRegistration |= 204 == progId;
 
 			if (generateRegistration)
 			{
@@ -347,10 +346,10 @@ namespace TaskQueue.Requests
 				return "Invalid TaskInfo";
 			}
 
-			Task task3 = new Task();
-			task3.TaskId = volumeTask.Key;
+			Task reply = new Task();
+			reply.TaskId = volumeTask.Key;
 
-			return ResponseBuilder<Task>.Serialize("taskqueue", task3);
+			return ResponseBuilder<Task>.Serialize("taskqueue", reply);
 		}
 
 		private string ProcessTaskInfoCommandSequence(Taskinfo taskInfo, int progId)
@@ -428,7 +427,7 @@ namespace TaskQueue.Requests
 				}
 
 				// Check if any publication has been added after the process
-				if (8197 == (int)taskCreated.Type)
+				if (TaskQueueDatabase.tasktypeenum.Publication == taskCreated.Type)
 				{
 					publicationAdded = true;
 				}
@@ -448,23 +447,23 @@ namespace TaskQueue.Requests
 				CreatedTasks.Add("Publication_0", taskCreated);
 			}
 
-			List<Guid> dependencies2 = new List<Guid>();
+			List<Guid> dependencies = new List<Guid>();
 			foreach (TaskQueueDatabase.tabletypeTaskTableTask task in CreatedTasks.Values)
 			{
-				dependencies2.Add(new Guid(task.Uid));
+				dependencies.Add(new Guid(task.Uid));
 			}
 
-			taskCreated = Schema.CreateMacroTask(dependencies2, taskInfo.PriorityLevel);
+			taskCreated = Schema.CreateMacroTask(dependencies, taskInfo.PriorityLevel);
 			if (taskCreated == null)
 			{
 				TraceLog.WriteError((int)MessageId.Requests, (int)Verbose.V0, "TaskInfoRequest", "Command failed: Failed to create Macro task");
 				return "Invalid TaskInfo";
 			}
 
-			Task task2 = new Task();
-			task2.TaskId = taskCreated.Key;
+			Task reply = new Task();
+			reply.TaskId = taskCreated.Key;
 
-			return ResponseBuilder<Task>.Serialize("taskqueue", task2);
+			return ResponseBuilder<Task>.Serialize("taskqueue", reply);
 		}
 
 		private string[] GetTaskNameListFromText(string text)
@@ -499,8 +498,8 @@ namespace TaskQueue.Requests
 			for (i = 0; i < sequence.NameValues.AllKeys.Length; i++)
 			{
 				string taskNameObj = sequence.NameValues.AllKeys[i];
-				string taskDEPObj = sequence.NameValues[taskNameObj];
-				string[] taskDependancy = GetTaskNameListFromText(taskDEPObj);
+				string taskDependencyText = sequence.NameValues[taskNameObj];
+				string[] taskDependancy = GetTaskNameListFromText(taskDependencyText);
 
 				if (taskNameObj.StartsWith("Volumizer"))
 				{

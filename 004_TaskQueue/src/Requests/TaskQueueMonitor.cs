@@ -120,7 +120,7 @@ namespace TaskQueue.Requests
         }
 
         /// <summary>
-        /// Lists MacroTask and ENGINETask entries, newest first, filtered by the union of the
+        /// Lists Macro and Plugin entries, newest first, filtered by the union of the
         /// requested statuses.
         /// </summary>
         string ProcessList()
@@ -227,9 +227,9 @@ namespace TaskQueue.Requests
                 }
                 // A clone is serialised rather than the stored object. Any placeholder built above
                 // is therefore never written into the schema.
-                TaskQueueDatabase.tabletypeInfoTableInfoDicomInformation information_clone = i.Information.Clone();
+                TaskQueueDatabase.tabletypeInfoTableInfoDicomInformation informationClone = i.Information.Clone();
 
-                Response = ResponseBuilder<TaskQueueDatabase.tabletypeInfoTableInfoDicomInformation>.Serialize("taskqueue", information_clone);
+                Response = ResponseBuilder<TaskQueueDatabase.tabletypeInfoTableInfoDicomInformation>.Serialize("taskqueue", informationClone);
             }
             return Response;
         }
@@ -387,7 +387,7 @@ namespace TaskQueue.Requests
 
         /// <summary>
         /// Progress runs from 0.0 to 1.0. A macro task recurses through its parents. A Done or Error
-        /// task counts as 1.0, meaning finished. A Started task reads the shared CurrentProgress, and
+        /// task counts as 1.0, meaning finished. A Working task reads the shared CurrentProgress, and
         /// every other status counts as 0.
         /// </summary>
         double GetTaskProgress(TaskQueueDatabase.tabletypeTaskTableTask t)
@@ -396,7 +396,7 @@ namespace TaskQueue.Requests
 
             if (t != null)
             {
-                if ((int)TaskQueueDatabase.tasktypeenum.Macro == (int)t.Type)
+                if (TaskQueueDatabase.tasktypeenum.Macro == t.Type)
                 {
                     progress = this.GetMacroTaskProgress(t);
                 }
@@ -410,7 +410,7 @@ namespace TaskQueue.Requests
                             break;
 
                         case TaskQueueDatabase.taskstatusenum.Working:
-                            // CurrentProgress is one static value, so every Started task reports
+                            // CurrentProgress is one static value, so every Working task reports
                             // the same number.
                             progress = CurrentProgress;
                             break;
@@ -419,7 +419,7 @@ namespace TaskQueue.Requests
                             break;
                     }
                 }
-                // A task still Started is capped at 0.999, so a client never sees completion
+                // A task still Working is capped at 0.999, so a client never sees completion
                 // before the status changes.
                 if (TaskQueueDatabase.taskstatusenum.Working == t.Status)
                     progress = Math.Min(progress, 0.999);
@@ -429,7 +429,7 @@ namespace TaskQueue.Requests
         }
 
         /// <summary>
-        /// Replies with -1 when the task is unknown or Removed. TaskProgress.Create is called even
+        /// Replies with -1 when the task is unknown or Deleted. TaskProgress.Create is called even
         /// when t is null.
         /// </summary>
         string ProcessProgress()
@@ -469,16 +469,15 @@ namespace TaskQueue.Requests
             {
                 // Rounds to two decimals before storing, for example 0.4567 becomes 0.46. Format
                 // and Parse both use the current culture, so the decimal separator round-trips.
-                string doubleToBeConvert = String.Format("{0:0.00}", value);
-                currentProgress.Value = Double.Parse(doubleToBeConvert);
+                currentProgress.Value = Double.Parse(String.Format("{0:0.00}", value));
             }
         }
 
         /// <summary>
-        /// Only ENGINERegistrationTask entries have a public output path. Any other type, or a
+        /// Only Registration entries have a public output path. Any other type, or a
         /// missing task, gives an empty string.
         /// </summary>
-        string GetPublicOuputpath(Guid guid)
+        string GetPublicOutputPath(Guid guid)
         {
             string fileName = string.Empty;
 
@@ -517,7 +516,7 @@ namespace TaskQueue.Requests
                                 {
                                     foreach (TaskQueueDatabase.taskcollectionParent p in dependency.Parents.Parent)
                                     {
-                                        string fileName = GetPublicOuputpath(p.Key);
+                                        string fileName = GetPublicOutputPath(p.Key);
 
                                         if (fileName != string.Empty)
                                         {
@@ -528,7 +527,7 @@ namespace TaskQueue.Requests
                             }
                             break;
                         default:
-                            string name = GetPublicOuputpath(t.Key);
+                            string name = GetPublicOutputPath(t.Key);
                             if (name != string.Empty)
                             {
                                 fileNames.Add(name);
@@ -604,8 +603,8 @@ namespace TaskQueue.Requests
 
 
         /// <summary>
-        /// Marks the task Removed, after first doing the same for a macro task's parents. The rows
-        /// stay in the schema with the Removed status.
+        /// Marks the task Deleted, after first doing the same for a macro task's parents. The rows
+        /// stay in the schema with the Deleted status.
         /// </summary>
         string ProcessRemove()
         {

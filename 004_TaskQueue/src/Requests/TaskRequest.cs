@@ -321,7 +321,7 @@ namespace TaskQueue.Requests
         /// <param name="Output">Repertoire de sortie</param>
         /// <param name="Priority">Priorite de la tache</param>
         /// <returns></returns>
-        public static tabletypeTaskTableTask CreateTaskSegmentation(List<tabletypeTaskTableTask> segmentations, DirectoryInfo Output, taskpriorityenum Priority)
+        public static tabletypeTaskTableTask CreateTaskRegistration(List<tabletypeTaskTableTask> segmentations, DirectoryInfo Output, taskpriorityenum Priority)
         {
             return (CreateTaskRegistration(TaskQueueStorage.TaskQueueSchema, segmentations, Output, Priority));
         }
@@ -411,13 +411,13 @@ namespace TaskQueue.Requests
         public static tabletypeTaskTableTask CreateTaskSegmentation(TaskQueueSchema Schema, tabletypeTaskTableTask stitch, DirectoryInfo Output, taskpriorityenum priority)
         {
             // create task segmentation
-            pluginparamtype pluginparam2 = new pluginparamtype();
-            pluginparam2.Item = new pluginparamtypeSegment();
-            pluginparamtypeSegment plugParamSeg = pluginparam2.Segmentation;
+            pluginparamtype pluginparam = new pluginparamtype();
+            pluginparam.Item = new pluginparamtypeSegment();
+            pluginparamtypeSegment plugParamSeg = pluginparam.Segmentation;
             plugParamSeg.Segmentation = new segmentationtype();
             plugParamSeg.Version = "1.0";
             plugParamSeg.Command = "Segment"; // pour définir la ligne de commande en cas de soumission serveur-serveur
-            pluginparam2.Output.FullName = Output.FullName;
+            pluginparam.Output.FullName = Output.FullName;
 
             segmentationtype segmentation = plugParamSeg.Segmentation;
             segmentation.Volumes.Volume.Item = new volumeinputtask();
@@ -425,7 +425,7 @@ namespace TaskQueue.Requests
             volumeInputTask.Uid = stitch.Uid;
 
             // create task
-            tabletypeTaskTableTask taskSegmentation = Schema.CreateTaskSegmentation(pluginparam2, priority);
+            tabletypeTaskTableTask taskSegmentation = Schema.CreateTaskSegmentation(pluginparam, priority);
 
             //  update output task parameter
             pluginparamtype taskParams = Schema.FindTaskParams(taskSegmentation);
@@ -718,11 +718,9 @@ namespace TaskQueue.Requests
             lock (sync)
             {
                 int nDirName = GetNextDirSuffix(baseOutputDir, taskName);
-                string strNumber = String.Format("{0}", nDirName);
-                string strName = String.Format("{0}", taskName);
 
                 outputName = System.IO.Path.Combine(
-                   baseOutputDir.ToString(), strName + strNumber);
+                   baseOutputDir.ToString(), taskName + nDirName);
                 Directory.CreateDirectory(outputName);
             }
 

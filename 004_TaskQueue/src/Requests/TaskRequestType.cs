@@ -251,18 +251,18 @@ namespace TaskQueue.Requests
     {
         public static TaskQueueMagement Create(TaskQueueCommandSchema.commandtypeTaskQueue command)
         {
-            TaskQueueMagement rfy = null;
+            TaskQueueMagement request = null;
             if (command == null)
             {
-                return rfy;
+                return request;
             }
 
             if (TaskQueueMagement.SupportCommand(command.Command))
             {
-                rfy = new TaskQueueMagement(command);
+                request = new TaskQueueMagement(command);
             }
 
-            return rfy;
+            return request;
         }
 
         protected TaskQueueMagement(TaskQueueCommandSchema.commandtypeTaskQueue command)

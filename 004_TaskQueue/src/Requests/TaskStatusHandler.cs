@@ -50,7 +50,7 @@ namespace TaskQueue.Requests
                 {
                     if (ts != TaskQueueDatabase.taskstatusenum.All)
                     {
-                        TaskStatusInternal o = (TaskStatusInternal)((int)ts);
+                        TaskStatusInternal o = (TaskStatusInternal)ts;
                         // On the first value this assignment and the OR below give the same
                         // result.
                         if (status == (TaskStatusInternal)0)
@@ -61,7 +61,7 @@ namespace TaskQueue.Requests
                     }
                     else
                     {
-                        return (TaskStatusInternal)TaskStatusInternal.All;
+                        return TaskStatusInternal.All;
                     }
                 }
                 return status;

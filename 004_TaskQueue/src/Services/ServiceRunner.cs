@@ -107,8 +107,7 @@ namespace TaskQueue.Services
         {
             if( service is IResumable )
             {
-                var res = service as IResumable;
-                res.Suspend();
+                ( service as IResumable ).Suspend();
             }
         }
 
@@ -116,8 +115,7 @@ namespace TaskQueue.Services
         {
             if( service is IResumable )
             {
-                var res = service as IResumable;
-                res.Resume();
+                ( service as IResumable ).Resume();
             }
         }
 

@@ -27,7 +27,7 @@ namespace TaskQueue.XmlRpc
     public interface IRpcStatus
     {
         [XmlRpcMethod("TaskQueue.Progress.SendStatus")]
-        void SendStatus(string taskId, int satus);
+        void SendStatus(string taskId, int status);
     }
     public interface IRpcLog
     {

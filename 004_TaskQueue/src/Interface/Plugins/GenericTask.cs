@@ -72,8 +72,8 @@ namespace TaskQueue.Interface.Plugins
         {
             // The 64-bit host is used only on a 64-bit OS and when the plugin's _64 dll exists;
             // otherwise it falls back to the 32-bit pair.
-            var _startInfo = GetProcessInfo( pluginName, IsSystem64 && IsPlugin64, taskParam );
-            int ret = ExecuteProcess( _startInfo, true );
+            var startInfo = GetProcessInfo( pluginName, IsSystem64 && IsPlugin64, taskParam );
+            int ret = ExecuteProcess( startInfo, true );
 
             // A non-zero exit becomes CancelTaskException if Cancel was set, and TaskException
             // otherwise; both carry the exit code.
@@ -144,8 +144,7 @@ namespace TaskQueue.Interface.Plugins
                 }
                 if ( Status != null )
                 {
-                    TaskQueue.Interface.TaskStatusEventArgs s = new TaskQueue.Interface.TaskStatusEventArgs( TaskQueue.Interface.TaskStatusInternal.Working );
-                    Status( this, s );
+                    Status( this, new TaskQueue.Interface.TaskStatusEventArgs( TaskQueue.Interface.TaskStatusInternal.Working ) );
                 } 
             }
             catch
