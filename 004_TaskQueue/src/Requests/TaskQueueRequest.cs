@@ -138,7 +138,7 @@ namespace TaskQueue.Requests
             IRequest request = null;
             if (command.IsTaskQueue)
             {
-                request = TaskQueueMagement.Create(command.TaskQueue);
+                request = TaskQueueManagement.Create(command.TaskQueue);
                 if (request == null)
                 {
                     request = TaskQueueMonitor.Create(command.TaskQueue);
@@ -247,25 +247,25 @@ namespace TaskQueue.Requests
     /// Handles Resume, Suspend and Status; Create returns null for other commands, so CreateRequest
     /// can fall through to the monitor.
     /// </summary>
-    public class TaskQueueMagement : TaskQueueRequest, IRequest, IRequest<string, string>
+    public class TaskQueueManagement : TaskQueueRequest, IRequest, IRequest<string, string>
     {
-        public static TaskQueueMagement Create(TaskQueueCommandSchema.commandtypeTaskQueue command)
+        public static TaskQueueManagement Create(TaskQueueCommandSchema.commandtypeTaskQueue command)
         {
-            TaskQueueMagement request = null;
+            TaskQueueManagement request = null;
             if (command == null)
             {
                 return request;
             }
 
-            if (TaskQueueMagement.SupportCommand(command.Command))
+            if (TaskQueueManagement.SupportCommand(command.Command))
             {
-                request = new TaskQueueMagement(command);
+                request = new TaskQueueManagement(command);
             }
 
             return request;
         }
 
-        protected TaskQueueMagement(TaskQueueCommandSchema.commandtypeTaskQueue command)
+        protected TaskQueueManagement(TaskQueueCommandSchema.commandtypeTaskQueue command)
             : base(command)
         {
         }
