@@ -76,7 +76,7 @@ namespace TaskQueue.Tests
             tabletypeTaskTableTask part = schema.CreateTaskPublication(new pluginparamtype { Item = new pluginparamtypePublication() }, taskpriorityenum.High);
             tabletypeTaskTableTask macro = schema.CreateMacroTask(new List<Guid> { part.Key }, taskpriorityenum.High);
 
-            Assert.Equal(macro.Key, schema.FindMacroTaskof(part).Key);
+            Assert.Equal(macro.Key, schema.FindMacroTaskOf(part).Key);
         }
 
         [Fact]

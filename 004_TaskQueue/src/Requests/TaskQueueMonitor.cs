@@ -211,7 +211,7 @@ namespace TaskQueue.Requests
 
                 // When no info record exists, an empty one is used instead, so the reply always
                 // has a body for a known task.
-                TaskQueueDatabase.tabletypeInfoTableInfo i = TaskQueueStorage.TaskQueueSchema.FindTaskInfoByDependancies(t);
+                TaskQueueDatabase.tabletypeInfoTableInfo i = TaskQueueStorage.TaskQueueSchema.FindTaskInfoByDependencies(t);
                 if (i == null)
                 {
                     i = new TaskQueueDatabase.tabletypeInfoTableInfo();

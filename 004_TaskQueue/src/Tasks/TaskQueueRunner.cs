@@ -361,7 +361,7 @@ namespace TaskQueue.Tasks
             tabletypeTaskTableTask task = TaskQueueStorage.TaskQueueSchema.FindTask(taskguid);
             if (null == task || tasktypeenum.Macro != task.Type) return;
 
-            tabletypeInfoTableInfo taskinfo = TaskQueueStorage.TaskQueueSchema.FindTaskInfoByDependancies(task);
+            tabletypeInfoTableInfo taskinfo = TaskQueueStorage.TaskQueueSchema.FindTaskInfoByDependencies(task);
             string outputprefix = "unknown";
             // The folder name starts with family then given name, with "unknown" when no patient
             // information is present, and ends with the task uid so it is unique.

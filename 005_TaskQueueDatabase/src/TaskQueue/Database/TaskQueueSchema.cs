@@ -5,6 +5,7 @@ namespace TaskQueue.Database
     using System.Collections.Generic;
     using System.Diagnostics;
     using TaskQueue.Common.Utils;
+    using TaskQueue.Core;
     using System.Runtime.CompilerServices;
 
     [Serializable]
@@ -99,7 +100,7 @@ namespace TaskQueue.Database
             if (task == null)
                 return;
 
-            TraceLog.WriteInformation(20100, 0, "TaskQueueSchema", String.Format("task created: {0} ({1}))", task.Uid, task.Type.ToString()));
+            TraceLog.WriteInformation((int)MessageId.Tables, (int)Verbose.V0, "TaskQueueSchema", String.Format("task created: {0} ({1}))", task.Uid, task.Type.ToString()));
 
             if (TaskCreatedEvent == null)
                 return;
@@ -320,7 +321,7 @@ namespace TaskQueue.Database
 
         #endregion
 
-        #region TaskModifiedEven
+        #region TaskModifiedEvent
 
         private TaskModifiedEvent TaskModifiedEvent;
         public event TaskModifiedEvent TaskModified
@@ -342,7 +343,7 @@ namespace TaskQueue.Database
             if (task == null)
                 return;
 
-            TraceLog.WriteInformation(20100, 0, "TaskQueueSchema", String.Format(
+            TraceLog.WriteInformation((int)MessageId.Tables, (int)Verbose.V0, "TaskQueueSchema", String.Format(
                 "task changed: {0} ({1}) status={2} errorCode={3})", task.Uid, 
                 task.Type.ToString(), task.Status.ToString(), task.ErrorCode.ToString()));
 
@@ -462,7 +463,7 @@ namespace TaskQueue.Database
             // branch stops there because the macro type is excluded.
             if (task.Type != TaskQueueDatabase.tasktypeenum.Macro)
             {
-                TaskQueueDatabase.tabletypeTaskTableTask macro = this.FindMacroTaskof(task);
+                TaskQueueDatabase.tabletypeTaskTableTask macro = this.FindMacroTaskOf(task);
                 if (macro != null)
                 {
                     this.UpdateMacroTaskStatus(macro);
@@ -591,7 +592,7 @@ namespace TaskQueue.Database
         /// <summary>
         /// Finds the  TaskInfo object within this table by its Id in task dependancies.
         /// </summary>
-        public TaskQueueDatabase.tabletypeInfoTableInfo FindTaskInfoByDependancies(TaskQueueDatabase.tabletypeTaskTableTask task)
+        public TaskQueueDatabase.tabletypeInfoTableInfo FindTaskInfoByDependencies(TaskQueueDatabase.tabletypeTaskTableTask task)
         {
             TaskQueueDatabase.tabletypeInfoTableInfo taskInfo;
 
@@ -745,7 +746,7 @@ namespace TaskQueue.Database
         /// This returns the first macro whose parents include the given task, or null. A macro with
         /// no dependency entry is passed over; other lookup errors are swallowed and give null.
         /// </summary>
-        public TaskQueueDatabase.tabletypeTaskTableTask FindMacroTaskof(TaskQueueDatabase.tabletypeTaskTableTask task)
+        public TaskQueueDatabase.tabletypeTaskTableTask FindMacroTaskOf(TaskQueueDatabase.tabletypeTaskTableTask task)
         {
             TaskQueueDatabase.tabletypeTaskTableTask macroTask = null;
 
@@ -820,7 +821,7 @@ namespace TaskQueue.Database
              {
                  // The priority enum value is compared first, and the Date breaks ties, so the
                  // earliest task comes first.
-                 if ((int)t1.PriorityLevel == (int)t2.PriorityLevel)
+                 if (t1.PriorityLevel == t2.PriorityLevel)
                      return t1.Date.CompareTo(t2.Date);
                  return t1.PriorityLevel.CompareTo(t2.PriorityLevel);
              });
@@ -853,8 +854,7 @@ namespace TaskQueue.Database
         /// </summary>
         private bool IsTaskDependenciesDone(TaskQueueDatabase.tabletypeTaskTableTask task)
         {
-            TaskQueueDatabase.tabletypeDependencyTableDependency dependencies;
-            dependencies = dependencies = FindTaskDependency(task);
+            TaskQueueDatabase.tabletypeDependencyTableDependency dependencies = FindTaskDependency(task);
             if (dependencies != null && dependencies.Parents != null)
             {
                 foreach (TaskQueueDatabase.taskcollectionParent guid in dependencies.Parents.Parent)
@@ -897,7 +897,7 @@ namespace TaskQueue.Database
             }
             catch (Exception exe)
             {
-                TraceLog.WriteCritical(20001, 1, "TaskQueueSchema: TaskException", string.Format("Catch  an exception: {0}", exe.Message));
+                TraceLog.WriteCritical((int)MessageId.FatalError, (int)Verbose.V1, "TaskQueueSchema: TaskException", string.Format("Catch  an exception: {0}", exe.Message));
                 Console.WriteLine(exe.Message);
             }
 
@@ -933,8 +933,7 @@ namespace TaskQueue.Database
             // With no dependency entry or no parents, the macro stays Unknown with error 0.
             TaskQueueDatabase.taskstatusenum newStatus = TaskQueueDatabase.taskstatusenum.Unknown;
             int error = 0;
-            TaskQueueDatabase.tabletypeDependencyTableDependency dependencies;
-            dependencies = dependencies = FindTaskDependency(task);
+            TaskQueueDatabase.tabletypeDependencyTableDependency dependencies = FindTaskDependency(task);
             if (dependencies != null && dependencies.Parents != null)
             {
                 // Parents are folded into one status in list order. Working wins and ends the
@@ -945,14 +944,14 @@ namespace TaskQueue.Database
                 foreach (TaskQueueDatabase.taskcollectionParent guid in dependencies.Parents.Parent)
                 {
                     TaskQueueDatabase.tabletypeTaskTableTask t = this.FindTask(guid.Uid);
-                    Boolean b = false;
+                    Boolean stop = false;
                     // A parent that is no longer in the table makes the macro fail at once with
                     // error -1.
                     if (t == null)
                     {
                         newStatus = TaskQueueDatabase.taskstatusenum.Error;
                         error = -1;
-                        b = true;
+                        stop = true;
                     }
                     else
                     {
@@ -976,7 +975,7 @@ namespace TaskQueue.Database
                             case TaskQueueDatabase.taskstatusenum.Working:
                                 newStatus = t.Status;
                                 error = t.ErrorCode;
-                                b = true;
+                                stop = true;
                                 break;
                             case TaskQueueDatabase.taskstatusenum.Done:
                                 if (newStatus == TaskQueueDatabase.taskstatusenum.Unknown)
@@ -990,7 +989,7 @@ namespace TaskQueue.Database
                         }
                     }
 
-                    if (b == true)
+                    if (stop == true)
                         break;
                 }
             }
@@ -1001,7 +1000,7 @@ namespace TaskQueue.Database
         /// This deletes the task's output directory recursively, except for Publication tasks. I/O
         /// errors are ignored.
         /// </summary>
-        public void RemovePrivateTaskOuput(Guid taskId)
+        public void RemovePrivateTaskOutput(Guid taskId)
         {
             TaskQueueDatabase.tabletypeTaskTableTask task = this.FindTask(taskId);
 

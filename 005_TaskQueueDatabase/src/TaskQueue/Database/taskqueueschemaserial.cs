@@ -5,6 +5,7 @@ using System.Collections.Generic;
 
 using TaskQueueDatabase;
 using TaskQueue.Common.Utils;
+using TaskQueue.Core;
 using TaskQueue.Utils;
 
 
@@ -73,7 +74,7 @@ namespace TaskQueue.Database
 
             // Masking keeps only the TaskInfo bit, so combined values such as All also match; the
             // folder is created even when this table is not being saved.
-            if ((byte)TableName.TaskInfo == ((byte)tables & (byte)TableName.TaskInfo))
+            if (TableName.TaskInfo == (tables & TableName.TaskInfo))
             {
                 string file;
                 foreach (tabletypeInfoTableInfo info in schema.TaskInfos.Info)
@@ -97,7 +98,7 @@ namespace TaskQueue.Database
                 dir.Create();
             }
 
-            if ((byte)TableName.TaskParams == ((byte)tables & (byte)TableName.TaskParams))
+            if (TableName.TaskParams == (tables & TableName.TaskParams))
             {
                 string file;
                 foreach (pluginparamtype param in schema.TaskParams.Param)
@@ -119,7 +120,7 @@ namespace TaskQueue.Database
                 dir.Create();
             }
 
-            if ((byte)TableName.TaskDependencies == ((byte)tables & (byte)TableName.TaskDependencies))
+            if (TableName.TaskDependencies == (tables & TableName.TaskDependencies))
             {
                 string file;
                 foreach (tabletypeDependencyTableDependency dependency in schema.TaskDependencies.Dependency)
@@ -147,7 +148,7 @@ namespace TaskQueue.Database
                 // The task table is written only when the Task flag is set, but the detail tables
                 // are always passed the full key list, so the flags alone decide which folders are
                 // written.
-                if ((byte)TableName.Task == ((byte)tables & (byte)TableName.Task))
+                if (TableName.Task == (tables & TableName.Task))
                 {
                     SafeTableSerializer<tabletypeTaskTable>.SaveXml(tablefile.FullName, schema.Tasks);
                 }
@@ -209,9 +210,9 @@ namespace TaskQueue.Database
             }
             // created stays None when every folder was already there, so the log entry is written
             // only on a first run or after a folder was removed.
-            if ((byte)created > 0)
+            if (created != TableName.None)
             {
-                TraceLog.WriteInformation((int)MessageId.TableCreated, 2, "Tables Created", String.Format("Tables: {0}", created));
+                TraceLog.WriteInformation((int)MessageId.TableCreated, (int)Verbose.V2, "Tables Created", String.Format("Tables: {0}", created));
             }
 
             // Built here only so that a duplicate Guid throws as it does in SafeSave; the loop
@@ -235,7 +236,7 @@ namespace TaskQueue.Database
             foreach (Guid guid in tasks)
             {
                 //Task Info
-                if ((byte)TableName.TaskInfo == ((byte)tables & (byte)TableName.TaskInfo))
+                if (TableName.TaskInfo == (tables & TableName.TaskInfo))
                 {
                     dirInfo = new DirectoryInfo(Path.Combine(path, typeof(tabletypeInfoTable).Name));
                     file = Path.Combine(dirInfo.FullName, String.Format("{0}.xml", guid));
@@ -250,7 +251,7 @@ namespace TaskQueue.Database
                 }
 
                 //Task Parameters
-                if ((byte)TableName.TaskParams == ((byte)tables & (byte)TableName.TaskParams))
+                if (TableName.TaskParams == (tables & TableName.TaskParams))
                 {
                     dirInfo = new DirectoryInfo(Path.Combine(path, typeof(tabletypeParamTable).Name));
                     file = Path.Combine(dirInfo.FullName, String.Format("{0}.xml", guid));
@@ -264,7 +265,7 @@ namespace TaskQueue.Database
                 }
 
                 //Task Dependencies
-                if ((byte)TableName.TaskDependencies == ((byte)tables & (byte)TableName.TaskDependencies))
+                if (TableName.TaskDependencies == (tables & TableName.TaskDependencies))
                 {
                     dirInfo = new DirectoryInfo(Path.Combine(path, typeof(tabletypeDependencyTable).Name));
                     file = Path.Combine(dirInfo.FullName, String.Format("{0}.xml", guid));
@@ -283,7 +284,7 @@ namespace TaskQueue.Database
         /// </summary>
         public static TaskQueueSchema LoadAll(TaskQueueSchema schema, string path, string prefix)
         {
-            TraceLog.WriteInformation((int)MessageId.TableLoad, 1, "TaskQueueSchema:Load", "Start loading database");
+            TraceLog.WriteInformation((int)MessageId.TableLoad, (int)Verbose.V1, "TaskQueueSchema:Load", "Start loading database");
 
             schema.Clear();
 
@@ -327,7 +328,7 @@ namespace TaskQueue.Database
                             }
                             catch
                             {
-                                TraceLog.WriteError((int)MessageId.TableLoad, 0, "TaskQueueSchema loading", String.Format("Failed to load TaskDependencies for task {0}", task.Key.ToString()));
+                                TraceLog.WriteError((int)MessageId.TableLoad, (int)Verbose.V0, "TaskQueueSchema loading", String.Format("Failed to load TaskDependencies for task {0}", task.Key.ToString()));
                                 schema.ChangeTaskStatus(task.Key, taskstatusenum.Error, (int)MessageId.TableLoad);                               
                             }
 
@@ -337,7 +338,7 @@ namespace TaskQueue.Database
                             }
                             catch
                             {
-                                TraceLog.WriteError((int)MessageId.TableLoad, 0, "TaskQueueSchema loading", String.Format("Failed to load TaskParams for task {0}", task.Key.ToString()));
+                                TraceLog.WriteError((int)MessageId.TableLoad, (int)Verbose.V0, "TaskQueueSchema loading", String.Format("Failed to load TaskParams for task {0}", task.Key.ToString()));
                                 schema.ChangeTaskStatus(task.Key, taskstatusenum.Error, (int)MessageId.TableLoad);
                             }
 
@@ -423,7 +424,7 @@ namespace TaskQueue.Database
 
             int countmacro = schema.CountPendingTasks(tasktypeenum.Macro, taskstatusenum.All);
             int countplugin = schema.CountPendingTasks(tasktypeenum.Plugin, taskstatusenum.All);
-            TraceLog.WriteInformation((int)MessageId.TableLoad, 1, "TaskQueueSchema:Load", String.Format("Schema loaded: {0} macro task(s), {1} plugin task(s)", countmacro, countplugin));
+            TraceLog.WriteInformation((int)MessageId.TableLoad, (int)Verbose.V1, "TaskQueueSchema:Load", String.Format("Schema loaded: {0} macro task(s), {1} plugin task(s)", countmacro, countplugin));
 
             return schema;
         }
@@ -437,29 +438,29 @@ namespace TaskQueue.Database
 
             foreach (Guid t in trash)
             {
-                string uid = String.Empty;
+                string fileName = String.Empty;
 
                 // Each task's private output and its three detail files, with their backups, are
                 // removed before the task table entry, and the table is saved last. If this stops
                 // part way, the table still lists the task.
-                schema.RemovePrivateTaskOuput(t);
+                schema.RemovePrivateTaskOutput(t);
 
                 {
-                    uid = GetTaskInfoEntryFileName(path, t);
+                    fileName = GetTaskInfoEntryFileName(path, t);
 
-                    SafeTableSerializer<tabletypeInfoTableInfoDicomInformation>.RemoveEntryAndBackup(uid);
+                    SafeTableSerializer<tabletypeInfoTableInfoDicomInformation>.RemoveEntryAndBackup(fileName);
                 }
 
                 {
-                    uid = GetTaskParamEntryFileName(path, t);
+                    fileName = GetTaskParamEntryFileName(path, t);
 
-                    SafeTableSerializer<pluginparamtype>.RemoveEntryAndBackup(uid);
+                    SafeTableSerializer<pluginparamtype>.RemoveEntryAndBackup(fileName);
                 }
 
                 {
-                    uid = GetTaskDependencyEntryFileName(path, t);
+                    fileName = GetTaskDependencyEntryFileName(path, t);
 
-                    SafeTableSerializer<tabletypeDependencyTableDependency>.RemoveEntryAndBackup(uid);
+                    SafeTableSerializer<tabletypeDependencyTableDependency>.RemoveEntryAndBackup(fileName);
                 }
             }
 
@@ -509,14 +510,14 @@ namespace TaskQueue.Database
 
         public static string GetTaskParamEntryFileName(string path, Guid taskId)
         {
-            string taskinfodir = GetTaskParamTableDirectory(path);
-            return Path.Combine(taskinfodir, String.Format("{0}.xml", taskId));
+            string taskparamdir = GetTaskParamTableDirectory(path);
+            return Path.Combine(taskparamdir, String.Format("{0}.xml", taskId));
         }
 
         public static string GetTaskDependencyEntryFileName(string path, Guid taskId)
         {
-            string taskinfodir = GetTaskDependencyTableDirectory(path);
-            return Path.Combine(taskinfodir, String.Format("{0}.xml", taskId));
+            string taskdependencydir = GetTaskDependencyTableDirectory(path);
+            return Path.Combine(taskdependencydir, String.Format("{0}.xml", taskId));
         }
     }
 
