@@ -75,11 +75,11 @@ namespace TaskQueueDatabase
         /// Builds publication arguments and, when the task has at least one parent, takes
         /// PluginInputPath from the first parent's output only.
         /// </summary>
-        public static string ToXmlArgs(StringArgs args, pluginparamtypePublication reconstruction, Guid taskId)
+        public static string ToXmlArgs(StringArgs args, pluginparamtypePublication publication, Guid taskId)
         {
             args = args ?? new StringArgs();
 
-            args["OutputPrefixName"] = reconstruction.Publicer.Init.OutputPrefixName;
+            args["OutputPrefixName"] = publication.Publicer.Init.OutputPrefixName;
 
             tabletypeTaskTableTask task = Schema.FindTask(taskId);
             tabletypeDependencyTableDependency dependency = Schema.FindTaskDependency(task);

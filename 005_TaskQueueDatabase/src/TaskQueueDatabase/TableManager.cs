@@ -101,10 +101,10 @@ namespace TaskQueueDatabase
     {
     }
 
-    public void Register(MissingEntryDelegate missingTaskInfo)
+    public void Register(MissingEntryDelegate missingEntry)
     {
-      if (this.h == null)
-        this.h = missingTaskInfo;
+      if (this.missingEntry == null)
+        this.missingEntry = missingEntry;
     }
 
     [XmlIgnore]
@@ -120,28 +120,28 @@ namespace TaskQueueDatabase
       }
     }
 
-    private MissingEntryDelegate h;
+    private MissingEntryDelegate missingEntry;
 
     public event MissingEntryDelegate MissingEntry
     {
       [MethodImpl(MethodImplOptions.Synchronized)]
       add
       {
-        this.h += value;
+        this.missingEntry += value;
       }
       [MethodImpl(MethodImplOptions.Synchronized)]
       remove
       {
-        this.h -= value;
+        this.missingEntry -= value;
       }
     }
 
     public void FireMissingEntry(Guid key)
     {
-      if (this.h == null)
+      if (this.missingEntry == null)
         return;
       try
-      { this.h(this.Table, key); }
+      { this.missingEntry(this.Table, key); }
       catch (Exception ex)
       { 
         Console.WriteLine(ex.StackTrace); 
@@ -182,10 +182,9 @@ namespace TaskQueueDatabase
 
 	  	lock (this.syncRoot)
 	  	{
-        T Table = this.Table;
 				foreach (E entry in entries)
 				{
-  				Table.InsertEntry(entry);
+  				this.Table.InsertEntry(entry);
 				}
       }
       ResetFinder();
@@ -213,8 +212,7 @@ namespace TaskQueueDatabase
           T table = this.Table;
           if (table.Entries.Count > 0)
           {
-            T Table = this.Table;
-            id = Table.Entries[this.Table.Entries.Count - 1].Key;
+            id = table.Entries[table.Entries.Count - 1].Key;
           }
         }
         return id;
@@ -247,9 +245,7 @@ namespace TaskQueueDatabase
 
     public E FindById(Guid key)
     {
-      E task;
-
-      task = default(E);
+      E task = default(E);
 
       lock (this.syncRoot)
       {

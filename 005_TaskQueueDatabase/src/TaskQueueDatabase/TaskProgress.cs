@@ -15,12 +15,11 @@ namespace TaskQueueDatabase
     /// </summary>
     public static TaskProgress Create(tabletypeTaskTableTask task, double progress)
     {
-      TaskProgress p = new TaskProgress()
+      return new TaskProgress()
       {
         Uid = task.Uid,
         Progress = progress
       };
-      return p;
     }
 
     private string uId = string.Empty;
@@ -61,12 +60,11 @@ namespace TaskQueueDatabase
     /// </summary>
     public static TaskSubType Create(tabletypeTaskTableTask task, SubTypeEnum subType)
     {
-      TaskSubType p = new TaskSubType()
+      return new TaskSubType()
       {
         Uid = task.Uid,
         subType = subType
       };
-      return p;
     }
     private string uId = string.Empty;
 
