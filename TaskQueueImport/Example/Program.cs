@@ -16,12 +16,12 @@ static class Program
         watcher.WatchQueueAsync();
         if (!ready.WaitOne(TimeSpan.FromSeconds(30)))
         {
-            watcher.StopDeamon = true;
+            watcher.StopDaemon = true;
             Console.WriteLine("The task queue does not answer.");
             return 1;
         }
 
-        Console.WriteLine("Queue status: {0}", TaskQueueMangement.Status);
+        Console.WriteLine("Queue status: {0}", TaskQueueManagement.Status);
         var pending = new XmlDocument();
         pending.LoadXml(TaskQueueMonitor.PendingTasks);
         foreach (XmlElement listed in pending.GetElementsByTagName("Task"))

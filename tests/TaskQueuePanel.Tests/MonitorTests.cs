@@ -68,14 +68,14 @@ namespace TaskQueue.Monitor.Tests
         {
             try
             {
-                TaskQueueMangement.Suspend();
+                TaskQueueManagement.Suspend();
                 Assert.Equal(TaskQueueStatus.Suspended, TaskQueueController.Singleton.TaskQueueStatus);
-                TaskQueueMangement.Resume();
+                TaskQueueManagement.Resume();
                 Assert.Equal(TaskQueueStatus.Active, TaskQueueController.Singleton.TaskQueueStatus);
             }
             finally
             {
-                TaskQueueMangement.Resume();
+                TaskQueueManagement.Resume();
             }
         }
 
@@ -95,14 +95,14 @@ namespace TaskQueue.Monitor.Tests
             DirectoryInfo job = JobFolder("Fail^Fred");
             try
             {
-                TaskQueueMangement.Suspend();
+                TaskQueueManagement.Suspend();
                 TaskQueueAPI.AddReconstruction(job);
                 Guid macro = Job("Fail Fred").Guid;
                 Directory.Delete(Path.Combine(job.FullName, "scan"), true);
-                TaskQueueMangement.Resume();
+                TaskQueueManagement.Resume();
                 WaitFor(ti => ti.Guid == macro && ti.TaskStatus == TaskStatus.Error);
 
-                TaskQueueMangement.Suspend();
+                TaskQueueManagement.Suspend();
                 TaskQueueController.Singleton.TaskResume(macro);
                 Assert.Equal(TaskStatus.Waiting, Refresh().Infos.Single(ti => ti.Guid == macro).TaskStatus);
 
@@ -111,7 +111,7 @@ namespace TaskQueue.Monitor.Tests
             }
             finally
             {
-                TaskQueueMangement.Resume();
+                TaskQueueManagement.Resume();
             }
         }
 

@@ -348,7 +348,7 @@ namespace TaskQueue.Monitor
 				{
 					try
 					{
-						switch( TaskQueueMangement.Status )
+						switch( TaskQueueManagement.Status )
 						{
 							case "Ok"   : result = TaskQueueStatus.Active;   break;
 							case "Pause": result = TaskQueueStatus.Suspended; break;
@@ -833,7 +833,7 @@ namespace TaskQueue.Monitor
             
             TaskQueueImport.Data.Task task = new TaskQueueImport.Data.Task();
             task.Uid = id;
-            string xmlDependencies = TaskQueueMonitor.GetTaskDependancies(task);
+            string xmlDependencies = TaskQueueMonitor.GetTaskDependencies(task);
             xmlDependencies = xmlDependencies.Replace("\"trophy\"", "\"\"");
 
             XmlDocument doc = new XmlDocument();

@@ -9,7 +9,7 @@ namespace TaskQueue.Monitor
 
         public TaskQueueEvents()
         {
-            TaskQueueImport.Api.TaskQueueManagment.StartServices();
+            TaskQueueImport.Api.TaskQueueManagement.StartServices();
             TaskQueueImport.Callback.CallbackHandler.Register(OnCall);
             taskQueueCB.Register( TaskQueueCallback.ReconstructionCallback.Callback );
         }
@@ -23,7 +23,7 @@ namespace TaskQueue.Monitor
 
         public void Dispose()
         {
-            TaskQueueImport.Api.TaskQueueManagment.StopServices();
+            TaskQueueImport.Api.TaskQueueManagement.StopServices();
             taskQueueCB.UnRegister( TaskQueueCallback.ReconstructionCallback.Callback );
             TaskQueueImport.Callback.CallbackHandler.UnRegister(OnCall);
             taskQueueCB.Dispose();

@@ -56,7 +56,6 @@ namespace TaskQueueImport
         {
           Marshal.WriteByte(xml, bytes.Length, 0);
           Marshal.Copy(bytes, 0, xml, bytes.Length);
-          Marshal.WriteByte(xml, bytes.Length, 0);
           Api.TaskQueueXml.SetXml(hxml, xml);
         }
         finally

@@ -441,10 +441,10 @@ namespace TaskQueue.Monitor.Controls
 				switch(lastTaskQueueStatus)
 				{
 					case TaskQueueStatus.Active:
-						TaskQueueMangement.Suspend(); // -> suspended
+						TaskQueueManagement.Suspend(); // -> suspended
 						break;
 					case TaskQueueStatus.Suspended:
-						TaskQueueMangement.Resume(); // -> active
+						TaskQueueManagement.Resume(); // -> active
 						break;
 				}
 

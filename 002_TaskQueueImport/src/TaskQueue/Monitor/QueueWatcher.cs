@@ -5,7 +5,7 @@ using System.Threading;
 namespace TaskQueue.Monitor
 {
     /// <summary>
-    /// Polls the queue status on a thread-pool thread until a reply arrives or StopDeamon is set,
+    /// Polls the queue status on a thread-pool thread until a reply arrives or StopDaemon is set,
     /// then raises QueueReady.
     /// </summary>
     public class QueueWatcher
@@ -62,7 +62,7 @@ namespace TaskQueue.Monitor
         #endregion
 
 
-        #region Thead sage call
+        #region Thread safe call
         /// <summary>
         /// This is used to hide the IAAsyncCall interface to the caller
         /// </summary>
@@ -102,9 +102,9 @@ namespace TaskQueue.Monitor
         private void WatchQueue()
         {
             IsRunning = true;
-            // Polls every 500 ms. Setting StopDeamon ends the loop within one interval plus one
+            // Polls every 500 ms. Setting StopDaemon ends the loop within one interval plus one
             // status call.
-            while (!StopDeamon)
+            while (!StopDaemon)
             {
                 if (FetchTaskQueueReady())
                     break;
@@ -113,7 +113,7 @@ namespace TaskQueue.Monitor
                 Thread.Sleep(500);
             }
             IsRunning = false;
-            // Raised both when the queue answers and when StopDeamon ends the loop; TaskQueueReady
+            // Raised both when the queue answers and when StopDaemon ends the loop; TaskQueueReady
             // tells the two apart.
             FireQueueReady();
         }
@@ -130,11 +130,11 @@ namespace TaskQueue.Monitor
             set { isRunning.Value = value; }
         }
 
-        private TaskQueue.Common.Utils.SafeBoolean stopDeamon = new TaskQueue.Common.Utils.SafeBoolean(false);
-        public bool StopDeamon
+        private TaskQueue.Common.Utils.SafeBoolean stopDaemon = new TaskQueue.Common.Utils.SafeBoolean(false);
+        public bool StopDaemon
         {
-            get { return stopDeamon.Value; }
-            set { stopDeamon.Value = value; }
+            get { return stopDaemon.Value; }
+            set { stopDaemon.Value = value; }
         }
 
         private TaskQueue.Common.Utils.SafeBoolean taskQueueReady = new TaskQueue.Common.Utils.SafeBoolean(false);
@@ -147,7 +147,7 @@ namespace TaskQueue.Monitor
         {
             // Ready means the status command returned any non-empty reply, not that the reply says
             // Ok.
-            taskQueueReady.Value = String.Empty != TaskQueueMangement.Status;
+            taskQueueReady.Value = String.Empty != TaskQueueManagement.Status;
             return taskQueueReady.Value;
         }
 
@@ -163,7 +163,7 @@ namespace TaskQueue.Monitor
                 try
                 {
                     if (TaskQueueReady)
-                        retval = "Ok" == TaskQueueMangement.Status;
+                        retval = "Ok" == TaskQueueManagement.Status;
                 }
                 catch
                 {

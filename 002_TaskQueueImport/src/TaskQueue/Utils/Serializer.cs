@@ -308,8 +308,7 @@ namespace TaskQueue.Utils
         #region Prepare result
             if (null != default(T))
             {
-                T nil = default(T);
-                result = nil;
+                result = default(T);
             }
             else
             {

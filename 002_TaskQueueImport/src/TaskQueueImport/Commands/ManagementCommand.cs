@@ -1,7 +1,7 @@
 namespace TaskQueueImport.Commands
 {
     /// <summary>
-    /// Each getter calls XmlComandsHelper.GetFileContent on every access, so this class holds no
+    /// Each getter calls XmlCommandsHelper.GetFileContent on every access, so this class holds no
     /// command text of its own.
     /// </summary>
     public static class ManagementCommand
@@ -12,7 +12,7 @@ namespace TaskQueueImport.Commands
         {
             get
             {
-                return XmlComandsHelper.GetFileContent("QueueResume.xml");
+                return XmlCommandsHelper.GetFileContent("QueueResume.xml");
             }
         }
 
@@ -20,7 +20,7 @@ namespace TaskQueueImport.Commands
         {
             get
             {
-                return XmlComandsHelper.GetFileContent("QueueSuspend.xml");
+                return XmlCommandsHelper.GetFileContent("QueueSuspend.xml");
             }
         }
 
@@ -28,7 +28,7 @@ namespace TaskQueueImport.Commands
         {
             get
             {
-                return XmlComandsHelper.GetFileContent("QueueStatus.xml");
+                return XmlCommandsHelper.GetFileContent("QueueStatus.xml");
             }
         }
 

@@ -12,51 +12,51 @@ namespace TaskQueueImport.Commands
     /// <summary>
     /// If the template file is missing or unreadable, the value is an empty string.
     /// </summary>
-    public static string PendingTasks { get { return XmlComandsHelper.GetFileContent("GetPendingTasks.xml"); } }
+    public static string PendingTasks { get { return XmlCommandsHelper.GetFileContent("GetPendingTasks.xml"); } }
 
     public static string GetTaskInfo(Data.Task task){ return GetTaskInfo(task.Uid); }
     public static string GetTaskInfo(Guid taskId)
     {
-      string cmd = XmlComandsHelper.GetFileContent("GetTaskInfo.xml");
+      string cmd = XmlCommandsHelper.GetFileContent("GetTaskInfo.xml");
       // Guid.ToString() gives the "D" format, so the template must hold the placeholder in that
       // same lowercase, hyphenated form.
-      return XmlComandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), taskId.ToString());
+      return XmlCommandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), taskId.ToString());
     }
 
     public static string GetTaskStatus(Data.Task task)
     {
-      string cmd = XmlComandsHelper.GetFileContent("GetTaskStatus.xml");
-      return XmlComandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), task.Uid.ToString());
+      string cmd = XmlCommandsHelper.GetFileContent("GetTaskStatus.xml");
+      return XmlCommandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), task.Uid.ToString());
     }
 
     public static string GetTaskProgress(Data.Task task)
     {
-      string cmd = XmlComandsHelper.GetFileContent("GetTaskProgress.xml");
-      return XmlComandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), task.Uid.ToString());
+      string cmd = XmlCommandsHelper.GetFileContent("GetTaskProgress.xml");
+      return XmlCommandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), task.Uid.ToString());
     }
 
     public static string GetTaskOutputPath(Data.Task task)
     {
-      string cmd = XmlComandsHelper.GetFileContent("GetTaskOutputPath.xml");
-      return XmlComandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), task.Uid.ToString());
+      string cmd = XmlCommandsHelper.GetFileContent("GetTaskOutputPath.xml");
+      return XmlCommandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), task.Uid.ToString());
     }
 
     public static string TaskResume(Data.Task task)
     {
-      string cmd = XmlComandsHelper.GetFileContent("TaskResume.xml");
-      return XmlComandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), task.Uid.ToString());
+      string cmd = XmlCommandsHelper.GetFileContent("TaskResume.xml");
+      return XmlCommandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), task.Uid.ToString());
     }
 
     public static string TaskRemove(Data.Task task)
     {
-      string cmd = XmlComandsHelper.GetFileContent("TaskRemove.xml");
-      return XmlComandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), task.Uid.ToString());
+      string cmd = XmlCommandsHelper.GetFileContent("TaskRemove.xml");
+      return XmlCommandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), task.Uid.ToString());
     }
 
-    public static string GetTaskDependancies(Data.Task task)
+    public static string GetTaskDependencies(Data.Task task)
     {
-      string cmd = XmlComandsHelper.GetFileContent("GetTaskDependencies.xml");
-      return XmlComandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), task.Uid.ToString());
+      string cmd = XmlCommandsHelper.GetFileContent("GetTaskDependencies.xml");
+      return XmlCommandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), task.Uid.ToString());
     }
   }
 }

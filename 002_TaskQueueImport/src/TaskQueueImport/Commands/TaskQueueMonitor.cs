@@ -7,7 +7,7 @@ namespace TaskQueueImport.Commands
 
   /// <summary>
   /// Sends commands to the native queue and returns the reply XML as text. Every call holds
-  /// TaskQueueMangement.SyncRoot so that only one native call runs at a time from this process.
+  /// TaskQueueManagement.SyncRoot so that only one native call runs at a time from this process.
   /// </summary>
   public class TaskQueueMonitor
   {
@@ -59,9 +59,9 @@ namespace TaskQueueImport.Commands
       return TaskQueueXml.FromString(MonitorCommand.TaskRemove(task));
     }
 
-    static TaskQueueXml GetTaskDependanciesXml(Task task)
+    static TaskQueueXml GetTaskDependenciesXml(Task task)
     {
-      return TaskQueueXml.FromString(MonitorCommand.GetTaskDependancies(task));
+      return TaskQueueXml.FromString(MonitorCommand.GetTaskDependencies(task));
     }
     #endregion
 
@@ -76,7 +76,7 @@ namespace TaskQueueImport.Commands
         string xml = string.Empty;
         try
         {
-          lock (TaskQueueMangement.SyncRoot)
+          lock (TaskQueueManagement.SyncRoot)
           {
             using (TaskQueueXml pipe = PendingTasksXml)
             {
@@ -100,7 +100,7 @@ namespace TaskQueueImport.Commands
       string xml = string.Empty;
       try
       {
-        lock (TaskQueueMangement.SyncRoot)
+        lock (TaskQueueManagement.SyncRoot)
         {
           using (TaskQueueXml pipe = GetTaskInfoXml(taskId))
           {
@@ -120,7 +120,7 @@ namespace TaskQueueImport.Commands
       string xml = string.Empty;
       try
       {
-        lock (TaskQueueMangement.SyncRoot)
+        lock (TaskQueueManagement.SyncRoot)
         {
           using (TaskQueueXml pipe = GetTaskStatusXml(task))
           {
@@ -140,7 +140,7 @@ namespace TaskQueueImport.Commands
       string xml = string.Empty;
       try
       {
-        lock (TaskQueueMangement.SyncRoot)
+        lock (TaskQueueManagement.SyncRoot)
         {
           using (TaskQueueXml pipe = GetTaskProgressXml(task))
           {
@@ -160,7 +160,7 @@ namespace TaskQueueImport.Commands
       string xml = string.Empty;
       try
       {
-        lock (TaskQueueMangement.SyncRoot)
+        lock (TaskQueueManagement.SyncRoot)
         {
           using (TaskQueueXml pipe = GetTaskOutputPathXml(task))
           {
@@ -180,7 +180,7 @@ namespace TaskQueueImport.Commands
       string xml = string.Empty;
       try
       {
-        lock (TaskQueueMangement.SyncRoot)
+        lock (TaskQueueManagement.SyncRoot)
         {
           using (TaskQueueXml pipe = TaskResumeXml(task))
           {
@@ -200,7 +200,7 @@ namespace TaskQueueImport.Commands
       string xml = string.Empty;
       try
       {
-        lock (TaskQueueMangement.SyncRoot)
+        lock (TaskQueueManagement.SyncRoot)
         {
           using (TaskQueueXml pipe = TaskRemoveXml(task))
           {
@@ -218,14 +218,14 @@ namespace TaskQueueImport.Commands
     /// <summary>
     /// Calls the native dependent-task-list entry point.
     /// </summary>
-    public static string GetTaskDependancies(Task task)
+    public static string GetTaskDependencies(Task task)
     {
       string xml = string.Empty;
       try
       {
-        lock (TaskQueueMangement.SyncRoot)
+        lock (TaskQueueManagement.SyncRoot)
         {
-          using (TaskQueueXml pipe = GetTaskDependanciesXml(task))
+          using (TaskQueueXml pipe = GetTaskDependenciesXml(task))
           {
             using (TaskQueueXml res = TaskQueueXml.FromHandle(Api.TaskQueueMonitor.GetTaskDependentTaskList(pipe)))
             {

@@ -63,9 +63,7 @@ namespace TaskQueueImport.Data
         {
             get
             {
-                DicomInformation empty = new DicomInformation();
-
-                return empty;
+                return new DicomInformation();
             }
         }
         #endregion
@@ -129,8 +127,7 @@ namespace TaskQueueImport.Data
         {
             get
             {
-                Sex sex = new Sex();
-                return sex;
+                return new Sex();
             }
         }
         #endregion
@@ -222,8 +219,7 @@ namespace TaskQueueImport.Data
         {
             get
             {
-                Name empty = new Name();
-                return empty;
+                return new Name();
             }
         }
         #endregion
@@ -309,9 +305,7 @@ namespace TaskQueueImport.Data
         {
             get
             {
-                Patient empty = new Patient();
-
-                return empty;
+                return new Patient();
             }
         }
         #endregion
@@ -375,9 +369,7 @@ namespace TaskQueueImport.Data
         {
             get
             {
-                Study empty = new Study();
-
-                return empty;
+                return new Study();
             }
         }
         #endregion
@@ -426,9 +418,7 @@ namespace TaskQueueImport.Data
         {
             get
             {
-                Modality empty = new Modality();
-
-                return empty;
+                return new Modality();
             }
         }
         #endregion
@@ -495,8 +485,7 @@ namespace TaskQueueImport.Data
         {
             get
             {
-                Series empty = new Series();
-                return empty;
+                return new Series();
             }
         }
         #endregion
@@ -543,9 +532,7 @@ namespace TaskQueueImport.Data
         {
             get
             {
-                Equipement empty = new Equipement();
-
-                return empty;
+                return new Equipement();
             }
         }
         #endregion
@@ -594,9 +581,7 @@ namespace TaskQueueImport.Data
         {
             get
             {
-                Class empty = new Class();
-
-                return empty;
+                return new Class();
             }
         }
         #endregion
@@ -646,9 +631,7 @@ namespace TaskQueueImport.Data
         {
             get
             {
-                Transfersyntax empty = new Transfersyntax();
-
-                return empty;
+                return new Transfersyntax();
             }
         }
         #endregion
@@ -694,9 +677,7 @@ namespace TaskQueueImport.Data
         {
             get
             {
-                Number empty = new Number();
-
-                return empty;
+                return new Number();
             }
         }
         #endregion
@@ -774,9 +755,7 @@ namespace TaskQueueImport.Data
         {
             get
             {
-                Image empty = new Image();
-
-                return empty;
+                return new Image();
             }
         }
         #endregion
@@ -862,9 +841,7 @@ namespace TaskQueueImport.Data
         {
             get
             {
-                Instance empty = new Instance();
-
-                return empty;
+                return new Instance();
             }
         }
         #endregion

@@ -5,7 +5,7 @@ using System.IO;
 
 namespace TaskQueueImport
 {
-  public static class XmlComandsHelper
+  public static class XmlCommandsHelper
   {
     public static string GetFileContent(string fileName) { return GetFileContent(fileName, Encoding.UTF8); }
     /// <summary>
@@ -62,11 +62,11 @@ namespace TaskQueueImport
       while (index != -1);
       for (int i = 0; i < ids.Count; i++)
       {
-        string iii = ids[i];
-        iii = iii.Substring(tag.Length);
+        string id = ids[i];
+        id = id.Substring(tag.Length);
         // Throws if stop does not follow an occurrence of tag.
-        iii = iii.Substring(0, iii.IndexOf(stop));
-        ids[i] = iii;
+        id = id.Substring(0, id.IndexOf(stop));
+        ids[i] = id;
       }
       return ids;
     }

@@ -25,10 +25,10 @@ namespace TaskQueueImport.Api
 
     /// <summary>
     /// Raw bindings for the queue services and commands. Each command takes a handle to an XML
-    /// request and returns a handle to the XML reply, which TaskQueueMangement wraps with
+    /// request and returns a handle to the XML reply, which TaskQueueManagement wraps with
     /// TaskQueueXml.FromHandle.
     /// </summary>
-    public class TaskQueueManagment
+    public class TaskQueueManagement
     {
         private const string DllName = "reconstruction3D.dll";
 

@@ -7,7 +7,7 @@ namespace TaskQueueImport.Commands
     /// Sends queue commands to the native library one at a time. Each returns the reply XML, or an
     /// empty string on any failure.
     /// </summary>
-    public class TaskQueueMangement
+    public class TaskQueueManagement
     {
         static object syncRoot = new Object();
 
@@ -62,7 +62,7 @@ namespace TaskQueueImport.Commands
                 lock (SyncRoot)
                 {
                     using (TaskQueueXml input = ResumeXml)
-                        using (TaskQueueXml result = TaskQueueXml.FromHandle(TaskQueueManagment.Resume(input)))
+                        using (TaskQueueXml result = TaskQueueXml.FromHandle(Api.TaskQueueManagement.Resume(input)))
                         {
                             output = result.Xml;
                         }
@@ -85,7 +85,7 @@ namespace TaskQueueImport.Commands
                 lock (SyncRoot)
                 {
                     using (TaskQueueXml input = SuspendXml)
-                        using (TaskQueueXml result = TaskQueueXml.FromHandle(TaskQueueManagment.Suspend(input)))
+                        using (TaskQueueXml result = TaskQueueXml.FromHandle(Api.TaskQueueManagement.Suspend(input)))
                         {
                             output = result.Xml;
                         }
@@ -111,7 +111,7 @@ namespace TaskQueueImport.Commands
                     lock (SyncRoot)
                     {
                         using (TaskQueueXml input = StatusXml)
-                            using (TaskQueueXml result = TaskQueueXml.FromHandle(TaskQueueManagment.Status(input)))
+                            using (TaskQueueXml result = TaskQueueXml.FromHandle(Api.TaskQueueManagement.Status(input)))
                             {
                                 output = result.Xml;
                             }
