@@ -128,8 +128,8 @@ namespace TaskQueue.Monitor
 			// 
 			this.tqTaskDateButton.BackColor = System.Drawing.Color.Black;
 			this.tqTaskDateButton.Cursor = System.Windows.Forms.Cursors.Hand;
-			this.tqTaskDateButton.CustumBrush = null;
-			this.tqTaskDateButton.CustumBrushToggled = null;
+			this.tqTaskDateButton.CustomBrush = null;
+			this.tqTaskDateButton.CustomBrushToggled = null;
 			this.tqTaskDateButton.Font = new System.Drawing.Font("Tahoma", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
 			this.tqTaskDateButton.ForeColor = System.Drawing.Color.White;
 			this.tqTaskDateButton.ImageButton = null;
@@ -148,8 +148,8 @@ namespace TaskQueue.Monitor
 			// 
 			this.tqTaskProgressButton.BackColor = System.Drawing.Color.Black;
 			this.tqTaskProgressButton.Cursor = System.Windows.Forms.Cursors.Hand;
-			this.tqTaskProgressButton.CustumBrush = null;
-			this.tqTaskProgressButton.CustumBrushToggled = null;
+			this.tqTaskProgressButton.CustomBrush = null;
+			this.tqTaskProgressButton.CustomBrushToggled = null;
 			this.tqTaskProgressButton.Font = new System.Drawing.Font("Tahoma", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
 			this.tqTaskProgressButton.ForeColor = System.Drawing.Color.White;
 			this.tqTaskProgressButton.ImageButton = null;
@@ -168,8 +168,8 @@ namespace TaskQueue.Monitor
 			// 
 			this.tqTaskPriorityButton.BackColor = System.Drawing.Color.Black;
 			this.tqTaskPriorityButton.Cursor = System.Windows.Forms.Cursors.Hand;
-			this.tqTaskPriorityButton.CustumBrush = null;
-			this.tqTaskPriorityButton.CustumBrushToggled = null;
+			this.tqTaskPriorityButton.CustomBrush = null;
+			this.tqTaskPriorityButton.CustomBrushToggled = null;
 			this.tqTaskPriorityButton.Font = new System.Drawing.Font("Tahoma", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
 			this.tqTaskPriorityButton.ForeColor = System.Drawing.Color.White;
 			this.tqTaskPriorityButton.ImageButton = null;
@@ -188,8 +188,8 @@ namespace TaskQueue.Monitor
 			// 
 			this.tqTaskPatientButton.BackColor = System.Drawing.Color.Black;
 			this.tqTaskPatientButton.Cursor = System.Windows.Forms.Cursors.Hand;
-			this.tqTaskPatientButton.CustumBrush = null;
-			this.tqTaskPatientButton.CustumBrushToggled = null;
+			this.tqTaskPatientButton.CustomBrush = null;
+			this.tqTaskPatientButton.CustomBrushToggled = null;
 			this.tqTaskPatientButton.Font = new System.Drawing.Font("Tahoma", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
 			this.tqTaskPatientButton.ForeColor = System.Drawing.Color.White;
 			this.tqTaskPatientButton.ImageButton = null;
@@ -208,8 +208,8 @@ namespace TaskQueue.Monitor
 			// 
 			this.tqTaskErrorButton.BackColor = System.Drawing.Color.Black;
 			this.tqTaskErrorButton.Cursor = System.Windows.Forms.Cursors.Hand;
-			this.tqTaskErrorButton.CustumBrush = null;
-			this.tqTaskErrorButton.CustumBrushToggled = null;
+			this.tqTaskErrorButton.CustomBrush = null;
+			this.tqTaskErrorButton.CustomBrushToggled = null;
 			this.tqTaskErrorButton.Font = new System.Drawing.Font("Tahoma", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
 			this.tqTaskErrorButton.ForeColor = System.Drawing.Color.White;
 			this.tqTaskErrorButton.ImageButton = null;
@@ -228,8 +228,8 @@ namespace TaskQueue.Monitor
 			// 
 			this.tqTaskStatusButton.BackColor = System.Drawing.Color.Black;
 			this.tqTaskStatusButton.Cursor = System.Windows.Forms.Cursors.Hand;
-			this.tqTaskStatusButton.CustumBrush = null;
-			this.tqTaskStatusButton.CustumBrushToggled = null;
+			this.tqTaskStatusButton.CustomBrush = null;
+			this.tqTaskStatusButton.CustomBrushToggled = null;
 			this.tqTaskStatusButton.Font = new System.Drawing.Font("Tahoma", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
 			this.tqTaskStatusButton.ForeColor = System.Drawing.Color.White;
 			this.tqTaskStatusButton.ImageButton = null;
@@ -248,8 +248,8 @@ namespace TaskQueue.Monitor
 			// 
 			this.tqTaskTypeButton.BackColor = System.Drawing.Color.Black;
 			this.tqTaskTypeButton.Cursor = System.Windows.Forms.Cursors.Hand;
-			this.tqTaskTypeButton.CustumBrush = null;
-			this.tqTaskTypeButton.CustumBrushToggled = null;
+			this.tqTaskTypeButton.CustomBrush = null;
+			this.tqTaskTypeButton.CustomBrushToggled = null;
 			this.tqTaskTypeButton.Font = new System.Drawing.Font("Tahoma", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
 			this.tqTaskTypeButton.ForeColor = System.Drawing.Color.White;
 			this.tqTaskTypeButton.ImageButton = null;
@@ -268,8 +268,8 @@ namespace TaskQueue.Monitor
 			// 
 			this.tqSubTaskButton.BackColor = System.Drawing.Color.Black;
 			this.tqSubTaskButton.Cursor = System.Windows.Forms.Cursors.Hand;
-			this.tqSubTaskButton.CustumBrush = null;
-			this.tqSubTaskButton.CustumBrushToggled = null;
+			this.tqSubTaskButton.CustomBrush = null;
+			this.tqSubTaskButton.CustomBrushToggled = null;
 			this.tqSubTaskButton.Font = new System.Drawing.Font("Tahoma", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
 			this.tqSubTaskButton.ForeColor = System.Drawing.Color.White;
 			this.tqSubTaskButton.ImageButton = null;
@@ -288,8 +288,8 @@ namespace TaskQueue.Monitor
 			// 
 			this.tqTaskGuidButton.BackColor = System.Drawing.Color.Black;
 			this.tqTaskGuidButton.Cursor = System.Windows.Forms.Cursors.Hand;
-			this.tqTaskGuidButton.CustumBrush = null;
-			this.tqTaskGuidButton.CustumBrushToggled = null;
+			this.tqTaskGuidButton.CustomBrush = null;
+			this.tqTaskGuidButton.CustomBrushToggled = null;
 			this.tqTaskGuidButton.Font = new System.Drawing.Font("Tahoma", 11.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
 			this.tqTaskGuidButton.ForeColor = System.Drawing.Color.White;
 			this.tqTaskGuidButton.ImageButton = null;

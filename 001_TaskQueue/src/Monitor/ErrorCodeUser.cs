@@ -15,43 +15,43 @@ namespace TaskQueue.Monitor
                 string Error = "ERR_S_TQ_";
                 // A code that matches no range, such as a negative one or 5000 to 9999, gets the
                 // bare prefix followed by the full number.
-                int ErrorNoAAfficher = ErrorCode;
+                int errorNumber = ErrorCode;
                 if (ErrorCode >= 10000 && ErrorCode < 20000)
                 {
                     Error += "CORE_";
-                    ErrorNoAAfficher = ErrorCode - 10000;
+                    errorNumber = ErrorCode - 10000;
                 }
                 else if (ErrorCode >= 20000 && ErrorCode < 30000)
                 {
                     Error += "DDB_";
-                    ErrorNoAAfficher = ErrorCode - 20000;
+                    errorNumber = ErrorCode - 20000;
                 }
                 else if (ErrorCode >= 0 && ErrorCode < 1000)
                 {
                     Error += "VOL_";
-                    ErrorNoAAfficher = ErrorCode;
+                    errorNumber = ErrorCode;
                 }
                 else if (ErrorCode >= 1000 && ErrorCode < 2000)
                 {
                     Error += "STI_";
-                    ErrorNoAAfficher = ErrorCode - 1000;
+                    errorNumber = ErrorCode - 1000;
                 }
                 else if (ErrorCode >= 2000 && ErrorCode < 3000)
                 {
                     Error += "SEG_";
-                    ErrorNoAAfficher = ErrorCode - 2000;
+                    errorNumber = ErrorCode - 2000;
                 }
                 else if (ErrorCode >= 3000 && ErrorCode < 4000)
                 {
                     Error += "REG_";
-                    ErrorNoAAfficher = ErrorCode - 3000;
+                    errorNumber = ErrorCode - 3000;
                 }
                 else if (ErrorCode >= 4000 && ErrorCode < 5000)
                 {
                     Error += "PUB_";
-                    ErrorNoAAfficher = ErrorCode - 4000;
+                    errorNumber = ErrorCode - 4000;
                 }
-                return Error + ErrorNoAAfficher.ToString();
+                return Error + errorNumber.ToString();
             }
         }
     }

@@ -108,9 +108,9 @@ namespace TaskQueue.Monitor
           syncRoot = new object();
           yieldTime = new SafeInteger(100);
           refreshTaskInfosLocker = new object();
-          lastServerPooling = DateTime.Now.AddSeconds(-1);
+          lastServerPolling = DateTime.Now.AddSeconds(-1);
           isServerInstanceRunning = false;
-          lastStartServerPooling = DateTime.Now.AddSeconds(-3);
+          lastStartServerPolling = DateTime.Now.AddSeconds(-3);
           server = null;
 		}
 
@@ -201,31 +201,31 @@ namespace TaskQueue.Monitor
                           System.IO.FileInfo fileName)
         {
             
-            int texteLength = 0;
+            int textLength = 0;
             try
             {
                 System.Text.Encoding enc = System.Text.Encoding.UTF8;
                 Data.TaskInfos taskInfos = new TaskInfos();
                 taskInfos.Infos = this.BouncerTaskInfo;
                 string xmlTaskInfos = DataSerializer<TaskInfos>.ToXml(taskInfos);
-                texteLength = enc.GetByteCount(xmlTaskInfos);
-                processor.writeSuccess(texteLength);
+                textLength = enc.GetByteCount(xmlTaskInfos);
+                processor.writeSuccess(textLength);
                 byte[] buf = enc.GetBytes(xmlTaskInfos);
                 ns.Write(buf, 0, buf.Length);
             }
             catch
             {
-                texteLength = 0;
+                textLength = 0;
             }
             
-            return texteLength;
+            return textLength;
         }
         
         public static bool IsRunning
         {
             get
             {
-                return (bool)isRunning;
+                return isRunning;
             }
 		}
 
@@ -267,14 +267,14 @@ namespace TaskQueue.Monitor
         }
 
 
-        private bool reversSort = true;
+        private bool reverseSort = true;
 
-        public bool ReversSort
+        public bool ReverseSort
         {
-            get { return reversSort; }
+            get { return reverseSort; }
             set 
             { 
-                reversSort = value;
+                reverseSort = value;
                 this.RefreshTaskInfosAsync();
             }
         }
@@ -481,8 +481,7 @@ namespace TaskQueue.Monitor
             string result;
             if (node.Attributes.Count > 0)
             {
-                string dep = node.Attributes["TaskId"].Value;
-                result = dep;
+                result = node.Attributes["TaskId"].Value;
             }
             else result = "";
             return result;
@@ -509,7 +508,7 @@ namespace TaskQueue.Monitor
             }
             RegisterBouncer();
 
-            while ((bool)isRunning)
+            while (isRunning)
             {
                 try
                 {
@@ -527,25 +526,25 @@ namespace TaskQueue.Monitor
             }
         }
         
-        private static DateTime lastServerPooling;
+        private static DateTime lastServerPolling;
         private static bool isServerInstanceRunning;
 
         public static bool IsServerInstanceRunning
         {
             get
             {
-                if ((DateTime.Now - lastServerPooling).TotalMilliseconds < 500)
+                if ((DateTime.Now - lastServerPolling).TotalMilliseconds < 500)
                 {
                     return isServerInstanceRunning;
                 }
                 string serverInstanceName = "TaskQueueServer";
                 isServerInstanceRunning = IsApplicationInstanceRunning(serverInstanceName);
-                lastServerPooling = DateTime.Now;
+                lastServerPolling = DateTime.Now;
                 return isServerInstanceRunning;
             }
         }
         
-        static DateTime lastStartServerPooling;
+        static DateTime lastStartServerPolling;
         private static Process server;
 
         public static void KillServer()
@@ -571,7 +570,7 @@ namespace TaskQueue.Monitor
         {
             try
             {
-                TimeSpan deltaTime = DateTime.Now - lastStartServerPooling;
+                TimeSpan deltaTime = DateTime.Now - lastStartServerPolling;
                 if (deltaTime.TotalMilliseconds < 1500)
                 {
                     return;
@@ -600,7 +599,7 @@ namespace TaskQueue.Monitor
                     String.Format("Server not found: {0}", exeTarget), "Error");
                 }
 
-                lastStartServerPooling = DateTime.Now;
+                lastStartServerPolling = DateTime.Now;
             }
             catch
             {
@@ -713,7 +712,7 @@ namespace TaskQueue.Monitor
 
         public string GetTaskOutputPath(Guid taskId)
         {
-            string ourputPath = string.Empty;
+            string outputPath = string.Empty;
             TaskQueueImport.Data.Task id = new TaskQueueImport.Data.Task();
             id.Uid = taskId;
             try
@@ -724,13 +723,13 @@ namespace TaskQueue.Monitor
                 doc.LoadXml(xmlOutputpath);
 
                 XmlNode node = doc.SelectSingleNode("//TaskOuptutPath");
-                ourputPath = ParseOutputPathAttribute(node);
+                outputPath = ParseOutputPathAttribute(node);
             }
             catch
             {
-                ourputPath = string.Empty;
+                outputPath = string.Empty;
             }
-           return ourputPath; 
+           return outputPath; 
         }
 
         public void TaskResume(Guid taskId)
@@ -739,7 +738,6 @@ namespace TaskQueue.Monitor
             id.Uid = taskId;
             try
             {
-                XmlDocument doc = new XmlDocument();
                 TaskQueueMonitor.TaskResume(id);
             }
             catch
@@ -851,16 +849,16 @@ namespace TaskQueue.Monitor
             return dependencies;
         }
 
-        List<Guid> GetTaskDependencyRecursiv(Guid id)
+        List<Guid> GetTaskDependencyRecursive(Guid id)
         {
             List<Guid> dependencies = GetTaskDependency(id);
-            List<Guid> subDependencie = new List<Guid>();
+            List<Guid> subDependencies = new List<Guid>();
             foreach (var guid in dependencies)
             {
-                subDependencie.AddRange(GetTaskDependencyRecursiv(guid));
+                subDependencies.AddRange(GetTaskDependencyRecursive(guid));
             }
 
-            dependencies.AddRange(subDependencie);
+            dependencies.AddRange(subDependencies);
             return dependencies;
         }
 

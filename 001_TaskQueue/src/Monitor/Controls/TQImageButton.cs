@@ -26,8 +26,8 @@ namespace TaskQueue.Monitor.Controls
         }
         public Image ImageButton { get; set; }
         public Color ImageColor { get; set; }
-        public Brush CustumBrush { get; set; }
-        public Brush CustumBrushToggled { get; set; }
+        public Brush CustomBrush { get; set; }
+        public Brush CustomBrushToggled { get; set; }
         public bool IsPushButton { get; set; }
 
         /// <summary>Opacity of the image of a button that is not toggled.</summary>
@@ -56,7 +56,7 @@ namespace TaskQueue.Monitor.Controls
         protected override void OnPaint(PaintEventArgs e)
         {
             Graphics gfx = e.Graphics;
-            Brush background = this.IsToggled ? this.CustumBrushToggled : this.CustumBrush;
+            Brush background = this.IsToggled ? this.CustomBrushToggled : this.CustomBrush;
             if (background != null) gfx.FillRectangle(background, this.ClientRectangle);
             else using (Brush b = new SolidBrush(this.BackColor)) gfx.FillRectangle(b, this.ClientRectangle);
 

@@ -255,7 +255,7 @@ namespace TaskQueue.Monitor.Controls
 		/// </summary>
 		private void InitButtons()
 		{
-			InitButton(btnTaskQueueStataus, IconesProxy.Wait, string.Format("TaskQueue is initialising",new object[]{}), Color.Lime, false);
+			InitButton(btnTaskQueueStatus, IconesProxy.Wait, string.Format("TaskQueue is initialising",new object[]{}), Color.Lime, false);
 		}
 
 		private TaskQueueStatus TaskQueueStatus
@@ -268,14 +268,14 @@ namespace TaskQueue.Monitor.Controls
             // Brushes are built once, on the first call with a custom brush, and sized to the
             // button at that time. Later calls reuse them. With useCustomBrush false the brushes
             // are left as they are.
-            if(useCustomBrush && button.CustumBrushToggled == null)
+            if(useCustomBrush && button.CustomBrushToggled == null)
             {
                 Rectangle rect = new Rectangle(Point.Empty, button.Size);
                 Brush toggledBrush = new LinearGradientBrush(rect, Color.FromArgb(97, 186, 233), Color.FromArgb(15, 145, 252), LinearGradientMode.Vertical);
 		        Brush brush = new LinearGradientBrush(rect, Color.FromArgb(44, 58, 64), Color.FromArgb(7, 10, 11), LinearGradientMode.Vertical);
 
-                button.CustumBrushToggled = toggledBrush;
-                button.CustumBrush = brush;
+                button.CustomBrushToggled = toggledBrush;
+                button.CustomBrush = brush;
             }
 
             button.ImageButton = img;
@@ -434,7 +434,7 @@ namespace TaskQueue.Monitor.Controls
 			// event carry the status held before the click until the next TaskInfos arrive.
 			this.lastTaskQueueStatus = this.TaskQueueStatus;
 
-			if(sender == this.btnTaskQueueStataus)
+			if(sender == this.btnTaskQueueStatus)
 			{
 				// Only Active and Suspended switch over. In any other status the click sends no
 				// command to the queue.
@@ -466,7 +466,7 @@ namespace TaskQueue.Monitor.Controls
 			try
 			{
 				Image img = default(Image);
-				Color imageColor = this.btnTaskQueueStataus.ForeColor;
+				Color imageColor = this.btnTaskQueueStatus.ForeColor;
 				string tooltip = string.Empty;
 
 				switch(status)
@@ -489,8 +489,8 @@ namespace TaskQueue.Monitor.Controls
 						img = IconesProxy.Stop;
 						break;
 				}
-				InitButton(btnTaskQueueStataus, img, tooltip, imageColor, false);
-				btnTaskQueueStataus.Invalidate();
+				InitButton(btnTaskQueueStatus, img, tooltip, imageColor, false);
+				btnTaskQueueStatus.Invalidate();
 								
 				UpdateCurrent();
 			}
@@ -631,7 +631,7 @@ namespace TaskQueue.Monitor.Controls
 		private void InitializeComponent()
 		{
             this.tbFilter = new System.Windows.Forms.TextBox();
-            this.btnTaskQueueStataus = new TQImageButton();
+            this.btnTaskQueueStatus = new TQImageButton();
             this.btnError = new TQImageButton();
             this.btnWait = new TQImageButton();
             this.btnDone = new TQImageButton();
@@ -652,33 +652,33 @@ namespace TaskQueue.Monitor.Controls
             this.tbFilter.TabIndex = 6;
             this.tbFilter.TextChanged += new System.EventHandler(this.OnTextChanged);
             // 
-            // btnTaskQueueStataus
+            // btnTaskQueueStatus
             // 
-            this.btnTaskQueueStataus.BackColor = System.Drawing.SystemColors.ControlText;
-            this.btnTaskQueueStataus.Cursor = System.Windows.Forms.Cursors.Hand;
-            this.btnTaskQueueStataus.CustumBrush = null;
-            this.btnTaskQueueStataus.CustumBrushToggled = null;
-            this.btnTaskQueueStataus.Font = new System.Drawing.Font("Tahoma", 18F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel);
-            this.btnTaskQueueStataus.ForeColor = System.Drawing.Color.White;
-            this.btnTaskQueueStataus.ImageButton = null;
-            this.btnTaskQueueStataus.ImageColor = System.Drawing.Color.White;
-            this.btnTaskQueueStataus.IsPushButton = true;
-            this.btnTaskQueueStataus.IsToggled = false;
-            this.btnTaskQueueStataus.Location = new System.Drawing.Point(99, 3);
-            this.btnTaskQueueStataus.LowOpacity = ((System.Byte)(204));
-            this.btnTaskQueueStataus.Margin = new System.Windows.Forms.Padding(0);
-            this.btnTaskQueueStataus.Name = "btnTaskQueue";
-            this.btnTaskQueueStataus.Size = new System.Drawing.Size(312, 28);
-            this.btnTaskQueueStataus.TabIndex = 5;
-            this.btnTaskQueueStataus.TextButton = "";
-            this.btnTaskQueueStataus.Click += new System.EventHandler(this.OnButtonActivate);
+            this.btnTaskQueueStatus.BackColor = System.Drawing.SystemColors.ControlText;
+            this.btnTaskQueueStatus.Cursor = System.Windows.Forms.Cursors.Hand;
+            this.btnTaskQueueStatus.CustomBrush = null;
+            this.btnTaskQueueStatus.CustomBrushToggled = null;
+            this.btnTaskQueueStatus.Font = new System.Drawing.Font("Tahoma", 18F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel);
+            this.btnTaskQueueStatus.ForeColor = System.Drawing.Color.White;
+            this.btnTaskQueueStatus.ImageButton = null;
+            this.btnTaskQueueStatus.ImageColor = System.Drawing.Color.White;
+            this.btnTaskQueueStatus.IsPushButton = true;
+            this.btnTaskQueueStatus.IsToggled = false;
+            this.btnTaskQueueStatus.Location = new System.Drawing.Point(99, 3);
+            this.btnTaskQueueStatus.LowOpacity = ((System.Byte)(204));
+            this.btnTaskQueueStatus.Margin = new System.Windows.Forms.Padding(0);
+            this.btnTaskQueueStatus.Name = "btnTaskQueue";
+            this.btnTaskQueueStatus.Size = new System.Drawing.Size(312, 28);
+            this.btnTaskQueueStatus.TabIndex = 5;
+            this.btnTaskQueueStatus.TextButton = "";
+            this.btnTaskQueueStatus.Click += new System.EventHandler(this.OnButtonActivate);
             // 
             // btnError
             // 
             this.btnError.BackColor = System.Drawing.Color.Black;
             this.btnError.Cursor = System.Windows.Forms.Cursors.Hand;
-            this.btnError.CustumBrush = null;
-            this.btnError.CustumBrushToggled = null;
+            this.btnError.CustomBrush = null;
+            this.btnError.CustomBrushToggled = null;
             this.btnError.Font = new System.Drawing.Font("Tahoma", 17F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel);
             this.btnError.ForeColor = System.Drawing.Color.White;
             this.btnError.ImageButton = null;
@@ -698,8 +698,8 @@ namespace TaskQueue.Monitor.Controls
             // 
             this.btnWait.BackColor = System.Drawing.Color.Black;
             this.btnWait.Cursor = System.Windows.Forms.Cursors.Hand;
-            this.btnWait.CustumBrush = null;
-            this.btnWait.CustumBrushToggled = null;
+            this.btnWait.CustomBrush = null;
+            this.btnWait.CustomBrushToggled = null;
             this.btnWait.Font = new System.Drawing.Font("Tahoma", 17F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel);
             this.btnWait.ForeColor = System.Drawing.Color.White;
             this.btnWait.ImageButton = null;
@@ -719,8 +719,8 @@ namespace TaskQueue.Monitor.Controls
             // 
             this.btnDone.BackColor = System.Drawing.Color.Black;
             this.btnDone.Cursor = System.Windows.Forms.Cursors.Hand;
-            this.btnDone.CustumBrush = null;
-            this.btnDone.CustumBrushToggled = null;
+            this.btnDone.CustomBrush = null;
+            this.btnDone.CustomBrushToggled = null;
             this.btnDone.Font = new System.Drawing.Font("Tahoma", 17F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel);
             this.btnDone.ForeColor = System.Drawing.Color.White;
             this.btnDone.ImageButton = null;
@@ -742,8 +742,8 @@ namespace TaskQueue.Monitor.Controls
             | System.Windows.Forms.AnchorStyles.Right)));
             this.btnRun.BackColor = System.Drawing.SystemColors.ControlText;
             this.btnRun.Cursor = System.Windows.Forms.Cursors.Hand;
-            this.btnRun.CustumBrush = null;
-            this.btnRun.CustumBrushToggled = null;
+            this.btnRun.CustomBrush = null;
+            this.btnRun.CustomBrushToggled = null;
             this.btnRun.Font = new System.Drawing.Font("Tahoma", 17F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Pixel);
             this.btnRun.ForeColor = System.Drawing.Color.FromArgb(((System.Byte)(224)), ((System.Byte)(224)), ((System.Byte)(224)));
             this.btnRun.ImageButton = null;
@@ -765,7 +765,7 @@ namespace TaskQueue.Monitor.Controls
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
             this.BackColor = System.Drawing.Color.Black;
             this.Controls.Add(this.tbFilter);
-            this.Controls.Add(this.btnTaskQueueStataus);
+            this.Controls.Add(this.btnTaskQueueStatus);
             this.Controls.Add(this.btnError);
             this.Controls.Add(this.btnWait);
             this.Controls.Add(this.btnDone);
@@ -789,7 +789,7 @@ namespace TaskQueue.Monitor.Controls
 		private TQImageButton btnWait;
 		private TQImageButton btnDone;
 		private TQImageButton btnRun;
-		private TQImageButton btnTaskQueueStataus;
+		private TQImageButton btnTaskQueueStatus;
         private TextBox tbFilter;
 	}
 }

@@ -242,7 +242,7 @@ namespace TaskQueue.Monitor.Controls
                     if (this.items.Count < visibleCountOnActivePage)
                     {
                         TQListItem item = new TQListItem();
-                        item.Toogle += new EventHandler(OnItemToogle);
+                        item.Toggle += new EventHandler(OnItemToggle);
                         item.BackColor = Color.White;
                         item.ForeColor = Color.Black;
                         item.Location = rectangle.Location;
@@ -250,7 +250,7 @@ namespace TaskQueue.Monitor.Controls
                         this.items.Add(item);
                     }
                 }
-                Boolean sus = false;
+                Boolean suspended = false;
                 #region "create items"
 
                 Int32 idx = 0;
@@ -269,9 +269,9 @@ namespace TaskQueue.Monitor.Controls
                     else
                         if (!isNull)
                     {
-                        if (!sus)
+                        if (!suspended)
                             this.SuspendLayout();
-                        sus = true;
+                        suspended = true;
                         TQListItem item = this.items[idx];
 
                         item.Location = rectangle.Location;
@@ -287,8 +287,8 @@ namespace TaskQueue.Monitor.Controls
 
                 // Index of the first task on the current page, e.g. page 2 at 11 per page starts
                 // at 22.
-                Int32 curst = (MaxVisibleCount * Pager.PageCurrent);
-                for (Int32 rowIndex = curst; rowIndex < (curst + visibleCountOnActivePage); rowIndex++)
+                Int32 firstRow = (MaxVisibleCount * Pager.PageCurrent);
+                for (Int32 rowIndex = firstRow; rowIndex < (firstRow + visibleCountOnActivePage); rowIndex++)
                 {
 
                     if (rowIndex < taskInfos.Infos.Count)
@@ -313,9 +313,9 @@ namespace TaskQueue.Monitor.Controls
                 // selected task stays highlighted.
                 if (isNull)
                 {
-                    if (!sus)
+                    if (!suspended)
                     {
-                        sus = true;
+                        suspended = true;
                         this.SuspendLayout();
                     }
                     this.Controls.AddRange(this.items.ToArray());
@@ -324,7 +324,7 @@ namespace TaskQueue.Monitor.Controls
                 }
                 #endregion
                 // Resume only if this pass suspended layout, keeping the calls paired.
-                if (sus)
+                if (suspended)
                     this.ResumeLayout();
                 this.Refresh();
             }
@@ -334,7 +334,7 @@ namespace TaskQueue.Monitor.Controls
         /// control, so the selection survives page changes and rebuilds. Guid.Empty means nothing
         /// is selected.
         /// </summary>
-        protected void OnItemToogle(Object sender, EventArgs e)
+        protected void OnItemToggle(Object sender, EventArgs e)
         {
             if (sender is TQListItem)
             {

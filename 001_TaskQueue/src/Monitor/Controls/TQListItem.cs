@@ -37,31 +37,31 @@ namespace TaskQueue.Monitor.Controls
 		/// <remarks>
 		/// Set by online controller
 		/// </remarks>
-		public event EventHandler Toogle
+		public event EventHandler Toggle
 		{
 			// Synchronized accessors lock on this instance while the handler list changes.
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			add
 			{
-				this.toogleHandler += value;
+				this.toggleHandler += value;
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)]
 			remove
 			{
-				this.toogleHandler -= value;
+				this.toggleHandler -= value;
 			}
 		}
 
 
 		private TaskInfo taskInfo = new TaskInfo();
 
-		private void FireToogle()
+		private void FireToggle()
 		{
 			try
 			{
 				// Exceptions from subscribers are swallowed, so a handler that throws never breaks
 				// the click that raised the event.
-				this.toogleHandler(this, new System.EventArgs());
+				this.toggleHandler(this, new System.EventArgs());
 			}
 			catch
 			{
@@ -91,7 +91,7 @@ namespace TaskQueue.Monitor.Controls
 		/// Selection status
 		/// </summary>
 		/// <remarks>
-		/// If AutoToggle is true, you must fire Toogle event
+		/// If AutoToggle is true, you must fire Toggle event
 		/// </remarks>
 		public bool IsToggled
 		{
@@ -159,7 +159,7 @@ namespace TaskQueue.Monitor.Controls
 			{
 				if (doToggle)
 				{
-					this.FireToogle();
+					this.FireToggle();
 				}
 			}
 		}
@@ -356,30 +356,30 @@ namespace TaskQueue.Monitor.Controls
 			}
 		}
 
-		private delegate void DrawInconCB(Graphics gfx, Rectangle rcImgType);
+		private delegate void DrawIconCB(Graphics gfx, Rectangle rcImgType);
 
-		private DrawInconCB DrawIcon
+		private DrawIconCB DrawIcon
 		{
 			get
 			{
-				DrawInconCB drawCB = new DrawInconCB(this.DrawEmpty);
+				DrawIconCB drawCB = new DrawIconCB(this.DrawEmpty);
 
 				switch (this.taskInfo.Type)
 				{
 					case "Reconstruction":
-						drawCB = new DrawInconCB(this.DrawVolumizerIcon);
+						drawCB = new DrawIconCB(this.DrawVolumizerIcon);
 						break;
 					case "Stitch":
-						drawCB = new DrawInconCB(this.DrawStitchIcon);
+						drawCB = new DrawIconCB(this.DrawStitchIcon);
 						break;
 					case "Segmentation":
-						drawCB = new DrawInconCB(this.DrawSegmentationIcon);
+						drawCB = new DrawIconCB(this.DrawSegmentationIcon);
 						break;
 					case "Registration":
-						drawCB = new DrawInconCB(this.DrawRegistrationIcon);
+						drawCB = new DrawIconCB(this.DrawRegistrationIcon);
 						break;
 					case "Publication":
-						drawCB = new DrawInconCB(this.DrawPublicationIcon);
+						drawCB = new DrawIconCB(this.DrawPublicationIcon);
 						break;
 				}
 
@@ -659,7 +659,7 @@ namespace TaskQueue.Monitor.Controls
 		private bool isToggled = false;
 		private bool autoToggle = false;
 
-		private System.EventHandler toogleHandler;
+		private System.EventHandler toggleHandler;
 
 		private System.ComponentModel.IContainer components;
 		private TQProgress progressBar1;
@@ -794,23 +794,23 @@ namespace TaskQueue.Monitor.Controls
 				return;
 			}
 
-			string pluginOtputPath = TaskQueueController.Singleton.GetTaskOutputPath(this.TaskInfo.Guid);
+			string pluginOutputPath = TaskQueueController.Singleton.GetTaskOutputPath(this.TaskInfo.Guid);
 
 			switch (this.TaskInfo.Type)
 			{
 				case "Reconstruction":
 				case "Stitch":
-					this.Open3DModule(pluginOtputPath);
+					this.Open3DModule(pluginOutputPath);
 					break;
 
 				case "Segmentation":
 				case "Registration":
-					this.Open3DMesh(pluginOtputPath);
+					this.Open3DMesh(pluginOutputPath);
 					break;
 			}
 		}
 
-		private void Open3DModule(string pluginOtputPath)
+		private void Open3DModule(string pluginOutputPath)
 		{
 			RegistryKey local = Registry.LocalMachine;
 
@@ -830,7 +830,7 @@ namespace TaskQueue.Monitor.Controls
 					if ((string.Empty != strDir) && (string.Empty != strTargetPath))
 					{
 						// check input dir
-						DirectoryInfo dirInfo = new DirectoryInfo(pluginOtputPath);
+						DirectoryInfo dirInfo = new DirectoryInfo(pluginOutputPath);
 						if (dirInfo.Exists)
 						{
 							// find DCM search list
@@ -876,7 +876,7 @@ namespace TaskQueue.Monitor.Controls
 			}
 		}
 
-		private void Open3DMesh(string pluginOtputPath)
+		private void Open3DMesh(string pluginOutputPath)
 		{
 			RegistryKey local = Registry.LocalMachine;
 
@@ -895,7 +895,7 @@ namespace TaskQueue.Monitor.Controls
 					if ((string.Empty != strDir) && (string.Empty != strTargetPath))
 					{
 						// check input dir
-						DirectoryInfo dirInfo = new DirectoryInfo(pluginOtputPath);
+						DirectoryInfo dirInfo = new DirectoryInfo(pluginOutputPath);
 						if (dirInfo.Exists)
 						{
 							// find DCM search list
