@@ -32,7 +32,7 @@ namespace TaskQueue.Monitor
         /// System menu command IDs, matched against WParam in WndProc.
         /// </summary>
         private const Int32 m_AboutID = 0x100;
-        private const Int32 m_ResetID = m_AboutID + 1;
+        private const Int32 m_TechModeID = m_AboutID + 1;
         private TaskQueueStatus taskQueueStatus = TaskQueueStatus.Off;
         private TaskQueueNotify notify;
         private TaskInfosEventSynchronizer taskInfosEvent;
@@ -112,7 +112,7 @@ namespace TaskQueue.Monitor
                 // then the separator above the standard items.
                 m_SystemMenu.InsertSeparator(0);
                 m_SystemMenu.InsertMenu(0, m_AboutID, "About ...");
-                m_SystemMenu.InsertMenu(0, m_ResetID, "Tech Mode ...");
+                m_SystemMenu.InsertMenu(0, m_TechModeID, "Tech Mode ...");
 
             }
             catch (NoSystemMenuException)
@@ -126,7 +126,7 @@ namespace TaskQueue.Monitor
             {
                 switch (msg.WParam.ToInt32())
                 {
-                    case m_ResetID:
+                    case m_TechModeID:
                         ActivateTechMode();
                         break;
                     case m_AboutID:
