@@ -37,7 +37,7 @@ namespace TaskQueueImport
       return xml;
     }
 
-    public static string ReplaceAllInplace(string str, string oldStr, string newStr)
+    public static string ReplaceAll(string str, string oldStr, string newStr)
     {
       return str.Replace(oldStr, newStr);
     }

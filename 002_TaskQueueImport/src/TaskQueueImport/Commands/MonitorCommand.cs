@@ -20,43 +20,43 @@ namespace TaskQueueImport.Commands
       string cmd = XmlCommandsHelper.GetFileContent("GetTaskInfo.xml");
       // Guid.ToString() gives the "D" format, so the template must hold the placeholder in that
       // same lowercase, hyphenated form.
-      return XmlCommandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), taskId.ToString());
+      return XmlCommandsHelper.ReplaceAll(cmd, Guid.Empty.ToString(), taskId.ToString());
     }
 
     public static string GetTaskStatus(Data.Task task)
     {
       string cmd = XmlCommandsHelper.GetFileContent("GetTaskStatus.xml");
-      return XmlCommandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), task.Uid.ToString());
+      return XmlCommandsHelper.ReplaceAll(cmd, Guid.Empty.ToString(), task.Uid.ToString());
     }
 
     public static string GetTaskProgress(Data.Task task)
     {
       string cmd = XmlCommandsHelper.GetFileContent("GetTaskProgress.xml");
-      return XmlCommandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), task.Uid.ToString());
+      return XmlCommandsHelper.ReplaceAll(cmd, Guid.Empty.ToString(), task.Uid.ToString());
     }
 
     public static string GetTaskOutputPath(Data.Task task)
     {
       string cmd = XmlCommandsHelper.GetFileContent("GetTaskOutputPath.xml");
-      return XmlCommandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), task.Uid.ToString());
+      return XmlCommandsHelper.ReplaceAll(cmd, Guid.Empty.ToString(), task.Uid.ToString());
     }
 
     public static string TaskResume(Data.Task task)
     {
       string cmd = XmlCommandsHelper.GetFileContent("TaskResume.xml");
-      return XmlCommandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), task.Uid.ToString());
+      return XmlCommandsHelper.ReplaceAll(cmd, Guid.Empty.ToString(), task.Uid.ToString());
     }
 
     public static string TaskRemove(Data.Task task)
     {
       string cmd = XmlCommandsHelper.GetFileContent("TaskRemove.xml");
-      return XmlCommandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), task.Uid.ToString());
+      return XmlCommandsHelper.ReplaceAll(cmd, Guid.Empty.ToString(), task.Uid.ToString());
     }
 
     public static string GetTaskDependencies(Data.Task task)
     {
       string cmd = XmlCommandsHelper.GetFileContent("GetTaskDependencies.xml");
-      return XmlCommandsHelper.ReplaceAllInplace(cmd, Guid.Empty.ToString(), task.Uid.ToString());
+      return XmlCommandsHelper.ReplaceAll(cmd, Guid.Empty.ToString(), task.Uid.ToString());
     }
   }
 }
