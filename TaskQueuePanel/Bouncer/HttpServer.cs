@@ -16,7 +16,7 @@ namespace TaskQueue.Bouncer
         /// Host hook: return the length it handles for fileName, or 0 to let the file be served.
         /// </summary>
         public delegate int UrlReWrite(HttpServer server, HttpProcessor processor, NetworkStream ns, FileInfo fileName);
-        private event UrlReWrite p;
+        private event UrlReWrite urlRewriteHandler;
 
         public HttpServer(string ip, int port, string docRoot)
         {
@@ -30,9 +30,9 @@ namespace TaskQueue.Bouncer
         {
             // Synchronized so handlers added or removed from several threads are not lost.
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-            add { p += value; }
+            add { urlRewriteHandler += value; }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-            remove { p -= value; }
+            remove { urlRewriteHandler -= value; }
         }
 
         /// <summary>
@@ -45,9 +45,9 @@ namespace TaskQueue.Bouncer
 
             try
             {
-                if (null != p)
+                if (null != urlRewriteHandler)
                 {
-                    length = p(this, processor, ns, fileName);
+                    length = urlRewriteHandler(this, processor, ns, fileName);
                 }
             }
             catch { length = 0; }
