@@ -57,7 +57,7 @@ namespace TaskQueue.Requests
 				{
 					trophy taskInfo = DataSerializer<trophy>.LoadXml(taskInfoFile.FileName, string.Empty);
 
-					ProcessSimpleVolumeCB SimpleVolumeCB = null;
+					ProcessTaskInfoCB processTaskInfo = null;
 
 					NameValueCollection nameValues = taskInfo.TaskInfo.NameValues;
 					int progId = 0;
@@ -69,21 +69,21 @@ namespace TaskQueue.Requests
 					Version version = new Version(taskInfo.TaskInfo.Version);
 					if (version.Major >= 2)
 					{
-						SimpleVolumeCB = ProcessTaskInfoCommandSequence;
+						processTaskInfo = ProcessTaskInfoCommandSequence;
 
 						DirectoryInfo taskDir = new DirectoryInfo(taskInfoFile.FileName);
 						taskInfo.TaskInfo.Script.TaskQueue.Plugin.SourceDirectory.Path = taskDir.Parent.FullName;
 					}
 					else if (progId < 100)
 					{
-						SimpleVolumeCB = ProcessStandardCommand;
+						processTaskInfo = ProcessStandardCommand;
 					}
 					else
 					{
-						SimpleVolumeCB = ProcessTaskInfoCommand;
+						processTaskInfo = ProcessTaskInfoCommand;
 					}
 
-					output = SimpleVolumeCB(taskInfo.TaskInfo, progId);
+					output = processTaskInfo(taskInfo.TaskInfo, progId);
 				}
 				catch (Exception e)
 				{
@@ -94,7 +94,7 @@ namespace TaskQueue.Requests
 			}
 		}
 
-		delegate string ProcessSimpleVolumeCB(Taskinfo taskInfo, int progId);
+		delegate string ProcessTaskInfoCB(Taskinfo taskInfo, int progId);
 
 		private string ProcessStandardCommand(Taskinfo taskInfo, int progId)
 		{
