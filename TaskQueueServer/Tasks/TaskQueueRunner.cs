@@ -623,11 +623,11 @@ namespace TaskQueue.Tasks
 		/// </summary>
 		public void Stop()
 		{
-            // Order matters: clear the flag, ask the plugin to cancel, arm runOver, wake the loop,
-            // then wait for the loop to signal its end.
+            // Order matters: arm runOver before the flag is cleared, so a loop that ends at once
+            // still signals it; then ask the plugin to cancel, wake the loop and wait for its end.
+            runOver.Reset();
             IsRunning = false;
             CancelTask();
-            runOver.Reset();
             this.WakeUp();
             runOver.WaitOne();
 
