@@ -371,17 +371,17 @@ namespace TaskQueue.Requests
 			TaskQueueDatabase.tabletypeTaskTableTask taskCreated = null;
 			foreach (string taskName in taskInfo.Sequence.NameValues.AllKeys)
 			{
-				string[] taskDependancy = GetTaskNameListFromText(taskInfo.Sequence.NameValues[taskName]);
-				List<TaskQueueDatabase.tabletypeTaskTableTask> dependancies = new List<TaskQueueDatabase.tabletypeTaskTableTask>();
+				string[] dependencyNames = GetTaskNameListFromText(taskInfo.Sequence.NameValues[taskName]);
+				List<TaskQueueDatabase.tabletypeTaskTableTask> dependencyTasks = new List<TaskQueueDatabase.tabletypeTaskTableTask>();
 
 				if (!taskName.StartsWith("Volumizer"))
 				{
-					foreach (string strTask in taskDependancy)
+					foreach (string strTask in dependencyNames)
 					{
 						// get dependancy
 						if (CreatedTasks.ContainsKey(strTask))
 						{
-							dependancies.Add(CreatedTasks[strTask]);
+							dependencyTasks.Add(CreatedTasks[strTask]);
 						}
 					}
 				}
@@ -390,29 +390,29 @@ namespace TaskQueue.Requests
 				if (taskName.StartsWith("Volumizer"))
 				{
 					bool isStaticVolume = taskName.StartsWith("Volumizer3DObject");
-					taskCreated = VolumizerRequest.CreateTaskReconstruction(new DirectoryInfo(sourceDir.FullName + "\\" + taskDependancy[0]), temporaryDirectory, taskInfo.PriorityLevel, isStaticVolume);
+					taskCreated = VolumizerRequest.CreateTaskReconstruction(new DirectoryInfo(sourceDir.FullName + "\\" + dependencyNames[0]), temporaryDirectory, taskInfo.PriorityLevel, isStaticVolume);
 				}
 				else if (taskName.StartsWith("Stitcher"))
 				{
-					taskCreated = StitcherRequest.CreateTaskStitcher(dependancies, temporaryDirectory, taskInfo.PriorityLevel);
+					taskCreated = StitcherRequest.CreateTaskStitcher(dependencyTasks, temporaryDirectory, taskInfo.PriorityLevel);
 				}
 				else if (taskName.StartsWith("Segmentation"))
 				{
-					taskCreated = SegmentationRequest.CreateTaskSegmentation(dependancies[0], temporaryDirectory, taskInfo.PriorityLevel);
+					taskCreated = SegmentationRequest.CreateTaskSegmentation(dependencyTasks[0], temporaryDirectory, taskInfo.PriorityLevel);
 				}
 				else if (taskName.StartsWith("Registration"))
 				{
-					taskCreated = RegistrationRequest.CreateTaskRegistration(Schema, dependancies, temporaryDirectory, taskInfo.PriorityLevel);
+					taskCreated = RegistrationRequest.CreateTaskRegistration(Schema, dependencyTasks, temporaryDirectory, taskInfo.PriorityLevel);
 				}
 				else if (taskName.StartsWith("Publication"))
 				{
 					string subDir = "";
-					if (taskDependancy.Length > 1)
+					if (dependencyNames.Length > 1)
 					{
-						subDir = taskDependancy[1];
+						subDir = dependencyNames[1];
 					}
 
-					taskCreated = PublicationRequest.CreateTaskPublication(Schema, dependancies[0], destination, taskInfo.PriorityLevel, subDir);
+					taskCreated = PublicationRequest.CreateTaskPublication(Schema, dependencyTasks[0], destination, taskInfo.PriorityLevel, subDir);
 				}
 				else
 				{
@@ -499,16 +499,16 @@ namespace TaskQueue.Requests
 			{
 				string taskNameObj = sequence.NameValues.AllKeys[i];
 				string taskDependencyText = sequence.NameValues[taskNameObj];
-				string[] taskDependancy = GetTaskNameListFromText(taskDependencyText);
+				string[] dependencyNames = GetTaskNameListFromText(taskDependencyText);
 
 				if (taskNameObj.StartsWith("Volumizer"))
 				{
-					if (1 != taskDependancy.Length)
+					if (1 != dependencyNames.Length)
 					{
 						TraceLog.WriteError((int)MessageId.RequestSequence, (int)Verbose.V1, "RequestSequence: Invalid list of parameters", taskNameObj);
 						return false;
 					}
-					if (!Directory.Exists(SourceDir.FullName + "\\" + taskDependancy[0]))
+					if (!Directory.Exists(SourceDir.FullName + "\\" + dependencyNames[0]))
 					{
 						TraceLog.WriteError((int)MessageId.RequestSequence, (int)Verbose.V1, "RequestSequence: Invalid directory in task definition", taskNameObj);
 						return false;
@@ -517,14 +517,14 @@ namespace TaskQueue.Requests
 				else if (taskNameObj.StartsWith("Publication"))
 				{
 					// The first name is the published task, which must come earlier in the sequence.
-					if (taskDependancy.Length > 2 || !taskNameList.Contains(taskDependancy[0]))
+					if (dependencyNames.Length > 2 || !taskNameList.Contains(dependencyNames[0]))
 					{
 						return false;
 					}
 				}
 				else if (taskNameObj.StartsWith("Stitcher") || taskNameObj.StartsWith("Segmentation") || taskNameObj.StartsWith("Registration"))
 				{
-					foreach (string dependency in taskDependancy)
+					foreach (string dependency in dependencyNames)
 					{
 						if (!taskNameList.Contains(dependency))
 						{
