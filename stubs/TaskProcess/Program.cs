@@ -9,7 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Net;
+using System.Net.Sockets;
 using System.Security;
 using System.Text;
 using System.Threading;
@@ -83,11 +83,20 @@ static class Program
             body.Append("<param><value><double>").Append(progress.Value.ToString("R", CultureInfo.InvariantCulture)).Append("</double></value></param>");
         body.Append("</params></methodCall>");
 
-        using (var client = new WebClient())
+        // A plain HTTP/1.0 POST on a socket: the HTTP client classes leave a pool thread behind,
+        // which can hold the process up to a minute after Main returns under Mono.
+        var uri = new Uri(url);
+        byte[] content = Encoding.UTF8.GetBytes(body.ToString());
+        byte[] head = Encoding.ASCII.GetBytes(string.Format("POST {0} HTTP/1.0\r\nHost: {1}\r\nContent-Type: text/xml\r\nContent-Length: {2}\r\n\r\n",
+            uri.PathAndQuery, uri.Authority, content.Length));
+        using (var client = new TcpClient(uri.Host, uri.Port))
+        using (NetworkStream stream = client.GetStream())
         {
-            client.Headers[HttpRequestHeader.ContentType] = "text/xml";
+            stream.Write(head, 0, head.Length);
+            stream.Write(content, 0, content.Length);
+            string response = new StreamReader(stream, Encoding.UTF8).ReadToEnd();
             var reply = new XmlDocument();
-            reply.LoadXml(client.UploadString(url, body.ToString()));
+            reply.LoadXml(response.Substring(response.IndexOf("\r\n\r\n") + 4));
             XmlNode fault = reply.SelectSingleNode("/methodResponse/fault");
             if (fault != null) throw new InvalidOperationException(fault.InnerText);
             XmlNode value = reply.SelectSingleNode("/methodResponse/params/param/value/*");
