@@ -12,7 +12,8 @@ display=()
 status=0
 timeout 1200 mono "$runner" tests/TaskQueueServer.Tests/bin/Debug/net48/TaskQueueServer.Tests.dll -noshadow | tee /tmp/xunit.out || status=1
 "${display[@]}" timeout 1200 mono "$runner" tests/TaskQueuePanel.Tests/bin/Debug/net48/TaskQueuePanel.Tests.dll -noshadow | tee -a /tmp/xunit.out || status=1
-# The closing line a reader of the run looks for.
+# The closing lines a reader of the run looks for: the failed tests' names, then the count.
+grep '\[FAIL\]' /tmp/xunit.out
 awk '/Total:/ { gsub(",", ""); for (i = 1; i <= NF; i++) { if ($i == "Total:") t += $(i+1); if ($i == "Failed:" || $i == "Errors:") f += $(i+1) } }
      END { print (t - f) " passed, " f " failed" }' /tmp/xunit.out
 exit $status

@@ -23,6 +23,7 @@ namespace TaskQueue.Tests
         public JobTests(ServerFixture server)
         {
             this.server = server;
+            server.DeleteCreatedTasks();
         }
 
         static string NewFolder()

@@ -41,11 +41,20 @@ namespace TaskQueue.Tests
             TaskQueueStorage.TaskQueueSchema.TaskCreated += (schema, args) => created.Add(args.TaskId);
         }
 
-        /// <summary>The tests' tasks are left Deleted, so the next load of the database purges them.</summary>
-        public void Dispose()
+        /// <summary>
+        /// Leaves the tasks made so far Deleted: a test that resumes the runner then waits for its own
+        /// tasks only, and the next load of the database purges them.
+        /// </summary>
+        public void DeleteCreatedTasks()
         {
             foreach (Guid taskId in created)
                 TaskQueueStorage.TaskQueueSchema.ChangeTaskStatus(taskId, taskstatusenum.Deleted, 0);
+            created.Clear();
+        }
+
+        public void Dispose()
+        {
+            DeleteCreatedTasks();
             Service.Dispose();
         }
 
