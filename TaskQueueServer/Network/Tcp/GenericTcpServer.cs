@@ -57,7 +57,7 @@ namespace TaskQueue.Network.Tcp {
 					this.Process();
 				}
 				catch (Exception e) {
-                    TaskQueue.Common.Utils.TraceLog.WriteError(-1, 1, "RequestHandler", string.Format("Process fails: {0}", e.Message));
+                    TaskQueue.Common.Utils.TraceLog.WriteError(-1, (int)TaskQueue.Core.Verbose.V1, "RequestHandler", string.Format("Process fails: {0}", e.Message));
                 }
             }
 

@@ -6,6 +6,7 @@ namespace TaskQueue.Plugin.Tasks {
 	using TaskQueue.Utils;
 	using TaskQueue.Common.Utils;
 	using TaskQueue.Interface;
+	using TaskQueue.Core;
 	
 	/// <summary>
 	/// Copies PluginInputPath into PluginOutputPath through a temporary sibling folder, then swaps
@@ -33,7 +34,7 @@ namespace TaskQueue.Plugin.Tasks {
 					TempOutputPath = OutputPath;
 				}
 
-				TraceLog.WriteInformation(0, 0, "TaskPublication", string.Format("Copying {0} into {1}",InputPath, OutputPath ));
+				TraceLog.WriteInformation(0, (int)Verbose.V0, "TaskPublication", string.Format("Copying {0} into {1}",InputPath, OutputPath ));
 				CopyDirectoryContents(InputPath, TempOutputPath);
 				
 				//If the temp output directory is not the original.. move the content
@@ -45,13 +46,13 @@ namespace TaskQueue.Plugin.Tasks {
 					{
 						Directory.Delete(OutputPath, true);
 					}
-					TraceLog.WriteInformation(0, 0, "TaskPublication", string.Format("Renaming temp directory {0} into {1}", TempOutputPath, OutputPath ));
+					TraceLog.WriteInformation(0, (int)Verbose.V0, "TaskPublication", string.Format("Renaming temp directory {0} into {1}", TempOutputPath, OutputPath ));
 					
 					TryToMoveTo(TempOutputPath, OutputPath);	
 				}
 			}
 			catch(Exception ex) {
-				TraceLog.WriteError(0,0,"TaskPublication", string.Format("TaskPublication failed. Catch exception: {0}", ex.Message));
+				TraceLog.WriteError(0, (int)Verbose.V0, "TaskPublication", string.Format("TaskPublication failed. Catch exception: {0}", ex.Message));
 				FireStatusChanged(TaskStatusInternal.Error);
 				throw new TaskException(ex.Message, 1);
 			}
@@ -120,7 +121,7 @@ namespace TaskQueue.Plugin.Tasks {
 					{
 						throw; 
 					}
-					TraceLog.WriteWarning(0,0,"TaskPublication", string.Format("Failed to move directory. Retry in {0} ms", timeout));
+					TraceLog.WriteWarning(0, (int)Verbose.V0, "TaskPublication", string.Format("Failed to move directory. Retry in {0} ms", timeout));
 					retryCount -- ; 
 					Thread.Sleep(timeout);
 					timeout *= 10;		
