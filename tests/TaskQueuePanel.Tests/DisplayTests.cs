@@ -130,6 +130,10 @@ namespace TaskQueue.Monitor.Tests
                 list.SelectActivePage(false);
 
                 Assert.Equal(2, list.PublicPager.PageCurrent);
+
+                list.SetTaskList(Running(20, 15));
+                Assert.Equal(1, list.PublicPager.PageCurrent);
+                Assert.Equal(9, list.Controls.OfType<TQListItem>().Count());
             }
         }
 

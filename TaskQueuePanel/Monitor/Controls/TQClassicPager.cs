@@ -23,7 +23,7 @@ namespace TaskQueue.Monitor.Controls
         public int PageCount
         {
             get { return this.pageCount; }
-            set { this.pageCount = Math.Max(0, value); this.Invalidate(); }
+            set { this.pageCount = Math.Max(0, value); this.pageCurrent = Math.Max(0, Math.Min(this.pageCurrent, this.pageCount - 1)); this.Invalidate(); }
         }
 
         public int PageCurrent
